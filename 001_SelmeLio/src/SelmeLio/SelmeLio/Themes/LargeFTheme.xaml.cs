@@ -1,0 +1,10 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SelmeLio.Themes
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class LargeFTheme : ResourceDictionary
+    {
+    }
+}

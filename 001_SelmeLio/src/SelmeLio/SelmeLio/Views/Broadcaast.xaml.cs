@@ -1,0 +1,22 @@
+using Xamarin.CommunityToolkit.UI.Views;
+
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SelmeLio.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Broadcaast : ContentPage
+    {
+        int _id;
+        public Broadcaast(int Id, string name)
+        {
+            InitializeComponent();
+            _id = Id;
+            Title = name;
+
+
+        }
+    }
+}

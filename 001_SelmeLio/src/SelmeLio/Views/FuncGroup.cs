@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+using SelmeLio.Models;
+
+namespace SelmeLio.Views
+{
+    public class FuncGroup : List<OutJson>
+    {
+        public string Name { get; private set; }
+        public FuncGroup(string name,List<OutJson> OutJsongs) : base(OutJsongs)
+        {
+            Name = name;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace SelmeLio
+{
+    public class MyEntry:Entry
+    {
+        public MyEntry()
+        {
+        }
+    }
+}

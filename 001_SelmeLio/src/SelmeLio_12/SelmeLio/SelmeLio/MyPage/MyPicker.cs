@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace SelmeLio
+{
+    public class MyPicker : Picker
+    {
+        public MyPicker()
+        {
+        }
+    }
+}

@@ -1,0 +1,185 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using SelmeLio.Models;
+
+namespace SelmeLio
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class FirstPage1 : ContentPage
+    {
+        private readonly App _app;
+        private readonly List<FirstPageDataC> firstPageDataCs = new List<FirstPageDataC>();
+        System.Timers.Timer timer = new System.Timers.Timer();
+        int countSecond = 5;
+        public FirstPage1(App app)
+        {
+            InitializeComponent();
+            _app = app;
+            timer.Interval = 1000;
+            timer.Elapsed += Timer_Tick;
+            timer.Disposed += Timer_Disposed;
+        }
+
+        private async Task RunningAsync()
+        {
+            string geturl = "https://www.newsportal.example/portal/Sys/First/InnerRequest?Nums=1&Dep=0&AppId=" + App.Func + "&Act=0&Func=1&StartDate=2000-1-1&EndDate=2000-1-1";
+            List<OutJson> outJsons = new List<OutJson>();
+            try { using (var client = new HttpClient())
+                {
+
+                    HttpResponseMessage response = await client.GetAsync(geturl);
+                    if (response.IsSuccessStatusCode)
+                    {
+                        string recjson = await response.Content.ReadAsStringAsync();
+                        outJsons = JsonConvert.DeserializeObject<List<OutJson>>(recjson);
+                        outJsons = outJsons.Where(o => o.I1==4).ToList();
+                        if (outJsons.Count == 0)
+                        {
+                            _app.MainPage = new AppShell();
+                        }
+
+                        foreach (OutJson item in outJsons)
+                        {
+                            FirstPageDataC firstPageDataC = new FirstPageDataC();
+                            firstPageDataC.Id = item.Id;
+                            firstPageDataC.Words = item.S2;
+                            firstPageDataC.ImageUrl = "https://www.newsportal.example/portal/" + item.S1;
+                            firstPageDataCs.Add(firstPageDataC);
+                        }
+
+                        if (outJsons.Count == 1)
+                        {
+                            bt.Opacity = 1;
+                            if (App.SysSetting.I8!=1)
+                            {
+                                bt.Text = "开始体验";
+                            }
+                            else
+                            {
+                                //倒计时
+                                Device.BeginInvokeOnMainThread(() =>
+                                {
+                                    bt.Text = "跳过 " + countSecond.ToString() + " 秒";
+                                });
+                                timer.Enabled = true;
+                                timer.Start();
+
+                              
+                            }
+                            
+                        }
+
+
+                    }
+                
+                }
+
+            }
+
+             
+            catch { }
+
+            samp.ItemsSource = firstPageDataCs;
+        }
+
+        public static async Task CopyVideoIfNotExists(string filename)
+        {
+
+            string externalFilesDir = FileSystem.AppDataDirectory;
+
+            string videoFile = Path.Combine(externalFilesDir, "First.jpg");
+
+            if (!File.Exists(videoFile))
+            {
+                using (var inputStream = await FileSystem.OpenAppPackageFileAsync(filename))
+                using (var outputStream = File.Create(videoFile))
+                    await inputStream.CopyToAsync(outputStream);
+            }
+        }
+
+        void Timer_Disposed(object sender, EventArgs e)
+        {
+            //在计时器关闭后调用的
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                popBackAsync();
+            });
+        }
+
+        private void popBackAsync()
+        {
+            _app.MainPage = new AppShell();
+        }
+
+        protected override void OnAppearing()
+        {
+            a1.Opacity = 0;
+            bt.Opacity = 0;
+
+            RunningAsync();
+        }
+
+        void OnPositionChanged(object sender, PositionChangedEventArgs e)
+        {
+            if (e.CurrentPosition == firstPageDataCs.Count - 1)
+            {
+                bt.Opacity = 1;
+                if (App.SysSetting.I8 != 1)
+                {
+                    bt.Text = "开始体验";
+                }
+                else
+                {
+                    //倒计时
+                    Device.BeginInvokeOnMainThread(() =>
+                    {
+                        bt.Text = "跳过 " + countSecond.ToString() + " 秒";
+                    });
+                    timer.Enabled = true;
+                    timer.Start();
+
+                    
+                }
+            }
+            else
+            {
+                bt.Opacity = 0;
+                bt.Text = "";
+                try { timer.Enabled = false;
+                    countSecond = 3;
+                    timer.Stop();
+                }
+                catch { }
+
+            }
+        }
+
+        void OnButtonClicked(object sender, EventArgs e)
+        {
+            popBackAsync();
+        }
+
+        public void Timer_Tick(object sender, EventArgs e)
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+
+                bt.Text = "跳过 " + countSecond.ToString() + " 秒";
+            });
+            countSecond--;
+            if (countSecond <= 1)
+            {
+                timer.Dispose();
+            }
+
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SelmeLio.Themes
+
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class MediumHTheme : ResourceDictionary
+	{
+		public MediumHTheme()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,125 @@
+using FFImageLoading.Svg.Forms;
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using SelmeLio.Models;
+using SelmeLio.Services;
+
+namespace SelmeLio.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DSViews : ContentView
+    {
+        public ObservableCollection<OutJson> outJsons { get; private set; }
+        public ObservableCollection<FuncGroup> OutJsongs { get; private set; } = new ObservableCollection<FuncGroup>();
+
+        private RestService restService = new RestService();
+        public DSViews()
+        {
+            InitializeComponent();
+            GetDataAsync();
+            samp.ItemsSource = OutJsongs;
+            activityIndicator.Opacity = 0;
+
+            samp.SelectionChanged -= samp_SelectionChanged;
+            samp.SelectedItem = null;
+            samp.SelectionChanged += samp_SelectionChanged;
+        }
+
+        public async Task GetDataAsync()
+        {
+            outJsons = new ObservableCollection<OutJson>();
+            var a = new ObservableCollection<OutJson>();
+            var url = "https://www.newsportal.example/newsapp/Sys/First/OuterRequest?Nums=17&Dep=0&AppId="   + App.Func.ToString() + "&Act=0&Func=0&StartDate=2000-1-1&EndDate=2000-1-1";
+
+            a = new ObservableCollection<OutJson>(await restService.GetOutJsonAsync(url));
+            a = new ObservableCollection<OutJson>(a.Where(o=>o.I1<2).ToList());
+            outJsons = a;
+
+            List<String> twoS = new List<string>();
+            foreach (OutJson o1 in a) {
+                if (!twoS.Contains(o1.S7))
+                {
+                    twoS.Add(o1.S7);
+                }
+            }
+
+            foreach (var oneS in twoS)
+            {
+                var outJsonsInnner = new List<OutJson>();
+                foreach (OutJson o2 in a.Where(o => o.S7 == oneS).ToList())
+                {
+                    OutJson o3 = new OutJson();
+                    Tools.PCopy(o2, o3);
+
+                    if (o3.S4 == null)
+                    {
+                        o3.S4 = "BRATEVEX.png";
+                    }
+                    else
+                        if (o3.S4.Substring(0, 4) != "http")
+                    {
+                        o3.S4 = "https://www.newsportal.example/newsapp" + o3.S4.Substring(0, o3.S4.LastIndexOf('.') - 2) + o3.S4.Substring(o3.S4.LastIndexOf('.'));
+                    }
+
+                    outJsonsInnner.Add(o3);
+                }
+                FuncGroup tt = new FuncGroup(oneS, outJsonsInnner);
+                OutJsongs.Add(tt);
+            }
+
+        }
+
+        private void samp_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var outJson0 = samp.SelectedItem as OutJson;
+            if (samp.SelectedItem != null)
+            {
+                OutJson outJsonX = new OutJson();
+                Tools.PCopy(outJson0, outJsonX);
+                Navigation.PushAsync(new DSOnline(outJsonX));
+                samp.SelectedItem = null;
+            }
+        }
+
+        public void OnSearchBarButtonPressed(Object sender, EventArgs e)
+        {
+        }
+
+        private void ImageButton_Clicked(object sender, EventArgs e)
+        {
+            int Id = int.Parse((sender as ImageButton).ClassId);
+            OutJson outJson1 = outJsons.Single(o => o.Id == Id);
+
+            sendvisitAsync(outJson1);
+        }
+
+        private async Task sendvisitAsync(OutJson outJson1)
+        {
+            var url = "https://www.newsportal.example/newsapp/NewsPolitics/NewsMsgs/VideoFuncApp?Id=" + outJson1.Id.ToString() + "&UserId=" + App.SysSetting.Id.ToString()
+            + "&Txt=&Func=9&Ot=0";
+
+            InnerJson innerJson = new InnerJson();
+            var client = new HttpClient();
+            HttpResponseMessage response = await client.GetAsync(url);
+
+            if (response.IsSuccessStatusCode)
+            {
+                var json = await response.Content.ReadAsStringAsync();
+                innerJson = Newtonsoft.Json.JsonConvert.DeserializeObject<InnerJson>(json);
+                if (innerJson.Id == 0)
+                {
+                    await Navigation.PushAsync(new DSOnline(outJson1));
+                }
+            }
+        }
+
+    }
+
+}

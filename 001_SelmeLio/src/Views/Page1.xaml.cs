@@ -1,0 +1,95 @@
+using System;
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using SelmeLio.Services;
+using SelmeLio.ViewModels;
+using Java.Util;
+using SelmeLio.Models;
+
+namespace SelmeLio.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Page1 : ContentPage
+    {
+        private string wxre = "";
+        public Page1()
+        {
+            InitializeComponent();
+            webView.Source = App.VodeoUrl;
+        }
+
+        protected override void OnAppearing()
+        {
+             ShareBar.IsVisible = false;
+            MessagingCenter.Subscribe<object, bool>(this, PubSubMessage.Registered, (sender, args) =>
+            {
+                wxre = args.ToString();
+            });
+            MessagingCenter.Send(new object(), PubSubMessage.Register);
+        }
+
+        private void wx_Clicked(object sender, EventArgs e)
+        {
+            InnerJsonShare innerJsonShare = new InnerJsonShare();
+            innerJsonShare.Url = App.VodeoUrl;
+            innerJsonShare.Title = App.AppDisName + "直播";
+            innerJsonShare.Description = App.Appendix;
+            innerJsonShare.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example/news" + App.CoverUrl).ToList();
+            ShareBar.IsVisible = false;
+            MessagingCenter.Send(innerJsonShare, PubSubMessage.ShareToFriend);
+        }
+
+        private void pyq_Clicked(object sender, EventArgs e)
+        {
+            InnerJsonShare innerJsonShare = new InnerJsonShare();
+            innerJsonShare.Url = App.VodeoUrl;
+            innerJsonShare.Title = App.AppDisName + "直播";
+            innerJsonShare.Description = App.Appendix;
+            innerJsonShare.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example/news" + App.CoverUrl).ToList();
+            ShareBar.IsVisible = false;
+            MessagingCenter.Send(innerJsonShare, PubSubMessage.ShareToTimeline);
+        }
+
+        private void qq_Clicked(object sender, EventArgs e)
+        {
+            sharenews();
+        }
+
+        private void qqkj_Clicked(object sender, EventArgs e)
+        {
+            string njume = App.AppDisName + "直播";//标题
+            string URL = App.VodeoUrl;//文章链接
+            string PICURL = "https://www.newsportal.example/news" + App.CoverUrl;//图片路径
+            string A = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?" + "summary=" + njume + "&url=" + URL + "&pics=" + PICURL;
+            Navigation.PushAsync(new PageShare(A));
+        }
+        private void wb_Clicked(object sender, EventArgs e)
+        {
+            string njume = App.AppDisName + "直播";//标题
+            string URL = App.VodeoUrl;//文章链接
+
+            string PICURL = "https://www.newsportal.example/news" + App.CoverUrl;//图片路径
+
+            string A = "https://service.weibo.com/share/share.php?title=" + njume + "&url=" + URL + "&content=utf-8" + "&sourceUrl=" + URL + "&pic=" + PICURL;
+            Navigation.PushAsync(new PageShare(A));
+        }
+
+        private void sharenews()
+        {
+            RestService rst = new RestService();
+            string newsID = App.VodeoUrl;
+            rst.ShareUri(newsID);
+        }
+
+        private void TapGestureRecognizerShare_Tapped(object sender, EventArgs e)
+        {
+            ShareBar.IsVisible = true;
+        }
+
+        private void TapGestureRecognizerQX_Tapped(object sender, EventArgs e)
+        {
+            ShareBar.IsVisible = false;
+        }
+    }
+}

@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Linq;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using SelmeLio.Models;
+using SelmeLio.Services;
+
+namespace SelmeLio.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SeearxchNews : ContentView
+    {
+        private int _id = 0;
+        private const int RefreshDuration = 2;
+        bool isLVRefrashing = false;
+        RestService restService = new RestService();
+        public ObservableCollection<OutJson> TopImgNews { get; private set; }
+        public ObservableCollection<OutJson> TopTJNewss { get; private set; }
+
+        string _wordss = "";
+        int SubNums = 20;
+        int DisplayTopImgNums = 5;
+        public SeearxchNews(int Id, string wordss)
+        {
+            TopImgNews = new ObservableCollection<OutJson>();
+            TopTJNewss = new ObservableCollection<OutJson>();
+
+            InitializeComponent();
+            a1.Opacity = 1;//启动立即显示。
+            _id = Id;
+            _wordss = wordss;
+            ReNewNewsAsync(true);
+            samp2.ItemsSource = TopTJNewss;
+        }
+
+        private void OnListViewItemSelected(object sender, SelectedItemChangedEventArgs e)
+        {
+            var selectedItem = e.SelectedItem;
+        }
+        /// <summary>
+        /// 刷新新闻列表。
+        /// </summary>
+        /// <param name="state">是否清空原有列表。</param>
+        private async Task ReNewNewsAsync(bool state)
+        {
+            a1.Opacity = 1;//启动立即显示。
+            string _url = "https://news.example/portal/Sys/First/RunDateResult?Nums=1&Dep=0&AppId=" + App.Func.ToString() +
+                         "&Act=0&Func=" + _id.ToString() + "&w1=" + Uri.EscapeDataString(_wordss ?? "") + "&w2=&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1";
+            var TopNewss = await restService.GetOutJsonAsync(_url);
+
+            var TopSwss = TopNewss.OrderBy(o => o.I4).ThenByDescending(p => p.S2).Take(DisplayTopImgNums).ToList();
+            List<int> TopSidd = TopSwss.Select(o => o.Id).ToList();
+
+            var TopSws = TopNewss.OrderBy(o => o.I4).ThenByDescending(p => p.S2).ToList();
+
+            TopImgNews.Clear();
+            if (TopSwss.Count != 0)
+            {
+                foreach (var One in TopSwss)
+                {
+                    OutJson item1 = new OutJson();
+                    Tools.PCopy(One, item1);
+                    //修改标题太长的问题
+                    item1.S1 = item1.S1.Length > 20 ? item1.S1.Substring(0, 20) + "..." : item1.S1;
+                    //修改图片地址
+                    if (item1.S4 == null || item1.S4 == "")
+                    {
+                        item1.S4 = "Logo0.png";
+                    }
+                    else
+                    {
+                        if (item1.S4.Substring(0, 4) != "http")
+                        {
+                            item1.S4 = $"https://news.example/portal" + item1.S4.Substring(0, item1.S4.LastIndexOf('.') - 2) + item1.S4.Substring(item1.S4.LastIndexOf('.'));
+                        }
+                    }
+                    item1.S10 = item1.I6.ToString();
+                    TopImgNews.Add(item1);
+                }
+            }
+            if (state)
+                TopTJNewss.Clear();
+            int addnums = 0;
+            foreach (OutJson one in TopSws)
+            {
+                if (TopTJNewss.Count(o => o.Id == one.Id) == 0 && addnums < SubNums)//去除重复数据
+                {
+                    OutJson item1 = new OutJson();
+                    Tools.PCopy(one, item1);
+                    item1.S1 = item1.S1.Length > 32 ? item1.S1.Substring(0, 32) + "..." : item1.S1;
+                    if (item1.S4 == null || item1.S4 == "")
+                    {
+                        item1.S4 = "Logo0.png";
+                    }
+                    else
+                    {
+                        if (item1.S4.Substring(0, 4) != "http")
+                        {
+                            item1.S4 = $"https://news.example/portal/" + item1.S4;
+                        }
+                    }
+                    item1.S10 = item1.I6.ToString();
+                    TopTJNewss.Add(item1);
+                    addnums = addnums + 1;
+                }
+            }
+            List<int> X5 = TopTJNewss.Select(o => o.Id).ToList();
+            a1.Opacity = 0;
+        }
+        private void OnListViewItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            var newsItem = e.Item as OutJson;
+            Navigation.PushAsync(new NewsDetail(newsItem.Id, newsItem.S7));
+        }
+
+        private void samp2_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "IsRefreshing")
+            {
+                samp2.PropertyChanged -= samp2_PropertyChanged;
+                if (samp2.IsRefreshing)
+                {
+                    IsLVRefrashing = true;
+                    ReNewNewsAsync(true);
+                    IsLVRefrashing = false;
+                }
+                samp2.IsRefreshing = false;
+                samp2.PropertyChanged += samp2_PropertyChanged;
+            }
+        }
+
+        public bool IsLVRefrashing
+        {
+            get { return isLVRefrashing; }
+            set { isLVRefrashing = value; }
+        }
+
+        private void LoadMoreListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
+        {
+            if (e.Item == TopTJNewss[TopTJNewss.Count - 1])
+            {
+                a1.IsVisible = true;
+                IsLVRefrashing = true;
+                ReNewNewsAsync(false);
+                IsLVRefrashing = false;
+            }
+        }
+
+        private void ImageButton_Clicked(object sender, EventArgs e)
+        {
+            return;
+        }
+        public void OnSearchBarButtonPressed(object sender, EventArgs e)
+        {
+        }
+
+        private void TapGestureRecognizerSC_Tapped(object sender, EventArgs e)
+        {
+            string Id = (sender as Label).ClassId;
+            OutJson one = TopImgNews.Single(o => o.Id.ToString() == Id);
+            //传递新闻ID。
+            Navigation.PushAsync(new NewsDetail(one.Id, one.S7));
+        }
+    }
+}

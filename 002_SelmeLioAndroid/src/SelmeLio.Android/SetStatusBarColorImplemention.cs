@@ -1,0 +1,48 @@
+using Android.App;
+using Android.Graphics;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using Plugin.CurrentActivity;
+using System;
+using Xamarin.Forms;
+
+
+namespace SelmeLio.Droid
+{
+    class SetStatusBarColorImplemention : IStatusBarColor
+    {
+
+        [System.Obsolete]
+        public void SetColoredStatusBar(string color1, bool DW)
+        {
+            if ((int)Build.VERSION.SdkInt >= 23)
+            {
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    Window window = GetCurrentWindow(DW);
+                    window.SetStatusBarColor(Android.Graphics.Color.ParseColor(color1));
+                });
+            }
+        }
+        [System.Obsolete]
+        private Window GetCurrentWindow(bool DW)
+        {
+            Window window = CrossCurrentActivity.Current.Activity.Window;
+
+            window.ClearFlags(WindowManagerFlags.TranslucentStatus | WindowManagerFlags.TranslucentNavigation);
+            if (DW)//深色就 DW = true
+            {
+                window.DecorView.SystemUiVisibility = (StatusBarVisibility)0x00000100;
+            }
+            else
+            {
+                window.DecorView.SystemUiVisibility = (StatusBarVisibility)0x00000100 | (StatusBarVisibility)0x00002000;
+            }
+            window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
+            return window;
+        }
+
+    }
+
+}
