@@ -138,7 +138,6 @@ namespace SelmeLio
             else
             {
                 bt.Opacity = 0;
-                bt.Text = "";
                 try
                 {
                     timer.Enabled = false;
@@ -150,6 +149,7 @@ namespace SelmeLio
         }
         private void OnButtonClicked(object sender, EventArgs e)
         {
+            timer.Stop();
             PopBackAsync();
         }
 

@@ -7,6 +7,7 @@ using Plugin.CurrentActivity;
 using System;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(SelmeLio.Droid.SetStatusBarColorImplemention))]
 
 namespace SelmeLio.Droid
 {

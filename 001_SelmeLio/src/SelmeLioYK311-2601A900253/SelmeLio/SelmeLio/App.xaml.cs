@@ -10,7 +10,6 @@ using SelmeLio.Services;
 using SelmeLio.ViewModels;
 using SelmeLio.Models;
 using SelmeLio.Themes;
-using SelmeLio.Menu;
 using Xamarin.Essentials;
 
 namespace SelmeLio
@@ -110,7 +109,7 @@ namespace SelmeLio
             {
                 MainPage = new NoIntenet(this);
             }
-            if (SysSetting.I8 != 1)
+            else if (SysSetting.I8 != 1)
             {
                 MainPage = new NavigationPage(new FirstPage(this));
             }

@@ -164,6 +164,7 @@ namespace SelmeLio
 
         void OnButtonClicked(object sender, EventArgs e)
         {
+            timer.Stop();
             popBackAsync();
         }
 

@@ -1,0 +1,277 @@
+// The phone's screen: prints the status bar, the visible page and its visible elements as indented text, the tab bar, and what the app showed besides (toasts, intents, errors).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Android.App;
+using Android.Widget;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Stubs.Device
+{
+    public sealed partial class Phone
+    {
+        string Render()
+        {
+            var sb = new StringBuilder();
+            sb.AppendLine("status bar: " + StatusBar());
+            var app = Application;
+            if (app?.MainPage == null)
+            {
+                sb.AppendLine(Activity == null ? "(app closed)" : "(" + Activity.GetType().Name + ": no page)");
+            }
+            else
+            {
+                RenderPages(sb, app);
+            }
+            for (; toastsSeen < Toast.Shown.Count; toastsSeen++)
+            {
+                sb.AppendLine("toast: " + Toast.Shown[toastsSeen]);
+            }
+            for (; sentSeen < Activity.Sent.Count; sentSeen++)
+            {
+                var intent = Activity.Sent[sentSeen];
+                sb.AppendLine("intent: " + intent.Action + " " + intent.Data + " " + intent.Type);
+            }
+            lock (Log.Messages)
+            {
+                for (; warningsSeen < Log.Messages.Count; warningsSeen++)
+                {
+                    if (ShowWarnings)
+                    {
+                        sb.AppendLine("warning: " + Log.Messages[warningsSeen]);
+                    }
+                }
+            }
+            foreach (var line in events)
+            {
+                sb.AppendLine(line);
+            }
+            events.Clear();
+            return sb.ToString().TrimEnd();
+        }
+
+        string StatusBar()
+        {
+            var window = Activity?.Window;
+            if (window?.StatusBarColor == null)
+            {
+                return "default";
+            }
+            return window.StatusBarColor.Value + (window.LightStatusBar ? ", dark icons" : ", light icons");
+        }
+
+        void RenderPages(StringBuilder sb, Application app)
+        {
+            var chain = PageTree.VisibleChain();
+            Page leaf = chain.LastOrDefault();
+            string tabError = null;
+            try
+            {
+                leaf = PageTree.VisiblePage();
+            }
+            catch (Exception e)
+            {
+                tabError = Message(e);
+            }
+            var header = "page: " + string.Join(" > ", chain.Select(p => p.GetType().Name));
+            if (leaf != null && !string.IsNullOrEmpty(leaf.Title))
+            {
+                header += " \"" + leaf.Title + "\"";
+            }
+            if (CanGoBack(app, chain))
+            {
+                header += " (back)";
+            }
+            sb.AppendLine(header);
+            var shell = chain.OfType<Shell>().FirstOrDefault();
+            if (tabError != null)
+            {
+                var title = shell?.CurrentItem?.CurrentItem?.Title;
+                sb.AppendLine("! tab " + title + ": " + tabError);
+            }
+            else if (leaf != null)
+            {
+                var titleView = shell != null ? Shell.GetTitleView(leaf) : null;
+                if (titleView != null)
+                {
+                    RenderElement(sb, titleView, 1, false);
+                }
+                foreach (var child in leaf.LogicalChildren.ToList())
+                {
+                    RenderElement(sb, child, 1, false);
+                }
+            }
+            if (shell?.CurrentItem != null)
+            {
+                var sections = shell.CurrentItem.Items.ToList();
+                var current = shell.CurrentItem.CurrentItem;
+                sb.AppendLine("tabs: " + string.Join(" ", sections.Select((s, i) => s == current ? "[" + i + " " + s.Title + "]" : i + " " + s.Title)));
+            }
+            var tabbed = chain.OfType<TabbedPage>().LastOrDefault();
+            if (tabbed != null)
+            {
+                var pages = tabbed.Children.ToList();
+                sb.AppendLine("tabs: " + string.Join(" ", pages.Select((p, i) => p == tabbed.CurrentPage ? "[" + i + " " + p.Title + "]" : i + " " + p.Title)));
+            }
+        }
+
+        static bool CanGoBack(Application app, IReadOnlyList<Page> chain)
+        {
+            if (app.MainPage.Navigation.ModalStack.Count > 0)
+            {
+                return true;
+            }
+            foreach (var page in chain)
+            {
+                if (page is NavigationPage nav && nav.Navigation.NavigationStack.Count > 1)
+                {
+                    return true;
+                }
+                if (page is Shell shell && shell.Navigation.NavigationStack.Count > 1)
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        void RenderElement(StringBuilder sb, Element element, int depth, bool hidden)
+        {
+            if (element is VisualElement visual)
+            {
+                if (!visual.IsVisible)
+                {
+                    return;
+                }
+                if (visual.Opacity <= 0)
+                {
+                    hidden = true;
+                }
+            }
+            string line = Describe(element);
+            if (line != null)
+            {
+                sb.Append(' ', depth * 2).Append(line).AppendLine(Tags(element, hidden));
+                depth++;
+            }
+            if (element is ItemsView items)
+            {
+                IReadOnlyList<View> views;
+                try
+                {
+                    views = items.ItemViews;
+                }
+                catch (Exception e)
+                {
+                    sb.Append(' ', depth * 2).AppendLine("! items: " + Message(e));
+                    return;
+                }
+                for (int i = 0; i < views.Count; i++)
+                {
+                    sb.Append(' ', depth * 2).AppendLine("[" + i + "]");
+                    RenderElement(sb, views[i], depth + 1, hidden);
+                }
+                return;
+            }
+            foreach (var child in element.LogicalChildren.ToList())
+            {
+                RenderElement(sb, child, depth, hidden);
+            }
+        }
+
+        // The element's own line, or null when it has none (an unnamed layout: its children take its place).
+        static string Describe(Element element)
+        {
+            bool named = !string.IsNullOrEmpty(element.StyleId);
+            switch (element)
+            {
+                case Label label:
+                    return string.IsNullOrEmpty(label.Text) ? (named ? "\"\"" : null) : OneLine(label.Text);
+                case Button button:
+                    return "[" + OneLine(button.Text) + "]";
+                case Entry entry:
+                    return "<" + (named ? entry.StyleId : "entry") + ": " + EntryText(entry.Text, entry.Placeholder, false) + ">";
+                case SearchBar search:
+                    return "<search " + (named ? search.StyleId : "") + ": " + EntryText(search.Text, search.Placeholder, false) + ">";
+                case Image image:
+                    return image.Source == null ? (named ? "image: none" : null) : "image: " + image.Source;
+                case WebView web:
+                    return "web: " + (web.Source is UrlWebViewSource url ? url.Url : web.Source?.ToString());
+                case ActivityIndicator spinner:
+                    return spinner.IsRunning ? "(busy)" : (named ? "(idle)" : null);
+                case CarouselView carousel:
+                    return "carousel: " + Count(carousel.ItemsSource) + " items, position " + carousel.Position;
+                case ItemsView list:
+                    return "list: " + Count(list.ItemsSource) + " items";
+                case IndicatorView dots:
+                    return "dots: " + dots.Position + " of " + dots.Count;
+            }
+            if (element is Page)
+            {
+                return null;
+            }
+            if (element.GetType().Assembly != typeof(Element).Assembly)
+            {
+                // The app's own views and controls show their class.
+                return element.GetType().Name;
+            }
+            var text = element.GetType().GetProperty("Text")?.GetValue(element) as string;
+            if (!string.IsNullOrEmpty(text))
+            {
+                return element.GetType().Name + ": " + OneLine(text);
+            }
+            return named ? element.GetType().Name : null;
+        }
+
+        static string Tags(Element element, bool hidden)
+        {
+            var tags = "";
+            if (!string.IsNullOrEmpty(element.StyleId) && !(element is Entry) && !(element is SearchBar))
+            {
+                tags += " #" + element.StyleId;
+            }
+            if (element is View view && !(element is Button) && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            {
+                tags += " (tap)";
+            }
+            if (element is VisualElement visual && !visual.IsEnabled)
+            {
+                tags += " (disabled)";
+            }
+            if (hidden)
+            {
+                tags += " (hidden)";
+            }
+            return tags;
+        }
+
+        static string EntryText(string text, string placeholder, bool password)
+        {
+            if (!string.IsNullOrEmpty(text))
+            {
+                return password ? new string('*', text.Length) : OneLine(text);
+            }
+            return string.IsNullOrEmpty(placeholder) ? "" : "(" + OneLine(placeholder) + ")";
+        }
+
+        static string OneLine(string text)
+        {
+            return (text ?? "").Replace("\r\n", " / ").Replace("\n", " / ").Replace("\r", " / ");
+        }
+
+        static int Count(System.Collections.IEnumerable source)
+        {
+            if (source == null)
+            {
+                return 0;
+            }
+            if (source is System.Collections.ICollection collection)
+            {
+                return collection.Count;
+            }
+            return source.Cast<object>().Count();
+        }
+    }
+}

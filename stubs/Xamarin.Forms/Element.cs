@@ -1,0 +1,364 @@
+// Stand-in for Xamarin.Forms, which no registry here serves: only the members this app calls.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace Xamarin.Forms
+{
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ContentPropertyAttribute : Attribute
+    {
+        public ContentPropertyAttribute(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; private set; }
+    }
+
+    public class Element : BindableObject
+    {
+        static readonly IReadOnlyList<Element> none = new Element[0];
+        Element parent;
+
+        // Set by the XAML loader on the root of each loaded file and of each DataTemplate instance.
+        internal Dictionary<string, object> NameScope;
+
+        public string StyleId { get; set; }
+
+        public Element Parent
+        {
+            get { return parent; }
+            set
+            {
+                if (parent == value)
+                {
+                    return;
+                }
+                parent = value;
+                OnParentSet();
+            }
+        }
+
+        // The children the phone walks (Page -> Content -> Children ...).
+        public virtual IReadOnlyList<Element> LogicalChildren
+        {
+            get { return none; }
+        }
+
+        // Children that inherit BindingContext and resources; never realises anything lazily.
+        internal virtual IEnumerable<Element> PropagationChildren
+        {
+            get { return LogicalChildren; }
+        }
+
+        protected virtual void OnParentSet()
+        {
+            SetInheritedBindingContext(this, parent?.BindingContext);
+            OnPropertyChanged(nameof(Parent));
+            RefreshTree(this);
+        }
+
+        static void RefreshTree(Element e)
+        {
+            e.ApplyDynamicResources();
+            foreach (var c in e.PropagationChildren.ToList())
+            {
+                RefreshTree(c);
+            }
+        }
+
+        protected override void OnBindingContextChanged()
+        {
+            base.OnBindingContextChanged();
+            foreach (var c in PropagationChildren.ToList())
+            {
+                SetInheritedBindingContext(c, BindingContext);
+            }
+        }
+
+        public object FindByName(string name)
+        {
+            for (var e = this; e != null; e = e.Parent)
+            {
+                if (e.NameScope != null)
+                {
+                    return e.NameScope.TryGetValue(name, out var v) ? v : null;
+                }
+            }
+            return null;
+        }
+
+        public T FindByName<T>(string name)
+        {
+            return (T)FindByName(name);
+        }
+
+        public void SetDynamicResource(BindableProperty property, string key)
+        {
+            SetDynamic(property, key, false);
+        }
+
+        public void RemoveDynamicResource(BindableProperty property)
+        {
+            RemoveDynamic(property);
+        }
+
+        internal virtual ResourceDictionary LocalResources
+        {
+            get { return null; }
+        }
+
+        internal override bool TryFindResource(string key, out object value)
+        {
+            for (var e = this; e != null; e = e.Parent)
+            {
+                var rd = e.LocalResources;
+                if (rd != null && rd.TryGetValue(key, out value))
+                {
+                    return true;
+                }
+            }
+            return base.TryFindResource(key, out value);
+        }
+    }
+
+    // Children collection that sets each item's Parent and tells its owner about changes.
+    internal sealed class ElementCollection<T> : Collection<T> where T : class
+    {
+        readonly Element owner;
+        readonly Action changed;
+
+        public ElementCollection(Element owner, Action changed = null)
+        {
+            this.owner = owner;
+            this.changed = changed;
+        }
+
+        protected override void InsertItem(int index, T item)
+        {
+            base.InsertItem(index, item);
+            if (item is Element e)
+            {
+                e.Parent = owner;
+            }
+            changed?.Invoke();
+        }
+
+        protected override void SetItem(int index, T item)
+        {
+            if (this[index] is Element old)
+            {
+                old.Parent = null;
+            }
+            base.SetItem(index, item);
+            if (item is Element e)
+            {
+                e.Parent = owner;
+            }
+            changed?.Invoke();
+        }
+
+        protected override void RemoveItem(int index)
+        {
+            if (this[index] is Element old)
+            {
+                old.Parent = null;
+            }
+            base.RemoveItem(index);
+            changed?.Invoke();
+        }
+
+        protected override void ClearItems()
+        {
+            foreach (var item in this.OfType<Element>())
+            {
+                item.Parent = null;
+            }
+            base.ClearItems();
+            changed?.Invoke();
+        }
+    }
+
+    public class NavigableElement : Element
+    {
+        public static readonly BindableProperty StyleProperty = BindableProperty.Create(nameof(Style), typeof(Style), typeof(NavigableElement), null,
+            propertyChanged: (b, o, n) => ((NavigableElement)b).UpdateStyle());
+
+        // Implicit style = the resource keyed by the element's own type's full name, found like a dynamic resource.
+        internal static readonly BindableProperty ImplicitStyleProperty = BindableProperty.Create("ImplicitStyle", typeof(Style), typeof(NavigableElement), null,
+            propertyChanged: (b, o, n) => ((NavigableElement)b).UpdateStyle());
+
+        Style applied;
+
+        public NavigableElement()
+        {
+            SetDynamic(ImplicitStyleProperty, GetType().FullName, false, false);
+        }
+
+        public Style Style
+        {
+            get { return (Style)GetValue(StyleProperty); }
+            set { SetValue(StyleProperty, value); }
+        }
+
+        public INavigation Navigation
+        {
+            get { return navigation ?? (navigation = new PageNavigation(this)); }
+        }
+
+        INavigation navigation;
+
+        void UpdateStyle()
+        {
+            var style = Style ?? (Style)GetValue(ImplicitStyleProperty);
+            if (style == applied)
+            {
+                return;
+            }
+            applied?.UnApply(this);
+            applied = style;
+            style?.Apply(this);
+        }
+    }
+
+    public class VisualElement : NavigableElement
+    {
+        public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
+        public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true);
+        public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(VisualElement), true);
+        public static readonly BindableProperty OpacityProperty = BindableProperty.Create(nameof(Opacity), typeof(double), typeof(VisualElement), 1d);
+        public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create(nameof(WidthRequest), typeof(double), typeof(VisualElement), -1d);
+        public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(nameof(HeightRequest), typeof(double), typeof(VisualElement), -1d);
+        public static readonly BindableProperty FlowDirectionProperty = BindableProperty.Create(nameof(FlowDirection), typeof(FlowDirection), typeof(VisualElement), FlowDirection.MatchParent);
+
+        ResourceDictionary resources;
+
+        public Color BackgroundColor
+        {
+            get { return (Color)GetValue(BackgroundColorProperty); }
+            set { SetValue(BackgroundColorProperty, value); }
+        }
+
+        public bool IsVisible
+        {
+            get { return (bool)GetValue(IsVisibleProperty); }
+            set { SetValue(IsVisibleProperty, value); }
+        }
+
+        public bool IsEnabled
+        {
+            get { return (bool)GetValue(IsEnabledProperty); }
+            set { SetValue(IsEnabledProperty, value); }
+        }
+
+        public double Opacity
+        {
+            get { return (double)GetValue(OpacityProperty); }
+            set { SetValue(OpacityProperty, value); }
+        }
+
+        public double WidthRequest
+        {
+            get { return (double)GetValue(WidthRequestProperty); }
+            set { SetValue(WidthRequestProperty, value); }
+        }
+
+        public double HeightRequest
+        {
+            get { return (double)GetValue(HeightRequestProperty); }
+            set { SetValue(HeightRequestProperty, value); }
+        }
+
+        public FlowDirection FlowDirection
+        {
+            get { return (FlowDirection)GetValue(FlowDirectionProperty); }
+            set { SetValue(FlowDirectionProperty, value); }
+        }
+
+        public ResourceDictionary Resources
+        {
+            get { return resources ?? (resources = new ResourceDictionary()); }
+            set
+            {
+                resources = value;
+                RefreshDynamicResources();
+            }
+        }
+
+        internal override ResourceDictionary LocalResources
+        {
+            get { return resources; }
+        }
+    }
+
+    public class View : VisualElement
+    {
+        public static readonly BindableProperty HorizontalOptionsProperty = BindableProperty.Create(nameof(HorizontalOptions), typeof(LayoutOptions), typeof(View), LayoutOptions.Fill);
+        public static readonly BindableProperty VerticalOptionsProperty = BindableProperty.Create(nameof(VerticalOptions), typeof(LayoutOptions), typeof(View), LayoutOptions.Fill);
+        public static readonly BindableProperty MarginProperty = BindableProperty.Create(nameof(Margin), typeof(Thickness), typeof(View), default(Thickness));
+
+        readonly ElementCollection<IGestureRecognizer> gestureRecognizers;
+
+        public View()
+        {
+            gestureRecognizers = new ElementCollection<IGestureRecognizer>(this);
+        }
+
+        public LayoutOptions HorizontalOptions
+        {
+            get { return (LayoutOptions)GetValue(HorizontalOptionsProperty); }
+            set { SetValue(HorizontalOptionsProperty, value); }
+        }
+
+        public LayoutOptions VerticalOptions
+        {
+            get { return (LayoutOptions)GetValue(VerticalOptionsProperty); }
+            set { SetValue(VerticalOptionsProperty, value); }
+        }
+
+        public Thickness Margin
+        {
+            get { return (Thickness)GetValue(MarginProperty); }
+            set { SetValue(MarginProperty, value); }
+        }
+
+        public IList<IGestureRecognizer> GestureRecognizers
+        {
+            get { return gestureRecognizers; }
+        }
+
+        internal override IEnumerable<Element> PropagationChildren
+        {
+            get { return base.PropagationChildren.Concat(gestureRecognizers.OfType<Element>()); }
+        }
+    }
+
+    public interface IGestureRecognizer
+    {
+    }
+
+    public class GestureRecognizer : Element, IGestureRecognizer
+    {
+    }
+
+    public sealed class TapGestureRecognizer : GestureRecognizer
+    {
+        public static readonly BindableProperty NumberOfTapsRequiredProperty = BindableProperty.Create(nameof(NumberOfTapsRequired), typeof(int), typeof(TapGestureRecognizer), 1);
+
+        public int NumberOfTapsRequired
+        {
+            get { return (int)GetValue(NumberOfTapsRequiredProperty); }
+            set { SetValue(NumberOfTapsRequiredProperty, value); }
+        }
+
+        public event EventHandler Tapped;
+
+        // Called by the phone for a tap on the view that holds this recognizer.
+        public void SendTapped(View sender)
+        {
+            Tapped?.Invoke(sender, EventArgs.Empty);
+        }
+    }
+}

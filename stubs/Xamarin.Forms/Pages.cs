@@ -1,0 +1,561 @@
+// Stand-in for Xamarin.Forms, which no registry here serves: only the members this app calls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using Xamarin.Forms.Internals;
+
+namespace Xamarin.Forms
+{
+    public class Page : VisualElement
+    {
+        public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page), null);
+
+        bool appeared;
+
+        public string Title
+        {
+            get { return (string)GetValue(TitleProperty); }
+            set { SetValue(TitleProperty, value); }
+        }
+
+        public event EventHandler Appearing;
+        public event EventHandler Disappearing;
+
+        protected virtual void OnAppearing()
+        {
+        }
+
+        protected virtual void OnDisappearing()
+        {
+        }
+
+        protected virtual bool OnBackButtonPressed()
+        {
+            return false;
+        }
+
+        // Sent by the stand-in itself when the page enters the visible chain (see PageTree); not by the phone.
+        public void SendAppearing()
+        {
+            if (appeared)
+            {
+                return;
+            }
+            appeared = true;
+            OnAppearing();
+            Appearing?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void SendDisappearing()
+        {
+            if (!appeared)
+            {
+                return;
+            }
+            appeared = false;
+            OnDisappearing();
+            Disappearing?.Invoke(this, EventArgs.Empty);
+        }
+
+        // The phone's back key: true when the page (or its container) handled it.
+        public bool SendBackButtonPressed()
+        {
+            return OnBackButtonPressed();
+        }
+
+        // The page shown inside this one (NavigationPage top, TabbedPage current, Shell tab), or null.
+        internal virtual Page VisibleChild(bool throwOnCreate)
+        {
+            return null;
+        }
+    }
+
+    [ContentProperty("Content")]
+    public class ContentPage : Page
+    {
+        public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ContentPage), null,
+            propertyChanged: (b, o, n) => ContentView.Reparent((Element)b, o, n));
+
+        public View Content
+        {
+            get { return (View)GetValue(ContentProperty); }
+            set { SetValue(ContentProperty, value); }
+        }
+
+        public override IReadOnlyList<Element> LogicalChildren
+        {
+            get { return Content == null ? new Element[0] : new Element[] { Content }; }
+        }
+    }
+
+    public interface INavigation
+    {
+        IReadOnlyList<Page> NavigationStack { get; }
+        IReadOnlyList<Page> ModalStack { get; }
+        Task PushAsync(Page page);
+        Task PushAsync(Page page, bool animated);
+        Task<Page> PopAsync();
+        Task<Page> PopAsync(bool animated);
+        Task PopToRootAsync();
+        Task PopToRootAsync(bool animated);
+        Task PushModalAsync(Page page);
+        Task PushModalAsync(Page page, bool animated);
+        Task<Page> PopModalAsync();
+        Task<Page> PopModalAsync(bool animated);
+    }
+
+    // A navigation stack: NavigationPage, or a Shell section.
+    internal interface IPageStack
+    {
+        IReadOnlyList<Page> Stack { get; }
+        void Push(Page page);
+        Page Pop();
+    }
+
+    // page.Navigation: push/pop go to the nearest NavigationPage or Shell section above the element; modals to the Application.
+    internal sealed class PageNavigation : INavigation
+    {
+        readonly Element owner;
+
+        public PageNavigation(Element owner)
+        {
+            this.owner = owner;
+        }
+
+        IPageStack Host
+        {
+            get
+            {
+                for (var e = owner; e != null; e = e.Parent)
+                {
+                    if (e is IPageStack s)
+                    {
+                        return s;
+                    }
+                }
+                return null;
+            }
+        }
+
+        IPageStack RequireHost()
+        {
+            return Host ?? throw new InvalidOperationException("PushAsync is not supported globally on Android, please use a NavigationPage.");
+        }
+
+        public IReadOnlyList<Page> NavigationStack
+        {
+            get { return Host?.Stack ?? new Page[0]; }
+        }
+
+        public IReadOnlyList<Page> ModalStack
+        {
+            get { return Application.Current?.Modals ?? new List<Page>(); }
+        }
+
+        public Task PushAsync(Page page)
+        {
+            RequireHost().Push(page);
+            return Task.CompletedTask;
+        }
+
+        public Task PushAsync(Page page, bool animated)
+        {
+            return PushAsync(page);
+        }
+
+        public Task<Page> PopAsync()
+        {
+            var host = RequireHost();
+            return Task.FromResult(host.Stack.Count > 1 ? host.Pop() : null);
+        }
+
+        public Task<Page> PopAsync(bool animated)
+        {
+            return PopAsync();
+        }
+
+        public Task PopToRootAsync()
+        {
+            var host = RequireHost();
+            while (host.Stack.Count > 1)
+            {
+                host.Pop();
+            }
+            return Task.CompletedTask;
+        }
+
+        public Task PopToRootAsync(bool animated)
+        {
+            return PopToRootAsync();
+        }
+
+        public Task PushModalAsync(Page page)
+        {
+            var app = Application.Current;
+            app.Modals.Add(page);
+            page.Parent = app;
+            PageTree.Invalidate();
+            return Task.CompletedTask;
+        }
+
+        public Task PushModalAsync(Page page, bool animated)
+        {
+            return PushModalAsync(page);
+        }
+
+        public Task<Page> PopModalAsync()
+        {
+            var modals = Application.Current.Modals;
+            if (modals.Count == 0)
+            {
+                throw new InvalidOperationException("PopModalAsync failed because modal stack is currently empty.");
+            }
+            var page = modals[modals.Count - 1];
+            modals.RemoveAt(modals.Count - 1);
+            page.Parent = null;
+            PageTree.Invalidate();
+            return Task.FromResult(page);
+        }
+
+        public Task<Page> PopModalAsync(bool animated)
+        {
+            return PopModalAsync();
+        }
+    }
+
+    public class NavigationPage : Page, IPageStack
+    {
+        public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
+
+        readonly List<Page> stack = new List<Page>();
+
+        public NavigationPage()
+        {
+        }
+
+        public NavigationPage(Page root)
+        {
+            Push(root);
+        }
+
+        public static bool GetHasNavigationBar(BindableObject page)
+        {
+            return (bool)page.GetValue(HasNavigationBarProperty);
+        }
+
+        public static void SetHasNavigationBar(BindableObject page, bool value)
+        {
+            page.SetValue(HasNavigationBarProperty, value);
+        }
+
+        public Page CurrentPage
+        {
+            get { return stack.LastOrDefault(); }
+        }
+
+        public Page RootPage
+        {
+            get { return stack.FirstOrDefault(); }
+        }
+
+        IReadOnlyList<Page> IPageStack.Stack
+        {
+            get { return stack; }
+        }
+
+        public override IReadOnlyList<Element> LogicalChildren
+        {
+            get { return stack; }
+        }
+
+        public Task PushAsync(Page page)
+        {
+            Push(page);
+            return Task.CompletedTask;
+        }
+
+        public Task<Page> PopAsync()
+        {
+            return Task.FromResult(stack.Count > 1 ? Pop() : null);
+        }
+
+        void Push(Page page)
+        {
+            stack.Add(page);
+            page.Parent = this;
+            OnPropertyChanged(nameof(CurrentPage));
+            PageTree.Invalidate();
+        }
+
+        void IPageStack.Push(Page page)
+        {
+            Push(page);
+        }
+
+        Page Pop()
+        {
+            var page = stack[stack.Count - 1];
+            stack.RemoveAt(stack.Count - 1);
+            page.Parent = null;
+            OnPropertyChanged(nameof(CurrentPage));
+            PageTree.Invalidate();
+            return page;
+        }
+
+        Page IPageStack.Pop()
+        {
+            return Pop();
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            if (CurrentPage != null && CurrentPage.SendBackButtonPressed())
+            {
+                return true;
+            }
+            if (stack.Count > 1)
+            {
+                Pop();
+                return true;
+            }
+            return false;
+        }
+
+        internal override Page VisibleChild(bool throwOnCreate)
+        {
+            return CurrentPage;
+        }
+    }
+
+    [ContentProperty("Children")]
+    public class TabbedPage : Page
+    {
+        readonly ElementCollection<Page> children;
+        Page currentPage;
+
+        public TabbedPage()
+        {
+            children = new ElementCollection<Page>(this, () =>
+            {
+                if (currentPage == null || !children.Contains(currentPage))
+                {
+                    CurrentPage = children.FirstOrDefault();
+                }
+            });
+        }
+
+        public IList<Page> Children
+        {
+            get { return children; }
+        }
+
+        public Page CurrentPage
+        {
+            get { return currentPage; }
+            set
+            {
+                if (currentPage == value)
+                {
+                    return;
+                }
+                currentPage = value;
+                OnPropertyChanged();
+                CurrentPageChanged?.Invoke(this, EventArgs.Empty);
+                PageTree.Invalidate();
+            }
+        }
+
+        public event EventHandler CurrentPageChanged;
+
+        public override IReadOnlyList<Element> LogicalChildren
+        {
+            get { return children; }
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            return CurrentPage != null && CurrentPage.SendBackButtonPressed();
+        }
+
+        internal override Page VisibleChild(bool throwOnCreate)
+        {
+            return CurrentPage;
+        }
+    }
+
+    public class Application : Element
+    {
+        static Application current;
+        ResourceDictionary resources;
+        Page mainPage;
+        internal readonly List<Page> Modals = new List<Page>();
+
+        public Application()
+        {
+            current = this;
+            if (Device.MainThreadContext == null)
+            {
+                Device.MainThreadContext = SynchronizationContext.Current;
+            }
+        }
+
+        public static Application Current
+        {
+            get { return current; }
+            set { current = value; }
+        }
+
+        public ResourceDictionary Resources
+        {
+            get { return resources ?? (resources = new ResourceDictionary()); }
+            set
+            {
+                resources = value;
+                RefreshDynamicResources();
+            }
+        }
+
+        internal override ResourceDictionary LocalResources
+        {
+            get { return resources; }
+        }
+
+        public Page MainPage
+        {
+            get { return mainPage; }
+            set
+            {
+                if (mainPage == value)
+                {
+                    return;
+                }
+                if (mainPage != null && mainPage.Parent == this)
+                {
+                    mainPage.Parent = null;
+                }
+                mainPage = value;
+                if (value != null)
+                {
+                    value.Parent = this;
+                }
+                OnPropertyChanged();
+                PageTree.Invalidate();
+            }
+        }
+
+        public override IReadOnlyList<Element> LogicalChildren
+        {
+            get { return (mainPage == null ? new Page[0] : new[] { mainPage }).Concat(Modals).ToList(); }
+        }
+
+        public event EventHandler<Page> PageAppearing;
+        public event EventHandler<Page> PageDisappearing;
+
+        internal void OnPageAppearing(Page page, bool appearing)
+        {
+            (appearing ? PageAppearing : PageDisappearing)?.Invoke(this, page);
+        }
+
+        protected virtual void OnStart()
+        {
+        }
+
+        protected virtual void OnSleep()
+        {
+        }
+
+        protected virtual void OnResume()
+        {
+        }
+
+        public void SendStart()
+        {
+            OnStart();
+        }
+
+        public void SendSleep()
+        {
+            OnSleep();
+        }
+
+        public void SendResume()
+        {
+            OnResume();
+        }
+    }
+}
+
+namespace Xamarin.Forms.Internals
+{
+    // The visible chain: top modal page (or MainPage), then each container's shown page down to the leaf.
+    // Any change posts one update to the main thread that sends Disappearing/Appearing to the pages that left/entered the chain.
+    public static class PageTree
+    {
+        static List<Page> shown = new List<Page>();
+        static bool pending;
+
+        public static IReadOnlyList<Page> VisibleChain()
+        {
+            return Build(false);
+        }
+
+        public static Page VisiblePage()
+        {
+            return Build(true).LastOrDefault();
+        }
+
+        internal static void Invalidate()
+        {
+            if (pending)
+            {
+                return;
+            }
+            pending = true;
+            Device.BeginInvokeOnMainThread(Update);
+        }
+
+        static void Update()
+        {
+            pending = false;
+            var chain = Build(false);
+            var old = shown;
+            shown = chain;
+            var app = Application.Current;
+            for (int i = old.Count - 1; i >= 0; i--)
+            {
+                if (!chain.Contains(old[i]))
+                {
+                    old[i].SendDisappearing();
+                    app?.OnPageAppearing(old[i], false);
+                }
+            }
+            foreach (var page in chain)
+            {
+                if (!old.Contains(page))
+                {
+                    page.SendAppearing();
+                    app?.OnPageAppearing(page, true);
+                }
+            }
+        }
+
+        static List<Page> Build(bool throwOnCreate)
+        {
+            var list = new List<Page>();
+            var app = Application.Current;
+            if (app == null)
+            {
+                return list;
+            }
+            var page = app.Modals.Count > 0 ? app.Modals[app.Modals.Count - 1] : app.MainPage;
+            while (page != null && !list.Contains(page))
+            {
+                list.Add(page);
+                page = page.VisibleChild(throwOnCreate);
+            }
+            return list;
+        }
+    }
+}
