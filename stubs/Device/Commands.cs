@@ -8,7 +8,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
-namespace Stubs.Device
+namespace Device
 {
     public sealed partial class Phone
     {
@@ -29,7 +29,7 @@ namespace Stubs.Device
                     Tap(rest);
                     break;
                 case "type":
-                    Type(rest);
+                    TypeText(rest);
                     break;
                 case "enter":
                     Enter(rest);
@@ -105,7 +105,7 @@ namespace Stubs.Device
             Say("! " + target + " can't be tapped");
         }
 
-        void Type(string rest)
+        void TypeText(string rest)
         {
             var parts = rest.Split(' ', 2);
             var name = parts[0];
@@ -152,7 +152,8 @@ namespace Stubs.Device
                 Say("! usage: item LIST INDEX");
                 return;
             }
-            switch (FindByName(parts[0]))
+            var element = FindByName(parts[0]);
+            switch (element)
             {
                 case CarouselView carousel:
                     int count = Count(carousel.ItemsSource);
@@ -167,7 +168,7 @@ namespace Stubs.Device
                     Say("! no element " + parts[0]);
                     break;
                 default:
-                    Say("! item: not supported yet for " + FindByName(parts[0]).GetType().Name);
+                    Say("! item: not supported yet for " + element.GetType().Name);
                     break;
             }
         }
@@ -288,12 +289,12 @@ namespace Stubs.Device
             return list.Distinct();
         }
 
-        static bool IsApp(System.Type type, Application app)
+        static bool IsApp(Type type, Application app)
         {
             return app != null && typeof(Application).IsAssignableFrom(type) && type.IsInstanceOfType(app);
         }
 
-        static object Convert(string text, System.Type type)
+        static object Convert(string text, Type type)
         {
             if (type == typeof(string) || type == typeof(object))
             {
@@ -311,7 +312,12 @@ namespace Stubs.Device
             var app = Application;
             var chain = app?.MainPage == null ? new List<Page>() : PageTree.VisibleChain().ToList();
             var nav = chain.LastOrDefault(p => p is NavigationPage || p is Shell);
-            if (nav != null)
+            if (nav is Shell shell && shell.CurrentItem?.CurrentItem != null)
+            {
+                // Onto the current tab's stack.
+                shell.CurrentItem.CurrentItem.Navigation.PushAsync(page);
+            }
+            else if (nav is NavigationPage)
             {
                 nav.Navigation.PushAsync(page);
             }
@@ -381,9 +387,9 @@ namespace Stubs.Device
             switch (e)
             {
                 case Label label:
-                    return label.Text;
+                    return label.Text == null ? null : OneLine(label.Text);
                 case Button button:
-                    return button.Text;
+                    return button.Text == null ? null : OneLine(button.Text);
             }
             return null;
         }

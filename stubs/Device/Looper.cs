@@ -3,7 +3,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Threading;
 
-namespace Stubs.Device
+namespace Device
 {
     public sealed class Looper : SynchronizationContext
     {
@@ -40,7 +40,29 @@ namespace Stubs.Device
             }
             else
             {
-                Invoke(() => d(state));
+                if (posted.IsAddingCompleted)
+                {
+                    throw new InvalidOperationException("The phone is off.");
+                }
+                Exception error = null;
+                using var done = new ManualResetEventSlim();
+                Post(_ =>
+                {
+                    try
+                    {
+                        d(state);
+                    }
+                    catch (Exception e)
+                    {
+                        error = e;
+                    }
+                    done.Set();
+                }, null);
+                done.Wait();
+                if (error != null)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+                }
             }
         }
 

@@ -1,7 +1,6 @@
 // The phone: a stand-in for an Android device and the Forms platform, which can't run here; launches the app on its main thread and takes a person's (or a test's) commands.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,12 +12,14 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
-namespace Stubs.Device
+namespace Device
 {
     public sealed partial class Phone : IDisposable
     {
-        // Idle means nothing ran on the main thread for this long (the app's timers tick every second or slower).
-        public static TimeSpan IdleTime = TimeSpan.FromSeconds(1.2);
+        // Idle means nothing ran on the main thread and no HTTP answer came for this long, and no request is open.
+        // Shorter than the app's timers (a second or more): time runs between commands, and "wait" lets a person watch it.
+        public static TimeSpan IdleTime = TimeSpan.FromSeconds(0.5);
+        static readonly TimeSpan Poll = TimeSpan.FromMilliseconds(50);
         // A command's loop gives up waiting for idle after this long (a timer that never stops).
         public static TimeSpan MaxRun = TimeSpan.FromSeconds(20);
 
@@ -48,6 +49,7 @@ namespace Stubs.Device
             {
                 warningsSeen = Log.Messages.Count;
             }
+            _ = HttpWatch.Instance;
             looper = new Looper("phone main thread");
             Xamarin.Forms.Device.MainThreadContext = looper;
         }
@@ -130,29 +132,33 @@ namespace Stubs.Device
             looper.Stop();
         }
 
-        // Processes posted callbacks for at least the given time and then until idle.
+        // Processes posted callbacks for at least the given time and then until idle: nothing ran and no HTTP answer came for IdleTime, and no request is open.
         void Loop(TimeSpan atLeast)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
             var last = TimeSpan.Zero;
-            while (true)
+            while (clock.Elapsed < atLeast + MaxRun)
             {
                 var now = clock.Elapsed;
-                if (now >= atLeast + MaxRun)
+                var quiet = now - last;
+                if (HttpWatch.Instance.SinceAnswer < quiet)
                 {
-                    break;
+                    quiet = HttpWatch.Instance.SinceAnswer;
                 }
                 var wait = atLeast - now;
-                var idle = IdleTime - (now - last);
-                if (idle > wait)
+                if (HttpWatch.Instance.Open > 0)
                 {
-                    wait = idle;
+                    wait = wait > Poll ? wait : Poll;
+                }
+                else if (IdleTime - quiet > wait)
+                {
+                    wait = IdleTime - quiet;
                 }
                 if (wait <= TimeSpan.Zero)
                 {
                     break;
                 }
-                if (looper.TryTake(wait, out var callback, out var state))
+                if (looper.TryTake(wait < Poll ? wait : Poll, out var callback, out var state))
                 {
                     Guard(() => callback(state));
                     last = clock.Elapsed;

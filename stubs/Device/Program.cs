@@ -2,7 +2,7 @@
 using System;
 using System.Text;
 
-namespace Stubs.Device
+namespace Device
 {
     public static class Program
     {
@@ -48,7 +48,10 @@ namespace Stubs.Device
                 {
                     break;
                 }
-                Console.WriteLine("> " + line);
+                if (Console.IsInputRedirected)
+                {
+                    Console.WriteLine("> " + line);
+                }
                 Console.WriteLine(phone.Do(line));
             }
             return 0;

@@ -8,7 +8,7 @@ using Android.Widget;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
-namespace Stubs.Device
+namespace Device
 {
     public sealed partial class Phone
     {
@@ -23,7 +23,14 @@ namespace Stubs.Device
             }
             else
             {
-                RenderPages(sb, app);
+                try
+                {
+                    RenderPages(sb, app);
+                }
+                catch (Exception e)
+                {
+                    sb.AppendLine("! screen: " + Message(e));
+                }
             }
             for (; toastsSeen < Toast.Shown.Count; toastsSeen++)
             {
@@ -75,7 +82,7 @@ namespace Stubs.Device
             {
                 tabError = Message(e);
             }
-            var header = "page: " + string.Join(" > ", chain.Select(p => p.GetType().Name));
+            var header = (app.MainPage.Navigation.ModalStack.Count > 0 ? "modal: " : "page: ") + string.Join(" > ", chain.Select(p => p.GetType().Name));
             if (leaf != null && !string.IsNullOrEmpty(leaf.Title))
             {
                 header += " \"" + leaf.Title + "\"";
@@ -103,11 +110,14 @@ namespace Stubs.Device
                     RenderElement(sb, child, 1, false);
                 }
             }
-            if (shell?.CurrentItem != null)
+            if (shell?.CurrentItem != null && (leaf == null || Shell.GetTabBarIsVisible(leaf)))
             {
                 var sections = shell.CurrentItem.Items.ToList();
                 var current = shell.CurrentItem.CurrentItem;
                 sb.AppendLine("tabs: " + string.Join(" ", sections.Select((s, i) => s == current ? "[" + i + " " + s.Title + "]" : i + " " + s.Title)));
+                var from = new Element[] { leaf, current?.CurrentItem, current, shell.CurrentItem, shell };
+                sb.AppendLine("tab bar: background " + ShellColor(Shell.TabBarBackgroundColorProperty, from) + ", selected " + ShellColor(Shell.TabBarForegroundColorProperty, from)
+                    + ", unselected " + ShellColor(Shell.TabBarUnselectedColorProperty, from) + ", titles " + ShellColor(Shell.TabBarTitleColorProperty, from));
             }
             var tabbed = chain.OfType<TabbedPage>().LastOrDefault();
             if (tabbed != null)
@@ -115,6 +125,13 @@ namespace Stubs.Device
                 var pages = tabbed.Children.ToList();
                 sb.AppendLine("tabs: " + string.Join(" ", pages.Select((p, i) => p == tabbed.CurrentPage ? "[" + i + " " + p.Title + "]" : i + " " + p.Title)));
             }
+        }
+
+        // A Shell colour as the platform takes it: from the page, else its content, section, item, shell.
+        static string ShellColor(BindableProperty property, Element[] from)
+        {
+            var owner = from.FirstOrDefault(e => e != null && e.IsSet(property));
+            return owner == null ? "default" : ((Color)owner.GetValue(property)).ToHex();
         }
 
         static bool CanGoBack(Application app, IReadOnlyList<Page> chain)
@@ -129,7 +146,7 @@ namespace Stubs.Device
                 {
                     return true;
                 }
-                if (page is Shell shell && shell.Navigation.NavigationStack.Count > 1)
+                if (page is Shell shell && shell.CurrentItem?.CurrentItem?.Stack.Count > 1)
                 {
                     return true;
                 }
@@ -139,6 +156,10 @@ namespace Stubs.Device
 
         void RenderElement(StringBuilder sb, Element element, int depth, bool hidden)
         {
+            if (element is Page)
+            {
+                return;
+            }
             if (element is VisualElement visual)
             {
                 if (!visual.IsVisible)
@@ -222,7 +243,8 @@ namespace Stubs.Device
             {
                 return element.GetType().Name + ": " + OneLine(text);
             }
-            return named ? element.GetType().Name : null;
+            // A named layout, or one that takes taps, gets a line; its children go under it.
+            return named || element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? element.GetType().Name : null;
         }
 
         static string Tags(Element element, bool hidden)
@@ -256,9 +278,22 @@ namespace Stubs.Device
             return string.IsNullOrEmpty(placeholder) ? "" : "(" + OneLine(placeholder) + ")";
         }
 
+        // Text on one line; an icon font's glyph (a private-use character) shows as icon:CODE.
         static string OneLine(string text)
         {
-            return (text ?? "").Replace("\r\n", " / ").Replace("\n", " / ").Replace("\r", " / ");
+            var sb = new StringBuilder();
+            foreach (char c in (text ?? "").Replace("\r\n", "\n"))
+            {
+                if (c >= '\uE000' && c <= '\uF8FF')
+                {
+                    sb.Append("icon:").Append(((int)c).ToString("x4"));
+                }
+                else
+                {
+                    sb.Append(c == '\n' || c == '\r' ? " / " : c.ToString());
+                }
+            }
+            return sb.ToString();
         }
 
         static int Count(System.Collections.IEnumerable source)
