@@ -12,7 +12,7 @@ namespace Device
 {
     public sealed partial class Phone
     {
-        static readonly string[] Later = { "pick", "check", "menu", "scroll", "refresh", "swipe", "pinch", "answer", "file", "notification" };
+        static readonly string[] Later = { "pick", "check", "menu", "scroll", "refresh", "file", "notification" };
 
         void Execute(string command)
         {
@@ -39,6 +39,15 @@ namespace Device
                     break;
                 case "back":
                     Back();
+                    break;
+                case "answer":
+                    Answer(rest);
+                    break;
+                case "swipe":
+                    Swipe(rest);
+                    break;
+                case "pinch":
+                    Pinch(rest);
                     break;
                 case "tab":
                     Tab(rest);
@@ -77,10 +86,18 @@ namespace Device
                 }
                 return;
             }
-            for (var e = element; e != null && !(e is Page); e = e.Parent)
+            Element child = null;
+            for (var e = element; e != null && !(e is Page); child = e, e = e.Parent)
             {
                 switch (e)
                 {
+                    case ListView list when RowOf(list, child) >= 0:
+                        // A tap inside a row is a tap on the row.
+                        list.SendItemTapped(RowOf(list, child));
+                        return;
+                    case CollectionView collection when RowOf(collection, child) >= 0 && collection.SelectionMode != SelectionMode.None:
+                        collection.SelectedItem = collection.ItemsSource.Cast<object>().ElementAt(RowOf(collection, child));
+                        return;
                     case Button button:
                         if (!button.IsEnabled)
                         {
@@ -88,6 +105,14 @@ namespace Device
                             return;
                         }
                         button.SendClicked();
+                        return;
+                    case ImageButton imageButton:
+                        if (!imageButton.IsEnabled)
+                        {
+                            Say("! " + target + " is disabled");
+                            return;
+                        }
+                        imageButton.SendClicked();
                         return;
                     case View view when view.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
                         if (!view.IsEnabled)
@@ -114,7 +139,8 @@ namespace Device
             switch (element)
             {
                 case Entry entry:
-                    entry.Text = text;
+                    // The keyboard takes no more than MaxLength characters.
+                    entry.Text = text.Length > entry.MaxLength ? text.Substring(0, entry.MaxLength) : text;
                     break;
                 case SearchBar bar:
                     bar.Text = text;
@@ -164,6 +190,25 @@ namespace Device
                     }
                     carousel.Position = index;
                     break;
+                case ListView list:
+                    if (!CheckIndex(parts[0], list, index))
+                    {
+                        return;
+                    }
+                    list.SendItemTapped(index);
+                    break;
+                case CollectionView collection:
+                    if (!CheckIndex(parts[0], collection, index))
+                    {
+                        return;
+                    }
+                    if (collection.SelectionMode == SelectionMode.None)
+                    {
+                        Say("(" + parts[0] + " selects nothing)");
+                        return;
+                    }
+                    collection.SelectedItem = collection.ItemsSource.Cast<object>().ElementAt(index);
+                    break;
                 case null:
                     Say("! no element " + parts[0]);
                     break;
@@ -173,11 +218,103 @@ namespace Device
             }
         }
 
+        // The index of the item whose root view (or cell) is child, or -1 (not an item: a footer, or nothing).
+        static int RowOf(ItemsView items, Element child)
+        {
+            int index = child == null ? -1 : items.LogicalChildren.ToList().IndexOf(child);
+            return index < Count(items.ItemsSource) ? index : -1;
+        }
+
+        bool CheckIndex(string name, ItemsView items, int index)
+        {
+            int count = Count(items.ItemsSource);
+            if (index < 0 || index >= count)
+            {
+                Say("! " + name + " has " + count + " items");
+                return false;
+            }
+            return true;
+        }
+
+        // A button of the open alert or action sheet (the one on top).
+        void Answer(string text)
+        {
+            var dialog = Dialog.Open.LastOrDefault();
+            if (dialog == null)
+            {
+                Say("! no alert or action sheet is open");
+            }
+            else if (!dialog.Answer(text))
+            {
+                Say("! no button " + text + " (buttons: " + string.Join(", ", dialog.Buttons) + ")");
+            }
+        }
+
+        // A swipe over the page: the first visible view whose SwipeGestureRecognizer takes that direction gets it.
+        void Swipe(string direction)
+        {
+            if (!Enum.TryParse<SwipeDirection>(direction, true, out var wanted) || !Enum.IsDefined(typeof(SwipeDirection), wanted))
+            {
+                Say("! usage: swipe left|right|up|down");
+                return;
+            }
+            foreach (var view in Visible().OfType<View>())
+            {
+                var swipe = view.GestureRecognizers.OfType<SwipeGestureRecognizer>().FirstOrDefault(g => g.Direction.HasFlag(wanted));
+                if (swipe != null && view.IsEnabled)
+                {
+                    swipe.SendSwiped(view, wanted);
+                    return;
+                }
+            }
+            Say("(nothing on this page takes a " + direction.ToLowerInvariant() + " swipe)");
+        }
+
+        // Two fingers on the named view (or the nearest one around it with a PinchGestureRecognizer): Started, Running with the scale, Completed.
+        void Pinch(string rest)
+        {
+            var parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 2 || !double.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double scale) || scale <= 0)
+            {
+                Say("! usage: pinch NAME SCALE");
+                return;
+            }
+            var element = FindByName(parts[0]);
+            if (element == null)
+            {
+                Say("! no element " + parts[0]);
+                return;
+            }
+            for (var e = element; e != null && !(e is Page); e = e.Parent)
+            {
+                if (e is View view && view.GestureRecognizers.OfType<PinchGestureRecognizer>().Any())
+                {
+                    var origin = new Point(0.5, 0.5);
+                    foreach (var status in new[] { GestureStatus.Started, GestureStatus.Running, GestureStatus.Completed })
+                    {
+                        foreach (var pinch in view.GestureRecognizers.OfType<PinchGestureRecognizer>().ToList())
+                        {
+                            pinch.SendPinch(view, status, status == GestureStatus.Running ? scale : 1, origin);
+                        }
+                    }
+                    return;
+                }
+            }
+            Say("! " + parts[0] + " can't be pinched");
+        }
+
         void Back()
         {
             var app = Application;
             if (app?.MainPage == null)
             {
+                return;
+            }
+            var dialog = Dialog.Open.LastOrDefault();
+            if (dialog != null)
+            {
+                // Back closes the dialog on top, as its cancel button.
+                dialog.Answer(dialog.Cancel);
                 return;
             }
             var modals = app.MainPage.Navigation.ModalStack;
@@ -312,13 +449,9 @@ namespace Device
             var app = Application;
             var chain = app?.MainPage == null ? new List<Page>() : PageTree.VisibleChain().ToList();
             var nav = chain.LastOrDefault(p => p is NavigationPage || p is Shell);
-            if (nav is Shell shell && shell.CurrentItem?.CurrentItem != null)
+            if (nav is Shell || nav is NavigationPage)
             {
-                // Onto the current tab's stack.
-                shell.CurrentItem.CurrentItem.Navigation.PushAsync(page);
-            }
-            else if (nav is NavigationPage)
-            {
+                // A Shell pushes onto the current tab's stack.
                 nav.Navigation.PushAsync(page);
             }
             else if (app != null)
@@ -375,7 +508,7 @@ namespace Device
             return Visible().FirstOrDefault(e => e.StyleId == name);
         }
 
-        // By the text shown: exact first, then the first that contains it.
+        // By the text shown (or an image's source): exact first, then the first that contains it.
         Element FindByText(string text)
         {
             var shown = Visible().Select(e => (Element: e, Text: ShownText(e))).Where(x => !string.IsNullOrEmpty(x.Text)).ToList();
@@ -390,6 +523,10 @@ namespace Device
                     return label.Text == null ? null : OneLine(label.Text);
                 case Button button:
                     return button.Text == null ? null : OneLine(button.Text);
+                case Image image:
+                    return image.Source?.ToString();
+                case ImageButton imageButton:
+                    return imageButton.Source?.ToString();
             }
             return null;
         }

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using Android.App;
 using Android.Widget;
+using Com.Tencent.MM.Opensdk.Openapi;
 using Plugin.CurrentActivity;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -28,6 +29,9 @@ namespace Device
         readonly List<string> events = new List<string>();
         int toastsSeen;
         int sentSeen;
+        int sharesSeen;
+        int speechSeen;
+        int wechatSeen;
         int warningsSeen;
         Assembly launcherAssembly;
 
@@ -43,8 +47,24 @@ namespace Device
             Activity.Stack.Clear();
             Activity.Sent.Clear();
             Toast.Shown.Clear();
+            lock (Share.Requests)
+            {
+                Share.Requests.Clear();
+            }
+            lock (TextToSpeech.Spoken)
+            {
+                TextToSpeech.Spoken.Clear();
+            }
+            lock (WXAPIFactory.Requests)
+            {
+                WXAPIFactory.Requests.Clear();
+            }
             CrossCurrentActivity.Current.Activity = null;
+            // A new app process: Forms keeps nothing of the last one.
             Application.Current = null;
+            PageTree.Reset();
+            DependencyService.Reset();
+            MessagingCenter.Reset();
             lock (Log.Messages)
             {
                 warningsSeen = Log.Messages.Count;

@@ -5,6 +5,9 @@ using System.Linq;
 using System.Text;
 using Android.App;
 using Android.Widget;
+using Com.Tencent.MM.Opensdk.Openapi;
+using Xamarin.CommunityToolkit.UI.Views;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -32,9 +35,38 @@ namespace Device
                     sb.AppendLine("! screen: " + Message(e));
                 }
             }
+            foreach (var dialog in Dialog.Open)
+            {
+                sb.AppendLine((dialog.IsActionSheet ? "action sheet: " : "alert: ") + OneLine(dialog.Title)
+                    + (string.IsNullOrEmpty(dialog.Message) ? "" : " / " + OneLine(dialog.Message))
+                    + " " + string.Join(" ", dialog.Buttons.Select(b => "[" + OneLine(b) + "]")));
+            }
             for (; toastsSeen < Toast.Shown.Count; toastsSeen++)
             {
                 sb.AppendLine("toast: " + Toast.Shown[toastsSeen]);
+            }
+            lock (Share.Requests)
+            {
+                for (; sharesSeen < Share.Requests.Count; sharesSeen++)
+                {
+                    var share = Share.Requests[sharesSeen];
+                    var parts = new[] { share.Title, share.Text, share.Uri }.Where(x => !string.IsNullOrEmpty(x)).Select(OneLine);
+                    sb.AppendLine("share sheet: " + string.Join(" | ", parts));
+                }
+            }
+            lock (TextToSpeech.Spoken)
+            {
+                for (; speechSeen < TextToSpeech.Spoken.Count; speechSeen++)
+                {
+                    sb.AppendLine("speech: " + OneLine(TextToSpeech.Spoken[speechSeen]));
+                }
+            }
+            lock (WXAPIFactory.Requests)
+            {
+                for (; wechatSeen < WXAPIFactory.Requests.Count; wechatSeen++)
+                {
+                    sb.AppendLine("wechat: " + WXAPIFactory.Requests[wechatSeen]);
+                }
             }
             for (; sentSeen < Activity.Sent.Count; sentSeen++)
             {
@@ -146,7 +178,9 @@ namespace Device
                 {
                     return true;
                 }
-                if (page is Shell shell && shell.CurrentItem?.CurrentItem?.Stack.Count > 1)
+                // A page pushed onto the Shell's current tab (its parent is the section; the tab's own page sits in its ShellContent).
+                var section = (page as Shell)?.CurrentItem?.CurrentItem;
+                if (section != null && section.Stack.Any(p => p.Parent == section))
                 {
                     return true;
                 }
@@ -189,10 +223,16 @@ namespace Device
                     sb.Append(' ', depth * 2).AppendLine("! items: " + Message(e));
                     return;
                 }
+                var selected = (items as CollectionView)?.SelectedItem;
                 for (int i = 0; i < views.Count; i++)
                 {
-                    sb.Append(' ', depth * 2).AppendLine("[" + i + "]");
+                    bool isSelected = selected != null && Equals(views[i].BindingContext, selected);
+                    sb.Append(' ', depth * 2).AppendLine("[" + i + "]" + (isSelected ? " (selected)" : ""));
                     RenderElement(sb, views[i], depth + 1, hidden);
+                }
+                if (items is ListView list && list.Footer is View footer)
+                {
+                    RenderElement(sb, footer, depth, hidden);
                 }
                 return;
             }
@@ -212,12 +252,16 @@ namespace Device
                     return string.IsNullOrEmpty(label.Text) ? (named ? "\"\"" : null) : OneLine(label.Text);
                 case Button button:
                     return "[" + OneLine(button.Text) + "]";
+                case ImageButton imageButton:
+                    return "[image: " + (imageButton.Source?.ToString() ?? "none") + "]";
                 case Entry entry:
                     return "<" + (named ? entry.StyleId : "entry") + ": " + EntryText(entry.Text, entry.Placeholder, false) + ">";
                 case SearchBar search:
                     return "<search " + (named ? search.StyleId : "") + ": " + EntryText(search.Text, search.Placeholder, false) + ">";
                 case Image image:
                     return image.Source == null ? (named ? "image: none" : null) : "image: " + image.Source;
+                case MediaElement media:
+                    return "media: " + (media.Source?.ToString() ?? "none") + " (" + media.CurrentState + ")";
                 case WebView web:
                     return "web: " + (web.Source is UrlWebViewSource url ? url.Url : web.Source?.ToString());
                 case ActivityIndicator spinner:
@@ -243,8 +287,8 @@ namespace Device
             {
                 return element.GetType().Name + ": " + OneLine(text);
             }
-            // A named layout, or one that takes taps, gets a line; its children go under it.
-            return named || element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() ? element.GetType().Name : null;
+            // A named layout, or one that takes gestures or is scaled, gets a line; its children go under it.
+            return named || element is View view && (view.GestureRecognizers.Any() || view.Scale != 1) ? element.GetType().Name : null;
         }
 
         static string Tags(Element element, bool hidden)
@@ -254,9 +298,28 @@ namespace Device
             {
                 tags += " #" + element.StyleId;
             }
-            if (element is View view && !(element is Button) && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+            if (element is View view)
             {
-                tags += " (tap)";
+                if (!(element is Button) && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                {
+                    tags += " (tap)";
+                }
+                foreach (var swipe in view.GestureRecognizers.OfType<SwipeGestureRecognizer>())
+                {
+                    tags += " (swipe " + swipe.Direction.ToString().ToLowerInvariant().Replace(", ", "|") + ")";
+                }
+                if (view.GestureRecognizers.OfType<PinchGestureRecognizer>().Any())
+                {
+                    tags += " (pinch)";
+                }
+                if (view.Scale != 1)
+                {
+                    tags += " (scale " + view.Scale.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")";
+                }
+            }
+            if (element is ScrollView scroll && scroll.ScrolledTo != null)
+            {
+                tags += " (scrolled to " + (string.IsNullOrEmpty(scroll.ScrolledTo.StyleId) ? scroll.ScrolledTo.GetType().Name : scroll.ScrolledTo.StyleId) + ")";
             }
             if (element is VisualElement visual && !visual.IsEnabled)
             {

@@ -15,7 +15,8 @@ namespace NewsServer
         public static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping, WriteIndented = true };
 
         readonly string path;
-        readonly JsonObject root;
+        JsonObject root;
+        DateTime stamp;
 
         public object Lock { get; } = new object();
 
@@ -23,6 +24,7 @@ namespace NewsServer
         {
             this.path = path;
             this.root = root;
+            stamp = File.GetLastWriteTimeUtc(path);
         }
 
         public static NewsData Open(string dataDir)
@@ -66,6 +68,25 @@ namespace NewsServer
         public void Save()
         {
             File.WriteAllText(path, root.ToJsonString(JsonOptions));
+            stamp = File.GetLastWriteTimeUtc(path);
+        }
+
+        // Takes up edits made to the file by hand while the server runs (approving a comment: "Approved": 1); a broken edit is ignored.
+        public void Refresh()
+        {
+            DateTime t = File.GetLastWriteTimeUtc(path);
+            if (t == stamp)
+            {
+                return;
+            }
+            stamp = t;
+            try
+            {
+                root = JsonNode.Parse(File.ReadAllText(path)).AsObject();
+            }
+            catch (JsonException)
+            {
+            }
         }
 
         public static int Int(JsonObject row, string key)

@@ -5,9 +5,11 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Http;
 
 namespace NewsServer
@@ -46,16 +48,26 @@ namespace NewsServer
                 ["Sys/First/Weather"] = Weather,
                 ["Sys/First/AppPolicy"] = AppPolicy,
                 ["Sys/First/BDBPages"] = BDBPages,
+                ["Sys/First/GetNewsResult"] = GetNewsResult,
+                ["NewsPolitics/NewsMsgs/FuncApp"] = FuncApp,
+                ["Sys/First/NewsPages"] = r => ArticlePage(Q(r, "Id")),
+                ["Sys/First/NewsPages1"] = r => ArticlePage(DesId(r.Query["pw"].ToString())),
+                ["Sys/First/ActionPages"] = r => RowPage("actions", Q(r, "Id"), o => NewsData.Str(o, "_Html")),
+                ["Sys/First/ZHDetailPages"] = r => RowPage("zhitems", Q(r, "Id"), o => Meta(NewsData.Str(o, "S9")) + NewsData.Str(o, "_Html")),
+                ["Sys/First/AdsPages"] = r => RowPage("ads", Q(r, "Id"), o => NewsData.Str(o, "_Html") ?? "<p><img src=\"/newsapp" + NewsData.Str(o, "S4") + "\" style=\"width:100%\"></p>"),
             };
             // Sys/First/OuterRequest by Nums.
             outer = new Dictionary<int, Func<HttpRequest, IEnumerable<JsonObject>>>
             {
                 [3] = News,
+                [7] = r => data.Rows("zh").OrderBy(o => NewsData.Int(o, "I1")).ThenBy(o => NewsData.Int(o, "I4")).ThenBy(o => NewsData.Int(o, "Id")),
+                [8] = ZhItems,
                 [14] = Bdb,
                 [18] = PicNews,
                 [22] = Pyq,
                 [26] = r => data.Rows("skin").Take(1),
                 [28] = Ads,
+                [29] = r => Article(Q(r, "Act")) is JsonObject a ? new[] { ArticleRow(a, Q(r, "Func")) } : new JsonObject[0],
                 [30] = r => data.Rows("newspaper").Take(1),
             };
         }
@@ -75,6 +87,7 @@ namespace NewsServer
             {
                 lock (data.Lock)
                 {
+                    data.Refresh();
                     return handler(req);
                 }
             }
@@ -127,6 +140,77 @@ namespace NewsServer
             return row == null ? Results.NotFound() : Html(NewsData.Str(row, "S1"), NewsData.Str(row, "_Html"));
         }
 
+        // GET ...?Oid=user&NewsId=..&Func=0&StartDate&EndDate: the article (row 0), its related items (I10 == 1) in their stored order,
+        // then its approved comments (I10 == 2), newest first.
+        IResult GetNewsResult(HttpRequest r)
+        {
+            int id = Q(r, "NewsId");
+            JsonObject a = Article(id);
+            if (a == null)
+            {
+                return Json(new JsonObject[0]);
+            }
+            var comments = Comments(id).Where(o => InDates(o, "Time", r)).Select(CommentRow);
+            return Json(new[] { ArticleRow(a, Q(r, "Oid")) }.Concat(Related(id)).Concat(comments));
+        }
+
+        // GET ...?Id=article&UserId=&Txt=&Func=2 favourite | 4 like | 5 comment&Ot=1 undo -> InnerJson; Id 0 is success.
+        // Favourites and likes are rows of "marks" (one per user, article and Func); a comment waits with Approved 0 until approved in the data file.
+        IResult FuncApp(HttpRequest r)
+        {
+            int id = Q(r, "Id"), user = Q(r, "UserId"), func = Q(r, "Func");
+            if (Article(id) == null)
+            {
+                return Answer(1, "新闻不存在");
+            }
+            if (User(user) == null)
+            {
+                return Answer(2, "请先登录");
+            }
+            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+            if (func == 2 || func == 4)
+            {
+                JsonArray marks = data.Table("marks");
+                JsonObject old = Marks(user, id, func).FirstOrDefault();
+                if (Q(r, "Ot") == 1 && old != null)
+                {
+                    marks.Remove(old);
+                }
+                else if (Q(r, "Ot") != 1 && old == null)
+                {
+                    marks.Add(new JsonObject { ["Id"] = data.NextId("marks"), ["UserId"] = user, ["NewsId"] = id, ["Func"] = func, ["Time"] = now });
+                }
+                data.Save();
+                return Answer(0, (Q(r, "Ot") == 1 ? "取消" : "") + (func == 2 ? "收藏" : "点赞"));
+            }
+            if (func == 5)
+            {
+                string txt = r.Query["Txt"].ToString().Trim();
+                if (txt == "")
+                {
+                    return Answer(3, "评论内容为空");
+                }
+                data.Table("comments").Add(new JsonObject { ["Id"] = data.NextId("comments"), ["NewsId"] = id, ["UserId"] = user, ["Txt"] = txt, ["Time"] = now[..16], ["Approved"] = 0 });
+                data.Save();
+                return Answer(0, "评论成功,需审核后可见");
+            }
+            return Answer(4, "未知操作");
+        }
+
+        // NewsPages?Id= (shared links) and NewsPages1?pw= (NewsDetail's WebView): the article's title, source, time and HTML body.
+        IResult ArticlePage(int id)
+        {
+            JsonObject a = Article(id);
+            return a == null ? Results.NotFound() : Html(NewsData.Str(a, "S1"), Meta(NewsData.Str(a, "S7") + " " + NewsData.Str(a, "S2")) + NewsData.Str(a, "S9"));
+        }
+
+        // A small page of one row of a table (activities, 智慧政务 items, ads): its S1 as the title.
+        IResult RowPage(string table, int id, Func<JsonObject, string> body)
+        {
+            JsonObject row = data.Rows(table).FirstOrDefault(o => NewsData.Int(o, "Id") == id);
+            return row == null ? Results.NotFound() : Html(NewsData.Str(row, "S1"), body(row));
+        }
+
         // ---- OuterRequest queries ----
 
         // Nums=3: news, newest first; Func = channel id (its sub-channels included) or 0 for all; StartDate/EndDate bound S2; Dep = page.
@@ -167,6 +251,121 @@ namespace NewsServer
             var posts = data.Rows("posts").Where(o => all || NewsData.Int(o, "_Circle") == func)
                 .OrderByDescending(o => NewsData.Str(o, "S2"), StringComparer.Ordinal);
             return (all ? data.Rows("circles") : new JsonObject[0]).Concat(Page(posts, r));
+        }
+
+        // Nums=8: the 智慧政务 items of category Func, published by StartDate, newest first, paged by Dep; I6 is the view count.
+        IEnumerable<JsonObject> ZhItems(HttpRequest r)
+        {
+            int func = Q(r, "Func");
+            var rows = data.Rows("zhitems").Where(o => NewsData.Int(o, "_Category") == func && InDates(o, "S2", r));
+            return Page(rows.OrderByDescending(o => NewsData.Date(o, "S2") ?? DateTime.MinValue).ThenByDescending(o => NewsData.Int(o, "Id")), r);
+        }
+
+        // ---- articles ----
+
+        JsonObject Article(int id)
+        {
+            return data.Rows("articles").FirstOrDefault(o => NewsData.Int(o, "Id") == id);
+        }
+
+        JsonObject User(int id)
+        {
+            return id == 0 ? null : data.Rows("users").FirstOrDefault(o => NewsData.Int(o, "Id") == id);
+        }
+
+        IEnumerable<JsonObject> Marks(int user, int id, int func)
+        {
+            return data.Rows("marks").Where(o => NewsData.Int(o, "UserId") == user && NewsData.Int(o, "NewsId") == id && NewsData.Int(o, "Func") == func);
+        }
+
+        IEnumerable<JsonObject> Comments(int id)
+        {
+            return data.Rows("comments").Where(o => NewsData.Int(o, "NewsId") == id && NewsData.Int(o, "Approved") == 1)
+                .OrderByDescending(o => NewsData.Date(o, "Time") ?? DateTime.MinValue).ThenByDescending(o => NewsData.Int(o, "Id"));
+        }
+
+        // The article as NewsDetail and NewsPage read it: D3 favourited and D4 liked by the user, D5 its approved comments;
+        // S4, S10 (audio) and S11 (share text) never null, since the app calls methods on them.
+        JsonObject ArticleRow(JsonObject a, int user)
+        {
+            int id = NewsData.Int(a, "Id");
+            JsonObject o = NewsData.Out(a);
+            o["I10"] = 0;
+            o["S4"] = NewsData.Str(a, "S4") ?? "";
+            o["S10"] = NewsData.Str(a, "S10") ?? "";
+            o["S11"] = NewsData.Str(a, "S11") ?? Summary(NewsData.Str(a, "S9"));
+            o["D3"] = Marks(user, id, 2).Any() ? 1 : 0;
+            o["D4"] = Marks(user, id, 4).Any() ? 1 : 0;
+            o["D5"] = Comments(id).Count();
+            return o;
+        }
+
+        // Rows of "related" with _News = the article: _Article (another article, I15 0 opens NewsPage), _Ad (an ad, I15 2 opens Ads)
+        // or the row as stored (the 智慧政务 entry: I15 1 with Id 1 opens ZHLevel1). S4 is the thumbnail the app widens by dropping "_s".
+        IEnumerable<JsonObject> Related(int id)
+        {
+            foreach (JsonObject rel in data.Rows("related").Where(o => NewsData.Int(o, "_News") == id))
+            {
+                JsonObject src = rel["_Article"] != null ? Article(NewsData.Int(rel, "_Article"))
+                    : rel["_Ad"] != null ? data.Rows("ads").FirstOrDefault(o => NewsData.Int(o, "Id") == NewsData.Int(rel, "_Ad")) : rel;
+                if (src == null)
+                {
+                    continue;
+                }
+                JsonObject o = src == rel ? NewsData.Out(rel) : new JsonObject
+                {
+                    ["Id"] = NewsData.Int(src, "Id"), ["I15"] = rel["_Article"] != null ? 0 : 2, ["S1"] = NewsData.Str(src, "S1"), ["S2"] = NewsData.Str(src, "S2"),
+                    ["S4"] = Thumb(NewsData.Str(src, "S4")), ["S6"] = NewsData.Str(src, "S6") ?? "", ["S7"] = NewsData.Str(src, "S7"),
+                };
+                o["I10"] = 1;
+                yield return o;
+            }
+        }
+
+        JsonObject CommentRow(JsonObject c)
+        {
+            JsonObject u = User(NewsData.Int(c, "UserId"));
+            string name = u == null ? "游客" : string.IsNullOrEmpty(NewsData.Str(u, "S1")) ? NewsData.Str(u, "S2") : NewsData.Str(u, "S1");
+            return new JsonObject { ["Id"] = NewsData.Int(c, "Id"), ["I10"] = 2, ["S1"] = name, ["S2"] = NewsData.Str(c, "Txt"), ["S4"] = NewsData.Str(c, "Time") };
+        }
+
+        // "Upload/a.jpg" -> "/Upload/a_s.jpg"; absolute URLs and thumbnails stay.
+        static string Thumb(string s)
+        {
+            if (string.IsNullOrEmpty(s) || s.StartsWith("http") || Path.GetFileNameWithoutExtension(s).EndsWith("_s"))
+            {
+                return s ?? "";
+            }
+            string t = s.TrimStart('/');
+            int dot = t.LastIndexOf('.');
+            return "/" + (dot < 0 ? t : t.Insert(dot, "_s"));
+        }
+
+        static string Summary(string html)
+        {
+            string t = WebUtility.HtmlDecode(Regex.Replace(html ?? "", "<[^>]*>", "")).Trim();
+            return t.Length > 60 ? t[..60] + "…" : t;
+        }
+
+        // The id in NewsPages1's pw: Base64 of DES-CBC/PKCS7 with key = IV = the first 8 UTF-8 bytes of "CHANGEME", as RestService.DesEncrypt makes it.
+        // The app leaves pw unescaped, so a '+' arrives as ' '.
+        public static int DesId(string pw)
+        {
+            try
+            {
+                string b64 = pw.Trim().Replace(' ', '+').Replace('-', '+').Replace('_', '/');
+                byte[] key = new byte[8];
+                byte[] kb = Encoding.UTF8.GetBytes("CHANGEME");
+                Array.Copy(kb, key, Math.Min(8, kb.Length));
+                using DES des = DES.Create();
+                des.Key = key;
+                byte[] plain = des.DecryptCbc(Convert.FromBase64String(b64.PadRight((b64.Length + 3) / 4 * 4, '=')), key, PaddingMode.PKCS7);
+                return int.TryParse(Encoding.UTF8.GetString(plain), out int id) ? id : 0;
+            }
+            catch (Exception e) when (e is FormatException || e is CryptographicException || e is ArgumentException)
+            {
+                return 0;
+            }
         }
 
         // ---- helpers ----
@@ -221,6 +420,17 @@ namespace NewsServer
         {
             var a = new JsonArray(rows.Select(o => (JsonNode)NewsData.Out(o)).ToArray());
             return Results.Text(a.ToJsonString(Compact), "application/json; charset=utf-8", Encoding.UTF8);
+        }
+
+        static IResult Answer(int id, string name)
+        {
+            var o = new JsonObject { ["Id"] = id, ["Name"] = name, ["Appendix"] = id == 0 ? "" : name };
+            return Results.Text(o.ToJsonString(Compact), "application/json; charset=utf-8", Encoding.UTF8);
+        }
+
+        static string Meta(string text)
+        {
+            return "<p style=\"color:#828282\">" + WebUtility.HtmlEncode(text ?? "") + "</p>\n";
         }
 
         static IResult Html(string title, string body)

@@ -1,7 +1,9 @@
-// Stand-in for Xamarin.Essentials, which no registry here serves: only the members this app calls; the phone (stubs/Device) sets the device state.
+// Stand-in for Xamarin.Essentials, which no registry here serves: only the members this app calls; the phone (stubs/Device) sets the device state and shows shares and speech.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
@@ -74,6 +76,43 @@ namespace Xamarin.Essentials
         public static Task<Location> GetLastKnownLocationAsync()
         {
             return Task.FromResult(Current);
+        }
+    }
+
+    public class ShareTextRequest
+    {
+        public string Title { get; set; }
+        public string Text { get; set; }
+        public string Uri { get; set; }
+    }
+
+    public static class Share
+    {
+        // Every share sheet the app opened, for the phone to show; the sheet is left at once.
+        public static readonly List<ShareTextRequest> Requests = new List<ShareTextRequest>();
+
+        public static Task RequestAsync(ShareTextRequest request)
+        {
+            lock (Requests)
+            {
+                Requests.Add(request);
+            }
+            return Task.CompletedTask;
+        }
+    }
+
+    public static class TextToSpeech
+    {
+        // Every text the app had spoken, for the phone to show; nothing sounds, so speaking ends at once.
+        public static readonly List<string> Spoken = new List<string>();
+
+        public static Task SpeakAsync(string text, CancellationToken cancelToken = default)
+        {
+            lock (Spoken)
+            {
+                Spoken.Add(text);
+            }
+            return Task.CompletedTask;
         }
     }
 }

@@ -177,6 +177,11 @@ namespace Xamarin.Forms
             s.Binding.Apply();
         }
 
+        public void SetBinding(BindableProperty targetProperty, string path)
+        {
+            SetBinding(targetProperty, new Binding(path));
+        }
+
         public void RemoveBinding(BindableProperty property)
         {
             if (slots.TryGetValue(property, out var s) && s.Binding != null)

@@ -30,6 +30,8 @@ namespace Xamarin.Forms
         public static readonly BindableProperty FontAttributesProperty = TextElement.FontAttributesProperty;
         public static readonly BindableProperty CharacterSpacingProperty = TextElement.CharacterSpacingProperty;
         public static readonly BindableProperty LineHeightProperty = BindableProperty.Create(nameof(LineHeight), typeof(double), typeof(Label), -1d);
+        public static readonly BindableProperty MaxLinesProperty = BindableProperty.Create(nameof(MaxLines), typeof(int), typeof(Label), -1);
+        public static readonly BindableProperty TextTypeProperty = BindableProperty.Create(nameof(TextType), typeof(TextType), typeof(Label), TextType.Text);
 
         public string Text
         {
@@ -71,6 +73,18 @@ namespace Xamarin.Forms
         {
             get { return (double)GetValue(LineHeightProperty); }
             set { SetValue(LineHeightProperty, value); }
+        }
+
+        public int MaxLines
+        {
+            get { return (int)GetValue(MaxLinesProperty); }
+            set { SetValue(MaxLinesProperty, value); }
+        }
+
+        public TextType TextType
+        {
+            get { return (TextType)GetValue(TextTypeProperty); }
+            set { SetValue(TextTypeProperty, value); }
         }
     }
 
@@ -233,6 +247,50 @@ namespace Xamarin.Forms
         }
     }
 
+    public class ImageButton : View
+    {
+        public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(ImageSource), typeof(ImageButton), null);
+        public static readonly BindableProperty AspectProperty = BindableProperty.Create(nameof(Aspect), typeof(Aspect), typeof(ImageButton), Aspect.AspectFit);
+        public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(int), typeof(ImageButton), 0);
+
+        public ImageSource Source
+        {
+            get { return (ImageSource)GetValue(SourceProperty); }
+            set { SetValue(SourceProperty, value); }
+        }
+
+        public Aspect Aspect
+        {
+            get { return (Aspect)GetValue(AspectProperty); }
+            set { SetValue(AspectProperty, value); }
+        }
+
+        public int CornerRadius
+        {
+            get { return (int)GetValue(CornerRadiusProperty); }
+            set { SetValue(CornerRadiusProperty, value); }
+        }
+
+        public event EventHandler Clicked;
+
+        // Called by the phone for a tap; it does not check IsEnabled or IsVisible.
+        public void SendClicked()
+        {
+            Clicked?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public class BoxView : View
+    {
+        public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(BoxView), Color.Default);
+
+        public Color Color
+        {
+            get { return (Color)GetValue(ColorProperty); }
+            set { SetValue(ColorProperty, value); }
+        }
+    }
+
     public class ActivityIndicator : View
     {
         public static readonly BindableProperty IsRunningProperty = BindableProperty.Create(nameof(IsRunning), typeof(bool), typeof(ActivityIndicator), false);
@@ -316,6 +374,7 @@ namespace Xamarin.Forms
     }
 
     // An items view realises one view per item from ItemTemplate (BindingContext = the item) when ItemViews is read.
+    // A template may make a View or a ViewCell (ListView): the cell is the item's root, its View is the item's view.
     public class ItemsView : View
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(ItemsView), null,
@@ -323,7 +382,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ItemsView), null,
             propertyChanged: (b, o, n) => ((ItemsView)b).ResetViews());
 
-        List<View> views = new List<View>();
+        List<Element> roots = new List<Element>();
         bool dirty;
 
         public IEnumerable ItemsSource
@@ -343,18 +402,27 @@ namespace Xamarin.Forms
             get
             {
                 Realize();
-                return views;
+                var list = new List<View>();
+                foreach (var root in roots)
+                {
+                    list.Add(root as View ?? ((ViewCell)root).View ?? new ContentView());
+                }
+                return list;
             }
         }
 
         public override IReadOnlyList<Element> LogicalChildren
         {
-            get { return ItemViews; }
+            get
+            {
+                Realize();
+                return roots;
+            }
         }
 
         internal override IEnumerable<Element> PropagationChildren
         {
-            get { return views; }
+            get { return roots; }
         }
 
         protected virtual void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
@@ -377,11 +445,11 @@ namespace Xamarin.Forms
 
         void ResetViews()
         {
-            foreach (var v in views)
+            foreach (var v in roots)
             {
                 v.Parent = null;
             }
-            views = new List<View>();
+            roots = new List<Element>();
             dirty = true;
         }
 
@@ -392,15 +460,15 @@ namespace Xamarin.Forms
                 return;
             }
             dirty = false;
-            var old = new Dictionary<object, View>(ReferenceEqualityComparer.Instance);
-            foreach (var v in views)
+            var old = new Dictionary<object, Element>(ReferenceEqualityComparer.Instance);
+            foreach (var v in roots)
             {
                 if (v.BindingContext != null)
                 {
                     old.TryAdd(v.BindingContext, v);
                 }
             }
-            var list = new List<View>();
+            var list = new List<Element>();
             if (ItemsSource != null)
             {
                 foreach (var item in ItemsSource)
@@ -410,26 +478,27 @@ namespace Xamarin.Forms
                         list.Add(kept);
                         continue;
                     }
-                    View view;
+                    Element root;
                     if (ItemTemplate == null)
                     {
-                        view = new Label { Text = item?.ToString() };
+                        root = new Label { Text = item?.ToString() };
                     }
                     else
                     {
                         var content = ItemTemplate.CreateContent();
-                        view = content as View ?? throw new InvalidOperationException("ItemTemplate must create a View, not " + content?.GetType().FullName);
+                        root = content as View ?? content as ViewCell as Element
+                            ?? throw new InvalidOperationException("ItemTemplate must create a View or a ViewCell, not " + content?.GetType().FullName);
                     }
-                    view.BindingContext = item;
-                    view.Parent = this;
-                    list.Add(view);
+                    root.BindingContext = item;
+                    root.Parent = this;
+                    list.Add(root);
                 }
             }
             foreach (var v in old.Values)
             {
                 v.Parent = null;
             }
-            views = list;
+            roots = list;
         }
 
         internal object ItemAt(int index)
@@ -446,6 +515,23 @@ namespace Xamarin.Forms
                 }
             }
             return null;
+        }
+
+        internal int IndexOf(object item)
+        {
+            int i = 0;
+            if (ItemsSource != null)
+            {
+                foreach (var x in ItemsSource)
+                {
+                    if (Equals(x, item))
+                    {
+                        return i;
+                    }
+                    i++;
+                }
+            }
+            return -1;
         }
 
         internal int Count
@@ -608,6 +694,38 @@ namespace Xamarin.Forms
         }
     }
 
+    public enum WebNavigationEvent
+    {
+        Back = 1,
+        Forward,
+        NewPage,
+        Refresh
+    }
+
+    public enum WebNavigationResult
+    {
+        Success = 1,
+        Cancel,
+        Timeout,
+        Failure
+    }
+
+    public class WebNavigatedEventArgs : EventArgs
+    {
+        public WebNavigatedEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url, WebNavigationResult result)
+        {
+            NavigationEvent = navigationEvent;
+            Source = source;
+            Url = url;
+            Result = result;
+        }
+
+        public WebNavigationEvent NavigationEvent { get; private set; }
+        public WebViewSource Source { get; private set; }
+        public string Url { get; private set; }
+        public WebNavigationResult Result { get; private set; }
+    }
+
     public class TextChangedEventArgs : EventArgs
     {
         public TextChangedEventArgs(string oldTextValue, string newTextValue)
@@ -628,6 +746,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty PlaceholderColorProperty = TextElement.PlaceholderColorProperty;
         public static readonly BindableProperty TextColorProperty = TextElement.TextColorProperty;
         public static readonly BindableProperty KeyboardProperty = BindableProperty.Create(nameof(Keyboard), typeof(Keyboard), typeof(InputView), Keyboard.Default);
+        public static readonly BindableProperty MaxLengthProperty = BindableProperty.Create(nameof(MaxLength), typeof(int), typeof(InputView), int.MaxValue);
 
         public string Text
         {
@@ -659,6 +778,13 @@ namespace Xamarin.Forms
             set { SetValue(KeyboardProperty, value); }
         }
 
+        // The phone's keyboard takes no more characters than this.
+        public int MaxLength
+        {
+            get { return (int)GetValue(MaxLengthProperty); }
+            set { SetValue(MaxLengthProperty, value); }
+        }
+
         public event EventHandler<TextChangedEventArgs> TextChanged;
     }
 
@@ -670,6 +796,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty ClearButtonVisibilityProperty = BindableProperty.Create(nameof(ClearButtonVisibility), typeof(ClearButtonVisibility), typeof(Entry), ClearButtonVisibility.Never);
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Entry), TextAlignment.Start);
         public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create(nameof(VerticalTextAlignment), typeof(TextAlignment), typeof(Entry), TextAlignment.Center);
+        public static readonly BindableProperty ReturnTypeProperty = BindableProperty.Create(nameof(ReturnType), typeof(ReturnType), typeof(Entry), ReturnType.Default);
 
         public double FontSize
         {
@@ -705,6 +832,12 @@ namespace Xamarin.Forms
         {
             get { return (TextAlignment)GetValue(VerticalTextAlignmentProperty); }
             set { SetValue(VerticalTextAlignmentProperty, value); }
+        }
+
+        public ReturnType ReturnType
+        {
+            get { return (ReturnType)GetValue(ReturnTypeProperty); }
+            set { SetValue(ReturnTypeProperty, value); }
         }
 
         public event EventHandler Completed;

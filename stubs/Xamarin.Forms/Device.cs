@@ -150,6 +150,18 @@ namespace Xamarin.Forms
             return (T)instance;
         }
 
+        // A new app process: no shared instance, no registration.
+        public static void Reset()
+        {
+            lock (types)
+            {
+                types.Clear();
+                mapped.Clear();
+                instances.Clear();
+                scanned.Clear();
+            }
+        }
+
         static Type Find(Type wanted)
         {
             if (mapped.TryGetValue(wanted, out var impl))

@@ -22,10 +22,18 @@ namespace Xamarin.Forms
         static readonly IReadOnlyList<Element> none = new Element[0];
         Element parent;
 
-        // Set by the XAML loader on the root of each loaded file and of each DataTemplate instance.
-        internal Dictionary<string, object> NameScope;
+        public static readonly BindableProperty ClassIdProperty = BindableProperty.Create(nameof(ClassId), typeof(string), typeof(Element), null);
+
+        // Set by the XAML loader on the root of each loaded file and of each DataTemplate instance, or by NameScope.SetNameScope.
+        internal Xamarin.Forms.Internals.INameScope NameScope;
 
         public string StyleId { get; set; }
+
+        public string ClassId
+        {
+            get { return (string)GetValue(ClassIdProperty); }
+            set { SetValue(ClassIdProperty, value); }
+        }
 
         public Element Parent
         {
@@ -84,7 +92,7 @@ namespace Xamarin.Forms
             {
                 if (e.NameScope != null)
                 {
-                    return e.NameScope.TryGetValue(name, out var v) ? v : null;
+                    return e.NameScope.FindByName(name);
                 }
             }
             return null;
@@ -125,7 +133,7 @@ namespace Xamarin.Forms
     }
 
     // Children collection that sets each item's Parent and tells its owner about changes.
-    internal sealed class ElementCollection<T> : Collection<T> where T : class
+    internal class ElementCollection<T> : Collection<T> where T : class
     {
         readonly Element owner;
         readonly Action changed;
@@ -232,6 +240,11 @@ namespace Xamarin.Forms
         public static readonly BindableProperty WidthRequestProperty = BindableProperty.Create(nameof(WidthRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty HeightRequestProperty = BindableProperty.Create(nameof(HeightRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty FlowDirectionProperty = BindableProperty.Create(nameof(FlowDirection), typeof(FlowDirection), typeof(VisualElement), FlowDirection.MatchParent);
+        public static readonly BindableProperty ScaleProperty = BindableProperty.Create(nameof(Scale), typeof(double), typeof(VisualElement), 1d);
+        public static readonly BindableProperty AnchorXProperty = BindableProperty.Create(nameof(AnchorX), typeof(double), typeof(VisualElement), 0.5);
+        public static readonly BindableProperty AnchorYProperty = BindableProperty.Create(nameof(AnchorY), typeof(double), typeof(VisualElement), 0.5);
+        public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0d);
+        public static readonly BindableProperty TranslationYProperty = BindableProperty.Create(nameof(TranslationY), typeof(double), typeof(VisualElement), 0d);
 
         ResourceDictionary resources;
 
@@ -275,6 +288,57 @@ namespace Xamarin.Forms
         {
             get { return (FlowDirection)GetValue(FlowDirectionProperty); }
             set { SetValue(FlowDirectionProperty, value); }
+        }
+
+        public double Scale
+        {
+            get { return (double)GetValue(ScaleProperty); }
+            set { SetValue(ScaleProperty, value); }
+        }
+
+        public double AnchorX
+        {
+            get { return (double)GetValue(AnchorXProperty); }
+            set { SetValue(AnchorXProperty, value); }
+        }
+
+        public double AnchorY
+        {
+            get { return (double)GetValue(AnchorYProperty); }
+            set { SetValue(AnchorYProperty, value); }
+        }
+
+        public double TranslationX
+        {
+            get { return (double)GetValue(TranslationXProperty); }
+            set { SetValue(TranslationXProperty, value); }
+        }
+
+        public double TranslationY
+        {
+            get { return (double)GetValue(TranslationYProperty); }
+            set { SetValue(TranslationYProperty, value); }
+        }
+
+        // Nothing is ever laid out: an element keeps the bounds of one that was never measured.
+        public double X
+        {
+            get { return 0; }
+        }
+
+        public double Y
+        {
+            get { return 0; }
+        }
+
+        public double Width
+        {
+            get { return -1; }
+        }
+
+        public double Height
+        {
+            get { return -1; }
         }
 
         public ResourceDictionary Resources
@@ -359,6 +423,62 @@ namespace Xamarin.Forms
         public void SendTapped(View sender)
         {
             Tapped?.Invoke(sender, EventArgs.Empty);
+        }
+    }
+
+    public sealed class SwipedEventArgs : EventArgs
+    {
+        public SwipedEventArgs(object parameter, SwipeDirection direction)
+        {
+            Parameter = parameter;
+            Direction = direction;
+        }
+
+        public object Parameter { get; private set; }
+        public SwipeDirection Direction { get; private set; }
+    }
+
+    public sealed class SwipeGestureRecognizer : GestureRecognizer
+    {
+        public static readonly BindableProperty DirectionProperty = BindableProperty.Create(nameof(Direction), typeof(SwipeDirection), typeof(SwipeGestureRecognizer), default(SwipeDirection));
+
+        public SwipeDirection Direction
+        {
+            get { return (SwipeDirection)GetValue(DirectionProperty); }
+            set { SetValue(DirectionProperty, value); }
+        }
+
+        public event EventHandler<SwipedEventArgs> Swiped;
+
+        // Called by the phone for a swipe over the view that holds this recognizer, in one of its directions.
+        public void SendSwiped(View sender, SwipeDirection direction)
+        {
+            Swiped?.Invoke(sender, new SwipedEventArgs(null, direction));
+        }
+    }
+
+    public sealed class PinchGestureUpdatedEventArgs : EventArgs
+    {
+        public PinchGestureUpdatedEventArgs(GestureStatus status, double scale, Point origin)
+        {
+            Status = status;
+            Scale = scale;
+            ScaleOrigin = origin;
+        }
+
+        public GestureStatus Status { get; private set; }
+        public double Scale { get; private set; }
+        public Point ScaleOrigin { get; private set; }
+    }
+
+    public sealed class PinchGestureRecognizer : GestureRecognizer
+    {
+        public event EventHandler<PinchGestureUpdatedEventArgs> PinchUpdated;
+
+        // Called by the phone: one update of a pinch (Started, then Running with the scale since the last update, then Completed).
+        public void SendPinch(View sender, GestureStatus status, double scale, Point origin)
+        {
+            PinchUpdated?.Invoke(sender, new PinchGestureUpdatedEventArgs(status, scale, origin));
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms, which no registry here serves: only the members this app calls.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Threading.Tasks;
 
 namespace Xamarin.Forms
 {
@@ -22,7 +23,12 @@ namespace Xamarin.Forms
 
         protected Layout()
         {
-            children = new ElementCollection<T>(this);
+            children = CreateChildren();
+        }
+
+        internal virtual ElementCollection<T> CreateChildren()
+        {
+            return new ElementCollection<T>(this);
         }
 
         public IList<T> Children
@@ -110,6 +116,26 @@ namespace Xamarin.Forms
     {
     }
 
+    public interface IGridList<T> : IList<T> where T : View
+    {
+        void Add(View view, int left, int top);
+    }
+
+    // Grid.Children: Add(view, column, row) sets the view's Grid.Column and Grid.Row.
+    sealed class GridChildren : ElementCollection<View>, IGridList<View>
+    {
+        public GridChildren(Element owner) : base(owner)
+        {
+        }
+
+        public void Add(View view, int left, int top)
+        {
+            Grid.SetColumn(view, left);
+            Grid.SetRow(view, top);
+            Add(view);
+        }
+    }
+
     public class Grid : Layout<View>
     {
         public static readonly BindableProperty RowProperty = BindableProperty.CreateAttached("Row", typeof(int), typeof(Grid), 0);
@@ -122,6 +148,16 @@ namespace Xamarin.Forms
             defaultValueCreator: b => new RowDefinitionCollection());
         public static readonly BindableProperty ColumnDefinitionsProperty = BindableProperty.Create(nameof(ColumnDefinitions), typeof(ColumnDefinitionCollection), typeof(Grid), null,
             defaultValueCreator: b => new ColumnDefinitionCollection());
+
+        public new IGridList<View> Children
+        {
+            get { return (IGridList<View>)base.Children; }
+        }
+
+        internal override ElementCollection<View> CreateChildren()
+        {
+            return new GridChildren(this);
+        }
 
         public double RowSpacing
         {
@@ -256,9 +292,18 @@ namespace Xamarin.Forms
             set { SetValue(ContentProperty, value); }
         }
 
+        // For the phone: the element the app last scrolled to (no layout, so no offsets).
+        public Element ScrolledTo { get; private set; }
+
         public override IReadOnlyList<Element> LogicalChildren
         {
             get { return Content == null ? new Element[0] : new Element[] { Content }; }
+        }
+
+        public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated)
+        {
+            ScrolledTo = element;
+            return Task.CompletedTask;
         }
     }
 }

@@ -59,6 +59,21 @@ namespace Xamarin.Forms
             Disappearing?.Invoke(this, EventArgs.Empty);
         }
 
+        public Task DisplayAlert(string title, string message, string cancel)
+        {
+            return Dialog.Show(this, title, message, false, cancel, null, new string[0]);
+        }
+
+        public async Task<bool> DisplayAlert(string title, string message, string accept, string cancel)
+        {
+            return await Dialog.Show(this, title, message, false, cancel, null, new[] { accept }) == accept;
+        }
+
+        public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
+        {
+            return Dialog.Show(this, title, null, true, cancel, destruction, buttons ?? new string[0]);
+        }
+
         // The phone's back key: true when the page (or its container) handled it.
         public bool SendBackButtonPressed()
         {
@@ -110,6 +125,8 @@ namespace Xamarin.Forms
     internal interface IPageStack
     {
         IReadOnlyList<Page> Stack { get; }
+        // Something above the root page: a Shell section's pushed pages count even while its root page is not created.
+        bool CanPop { get; }
         void Push(Page page);
         Page Pop();
     }
@@ -133,6 +150,11 @@ namespace Xamarin.Forms
                     if (e is IPageStack s)
                     {
                         return s;
+                    }
+                    if (e is Shell shell)
+                    {
+                        // Shell.Navigation works on the current tab.
+                        return shell.CurrentItem?.CurrentItem;
                     }
                 }
                 return null;
@@ -168,7 +190,7 @@ namespace Xamarin.Forms
         public Task<Page> PopAsync()
         {
             var host = RequireHost();
-            return Task.FromResult(host.Stack.Count > 1 ? host.Pop() : null);
+            return Task.FromResult(host.CanPop ? host.Pop() : null);
         }
 
         public Task<Page> PopAsync(bool animated)
@@ -179,7 +201,7 @@ namespace Xamarin.Forms
         public Task PopToRootAsync()
         {
             var host = RequireHost();
-            while (host.Stack.Count > 1)
+            while (host.CanPop)
             {
                 host.Pop();
             }
@@ -263,6 +285,11 @@ namespace Xamarin.Forms
         IReadOnlyList<Page> IPageStack.Stack
         {
             get { return stack; }
+        }
+
+        bool IPageStack.CanPop
+        {
+            get { return stack.Count > 1; }
         }
 
         public override IReadOnlyList<Element> LogicalChildren
@@ -496,6 +523,14 @@ namespace Xamarin.Forms.Internals
         static List<Page> shown = new List<Page>();
         static bool pending;
 
+        // A new app process: no page has been shown, no update is pending, no dialog is open.
+        public static void Reset()
+        {
+            shown = new List<Page>();
+            pending = false;
+            Dialog.Reset();
+        }
+
         public static IReadOnlyList<Page> VisibleChain()
         {
             return Build(false);
@@ -556,6 +591,70 @@ namespace Xamarin.Forms.Internals
                 page = page.VisibleChild(throwOnCreate);
             }
             return list;
+        }
+    }
+
+    // An alert or action sheet the app opened: the phone shows it and answers it with one of its buttons.
+    public sealed class Dialog
+    {
+        static readonly List<Dialog> open = new List<Dialog>();
+        readonly TaskCompletionSource<string> answer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        // The open dialogs, oldest first; the last one is on top.
+        public static IReadOnlyList<Dialog> Open
+        {
+            get
+            {
+                lock (open)
+                {
+                    return open.ToList();
+                }
+            }
+        }
+
+        public Page Page { get; private set; }
+        public string Title { get; private set; }
+        public string Message { get; private set; }
+        public bool IsActionSheet { get; private set; }
+        public string Cancel { get; private set; }
+        // Every button in the order shown: the action sheet's choices and its destruction button, then accept (alert), then cancel.
+        public IReadOnlyList<string> Buttons { get; private set; }
+
+        internal static Task<string> Show(Page page, string title, string message, bool sheet, string cancel, string destruction, string[] buttons)
+        {
+            var all = buttons.Concat(new[] { destruction, cancel }).Where(b => b != null).ToList();
+            var dialog = new Dialog { Page = page, Title = title, Message = message, IsActionSheet = sheet, Cancel = cancel, Buttons = all };
+            lock (open)
+            {
+                open.Add(dialog);
+            }
+            return dialog.answer.Task;
+        }
+
+        // A tap on a button (false when the dialog has none with that text); back answers with Cancel (null if it has none).
+        public bool Answer(string button)
+        {
+            if (button != null && !Buttons.Contains(button))
+            {
+                return false;
+            }
+            lock (open)
+            {
+                if (!open.Remove(this))
+                {
+                    return false;
+                }
+            }
+            answer.TrySetResult(button);
+            return true;
+        }
+
+        internal static void Reset()
+        {
+            lock (open)
+            {
+                open.Clear();
+            }
         }
     }
 }

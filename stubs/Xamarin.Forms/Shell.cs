@@ -77,7 +77,7 @@ namespace Xamarin.Forms
             {
                 return true;
             }
-            if (section.Stack.Count > 1)
+            if (((IPageStack)section).CanPop)
             {
                 ((IPageStack)section).Pop();
                 return true;
@@ -234,6 +234,11 @@ namespace Xamarin.Forms
                 var root = CurrentItem?.CreatedPage;
                 return (root == null ? new Page[0] : new[] { root }).Concat(pushed).ToList();
             }
+        }
+
+        bool IPageStack.CanPop
+        {
+            get { return pushed.Count > 0; }
         }
 
         internal Page CurrentPage

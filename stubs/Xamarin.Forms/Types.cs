@@ -81,6 +81,79 @@ namespace Xamarin.Forms
         WhileEditing
     }
 
+    public enum ScrollToPosition
+    {
+        MakeVisible,
+        Start,
+        Center,
+        End
+    }
+
+    public enum ScrollBarVisibility
+    {
+        Default,
+        Always,
+        Never
+    }
+
+    public enum SeparatorVisibility
+    {
+        Default,
+        None
+    }
+
+    public enum ListViewSelectionMode
+    {
+        None,
+        Single
+    }
+
+    public enum SelectionMode
+    {
+        None,
+        Single,
+        Multiple
+    }
+
+    public enum ItemsLayoutOrientation
+    {
+        Vertical,
+        Horizontal
+    }
+
+    public enum ReturnType
+    {
+        Default,
+        Done,
+        Go,
+        Next,
+        Search,
+        Send
+    }
+
+    public enum TextType
+    {
+        Text,
+        Html
+    }
+
+    [Flags]
+    public enum SwipeDirection
+    {
+        Right = 1,
+        Left = 2,
+        Up = 4,
+        Down = 8
+    }
+
+    public enum GestureStatus
+    {
+        Started,
+        Running,
+        Completed,
+        Canceled
+    }
+
     public enum GridUnitType
     {
         Absolute,
@@ -356,6 +429,18 @@ namespace Xamarin.Forms
         }
     }
 
+    public struct Point
+    {
+        public Point(double x, double y)
+        {
+            X = x;
+            Y = y;
+        }
+
+        public double X { get; set; }
+        public double Y { get; set; }
+    }
+
     public struct Font
     {
         public string FontFamily { get; private set; }
@@ -381,6 +466,21 @@ namespace Xamarin.Forms
         {
             return "Font " + FontFamily + " " + FontSize + " " + FontAttributes;
         }
+    }
+
+    // Maps an xmlns URI (such as the toolkit's) to a CLR namespace, for the XAML loader and the XamlG generator.
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class XmlnsDefinitionAttribute : Attribute
+    {
+        public XmlnsDefinitionAttribute(string xmlNamespace, string clrNamespace)
+        {
+            XmlNamespace = xmlNamespace;
+            ClrNamespace = clrNamespace;
+        }
+
+        public string XmlNamespace { get; private set; }
+        public string ClrNamespace { get; private set; }
+        public string AssemblyName { get; set; }
     }
 
     public abstract class TypeConverter

@@ -3,7 +3,7 @@ namespace SelmeLio.Services
     public static class Tools
     {
         //浅复制：同名可写属性逐一复制
-        public static void PCopy(object source, object target)
+        public static void PCopy<T>(T source, T target)
         {
             foreach (var p in source.GetType().GetProperties())
             {

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SelmeLio.Models;
 using SelmeLio.Services;
-using SelmeLio.Controls;
 using Xamarin.Essentials;
 using Xamarin.CommunityToolkit.Extensions;
 

@@ -365,7 +365,7 @@ namespace Xamarin.Forms.Xaml
             }
             if (top is Element e)
             {
-                e.NameScope = names;
+                e.NameScope = new NameScope(names);
             }
         }
 
@@ -1112,7 +1112,33 @@ namespace Xamarin.Forms.Xaml
                 string assembly = parts.Skip(1).Select(p => p.Trim()).Where(p => p.StartsWith("assembly=")).Select(p => p.Substring(9)).FirstOrDefault();
                 return FindClrType(parts[0].Trim() + "." + name, assembly);
             }
+            foreach (var definition in XmlnsDefinitions(ns))
+            {
+                var type = FindClrType(definition.ClrNamespace + "." + name, definition.AssemblyName);
+                if (type != null)
+                {
+                    return type;
+                }
+            }
             return null;
+        }
+
+        // The [assembly: XmlnsDefinition] attributes for a URI xmlns, in the loaded assemblies and those the XAML's assembly references.
+        List<XmlnsDefinitionAttribute> XmlnsDefinitions(string ns)
+        {
+            foreach (var an in file.Assembly.GetReferencedAssemblies())
+            {
+                try
+                {
+                    Assembly.Load(an);
+                }
+                catch (Exception)
+                {
+                }
+            }
+            return AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+                .SelectMany(a => a.GetCustomAttributes<XmlnsDefinitionAttribute>())
+                .Where(d => d.XmlNamespace == ns).ToList();
         }
 
         // NS.T in any loaded assembly; loads the named assembly and the root assembly's references when missing.

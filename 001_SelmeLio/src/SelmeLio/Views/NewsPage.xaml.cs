@@ -6,6 +6,59 @@ namespace SelmeLio.Views
 {
     public partial class NewsPage : ContentPage
     {
+        private Grid backbtn;
+        private Label Titl;
+        private SvgCachedImage topLab2;
+        private ScrollView scrollView;
+        private StackLayout SL;
+        private ListView samp2;
+        private Label qbpl;
+        private ListView samp3;
+        private Xamarin.CommunityToolkit.UI.Views.MediaElement mediaElementSound;
+        private Frame a11;
+        private Label wordmsg;
+        private ActivityIndicator a1;
+        private Grid lyBar;
+        private MyEntry nc;
+        private SvgCachedImage comm;
+        private SvgCachedImage SC;
+        private SvgCachedImage DZ;
+        private Grid ShareBar;
+        private Frame ShareF;
+        private Grid QX;
+        private ImageButton wx;
+        private ImageButton pyq;
+        private ImageButton qq;
+        private ImageButton qqkj;
+        private ImageButton wb;
+        private PinchToZoomContainer xyp;
+        private CachedImage xy;
+        private Label closelb;
+
+        //相关新闻（samp2）的模板：NewsPage.2 的 CreateNewsItemTemplate
+        private sealed class dy
+        {
+            internal NewsPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate()
+            {
+                return root.CreateNewsItemTemplate().CreateContent();
+            }
+        }
+
+        //评论（samp3）的模板：NewsItemTemplate
+        private sealed class dz
+        {
+            internal NewsPage root;
+            internal object[] parentValues;
+
+            internal object LoadDataTemplate()
+            {
+                return new NewsItemTemplate().LoadDataTemplate();
+            }
+        }
+
         private void InitializeComponent()
         {
             Shell.SetNavBarHasShadow(this, false);

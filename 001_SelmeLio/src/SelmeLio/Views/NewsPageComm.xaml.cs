@@ -1,6 +1,7 @@
 using System;
 using SelmeLio.Models;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using SelmeLio.Services;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using SelmeLio.Helpers;
 using Newtonsoft.Json;
 using System.Net.Http;
 using System.Threading.Tasks;

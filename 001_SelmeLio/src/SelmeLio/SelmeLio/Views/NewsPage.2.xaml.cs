@@ -5,7 +5,6 @@ using SelmeLio.ViewModels;
 
 namespace SelmeLio.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [XamlFilePath("Views\\NewsPage.xaml")]
     public partial class NewsPage : ContentPage
     {

@@ -310,8 +310,8 @@ namespace SelmeLio.Views
                                 qbpl.Text = "全部评论 " + pml.Count.ToString();
                                 foreach (OutJson o in pml)
                                 {
-                                    int i;
-                                    if (int.TryParse(o.S1, out i) && o.S1.Length == 11)
+                                    long i;
+                                    if (long.TryParse(o.S1, out i) && o.S1.Length == 11)
                                     {
                                         o.S1 = o.S1.Substring(0, 3) + "****" + o.S1.Substring(7);
                                     }
