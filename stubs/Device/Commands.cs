@@ -368,7 +368,7 @@ namespace Device
             return false;
         }
 
-        // Pushes a page of the app by class name; parameters of the App's type get the running App, the others the arguments.
+        // Pushes a page of the app by class name; parameters of the App's type get the running App, the others the arguments (objects as JSON).
         void Open(string rest)
         {
             var args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -440,6 +440,11 @@ namespace Device
             if (type.IsEnum)
             {
                 return Enum.Parse(type, text, true);
+            }
+            if (type.IsClass)
+            {
+                // A model object (or a list of them) written as JSON without spaces, e.g. {"I3":1,"S1":"活动"}.
+                return Newtonsoft.Json.JsonConvert.DeserializeObject(text, type);
             }
             return System.Convert.ChangeType(text, Nullable.GetUnderlyingType(type) ?? type, CultureInfo.InvariantCulture);
         }
