@@ -66,11 +66,26 @@ namespace NewsServer
                 ["Sys/First/ActionPages"] = r => RowPage("actions", Q(r, "Id"), o => NewsData.Str(o, "_Html")),
                 ["Sys/First/ZHDetailPages"] = r => RowPage("zhitems", Q(r, "Id"), o => Meta(NewsData.Str(o, "S9")) + NewsData.Str(o, "_Html")),
                 ["Sys/First/AdsPages"] = r => RowPage("ads", Q(r, "Id"), o => NewsData.Str(o, "_Html") ?? "<p><img src=\"/newsapp" + NewsData.Str(o, "S4") + "\" style=\"width:100%\"></p>"),
+                ["Sys/First/RunLogin"] = RunLogin,
+                ["Sys/First/YZMRequest"] = YZMRequest,
+                ["Sys/First/RenewClientPwd"] = RenewClientPwd,
+                ["Sys/First/RenewUserTXInfo"] = RenewUserTXInfo,
+                ["Sys/First/ClientAdvicesInfo"] = ClientAdvicesInfo,
+                ["Sys/First/RenewUserSetting"] = RenewUserSetting,
+                ["Sys/First/ChkVer"] = ChkVer,
+                ["Sys/First/AboutUs"] = AboutUs,
+                ["Sys/First/AppFreQuestion"] = AppFreQuestion,
+                ["Sys/First/RunDateResult"] = RunDateResult,
             };
             // Sys/First/OuterRequest by Nums.
             outer = new Dictionary<int, Func<HttpRequest, IEnumerable<JsonObject>>>
             {
                 [3] = News,
+                [4] = UserItems,
+                [5] = Notices,
+                [11] = r => User(Q(r, "Act")) is JsonObject u ? new[] { UserRow(u) } : new JsonObject[0],
+                [12] = SmsLogin,
+                [27] = Stats,
                 [7] = r => data.Rows("zh").OrderBy(o => NewsData.Int(o, "I1")).ThenBy(o => NewsData.Int(o, "I4")).ThenBy(o => NewsData.Int(o, "Id")),
                 [8] = ZhItems,
                 [9] = Videos,
@@ -167,6 +182,7 @@ namespace NewsServer
             JsonObject a = postFirst && Post(id) != null ? null : Article(id);
             if (a != null)
             {
+                Visit(user, a);
                 var comments = Comments("comments", id).Where(o => InDates(o, "Time", r)).Select(CommentRow);
                 return Json(new[] { ArticleRow(a, user) }.Concat(Related(id)).Concat(comments));
             }
@@ -498,6 +514,375 @@ namespace NewsServer
             int func = Q(r, "Func");
             var rows = data.Rows("zhitems").Where(o => NewsData.Int(o, "_Category") == func && InDates(o, "S2", r));
             return Page(rows.OrderByDescending(o => NewsData.Date(o, "S2") ?? DateTime.MinValue).ThenByDescending(o => NewsData.Int(o, "Id")), r);
+        }
+
+        // ---- accounts (issue 6) ----
+
+        static string Now() => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+
+        JsonObject UserByPhone(string phone)
+        {
+            return data.Rows("users").FirstOrDefault(o => NewsData.Str(o, "S2") == phone);
+        }
+
+        // A user as the app keeps it in App.SysSetting: S1 nickname, S2 phone (S4 too), S3 password, S6 and S10 the avatar path, S8 promo code,
+        // S12 bio, B2 male, I1/I2 the font settings, I3 = I4 = I5 the points; I8 1 (not a first run).
+        static JsonObject UserRow(JsonObject u)
+        {
+            JsonObject o = NewsData.Out(u);
+            o["S4"] = NewsData.Str(u, "S2");
+            o["S6"] = NewsData.Str(u, "S10") ?? "";
+            o["S10"] = NewsData.Str(u, "S10") ?? "";
+            o["I4"] = NewsData.Int(u, "I3");
+            o["I5"] = NewsData.Int(u, "I3");
+            o["I8"] = 1;
+            return o;
+        }
+
+        static IResult Reply(int id, string name, string appendix)
+        {
+            var o = new JsonObject { ["Id"] = id, ["Name"] = name, ["Appendix"] = appendix };
+            return Results.Text(o.ToJsonString(Compact), "application/json; charset=utf-8", Encoding.UTF8);
+        }
+
+        static bool GoodPassword(string p) => p.Length >= 6 && p.Length <= 20;
+
+        // GET ?usn=phone&pwd=password -> [the user] or [{"Id":0}] (the app reads row 0 either way).
+        IResult RunLogin(HttpRequest r)
+        {
+            string usn = r.Query["usn"].ToString().Trim(), pwd = r.Query["pwd"].ToString();
+            JsonObject u = UserByPhone(usn);
+            bool ok = u != null && pwd != "" && NewsData.Str(u, "S3") == pwd;
+            return Json(new[] { ok ? UserRow(u) : new JsonObject { ["Id"] = 0 } });
+        }
+
+        // GET ?Phone=&tg=&Classic=1 register (phone must be new) | 0 SMS login / reset (phone must exist) | none (Regist: either).
+        // A random 6-digit code is kept in "sms" and printed as the SMS; InnerJson: Id the request (Nums=12's Act), Name the code,
+        // Appendix says "已注册" when the phone has an account; Id 0 refuses with the reason in Appendix.
+        IResult YZMRequest(HttpRequest r)
+        {
+            string phone = r.Query["Phone"].ToString().Trim(), classic = r.Query["Classic"].ToString();
+            if (phone.Length != 11 || !phone.All(char.IsAsciiDigit) || phone[0] != '1')
+            {
+                return Reply(0, "", "请填写正确的手机号！");
+            }
+            bool known = UserByPhone(phone) != null;
+            if (classic == "1" && known)
+            {
+                return Reply(0, "", "该手机号已注册，请直接登录！");
+            }
+            if (classic == "0" && !known)
+            {
+                return Reply(0, "", "该手机号未注册！");
+            }
+            string code = RandomNumberGenerator.GetInt32(0, 1000000).ToString("D6", CultureInfo.InvariantCulture);
+            int id = data.NextId("sms");
+            data.Table("sms").Add(new JsonObject
+            {
+                ["Id"] = id, ["Phone"] = phone, ["Code"] = code, ["Tg"] = classic == "1" ? r.Query["tg"].ToString().Trim() : "", ["Time"] = Now(), ["Used"] = 0,
+            });
+            data.Save();
+            NewsServerHost.Log?.Invoke("SMS to " + phone + ": " + code);
+            return Reply(id, code, known ? "验证码已发送，该手机号已注册" : "验证码已发送");
+        }
+
+        // The last code sent to the phone, or null.
+        public string LastSmsCode(string phone)
+        {
+            lock (data.Lock)
+            {
+                data.Refresh();
+                return data.Rows("sms").Where(o => NewsData.Str(o, "Phone") == phone).OrderBy(o => NewsData.Int(o, "Id")).Select(o => NewsData.Str(o, "Code")).LastOrDefault();
+            }
+        }
+
+        // Nums=12&Act=the YZMRequest id&Func=promo code: the code was checked by the app; an unused request younger than 10 minutes logs its phone in,
+        // making the account when there is none (S1 = the phone, no password yet, the promo code in S8). [{"Id":0}] otherwise.
+        IEnumerable<JsonObject> SmsLogin(HttpRequest r)
+        {
+            JsonObject sms = data.Rows("sms").FirstOrDefault(o => NewsData.Int(o, "Id") == Q(r, "Act"));
+            if (sms == null || NewsData.Int(sms, "Used") != 0 || (NewsData.Date(sms, "Time") ?? DateTime.MinValue) < DateTime.Now.AddMinutes(-10))
+            {
+                return new[] { new JsonObject { ["Id"] = 0 } };
+            }
+            sms["Used"] = 1;
+            string phone = NewsData.Str(sms, "Phone");
+            JsonObject u = UserByPhone(phone);
+            if (u == null)
+            {
+                string tg = r.Query["Func"].ToString().Trim();
+                u = new JsonObject
+                {
+                    ["Id"] = data.NextId("users"), ["S1"] = phone, ["S2"] = phone, ["S3"] = "", ["I3"] = 0, ["B2"] = false,
+                    ["S8"] = tg != "" && tg != "0" ? tg : NewsData.Str(sms, "Tg") ?? "", ["S10"] = "", ["S12"] = "", ["I1"] = 0, ["I2"] = 1, ["_Time"] = Now(),
+                };
+                data.Table("users").Add(u);
+                NewsServerHost.Log?.Invoke("New user " + NewsData.Int(u, "Id") + ": " + phone);
+            }
+            u["_Verified"] = Now();
+            data.Save();
+            return new[] { UserRow(u) };
+        }
+
+        // GET ?Id=user&Pwd= (SetPwd, right after an SMS check of that user within 30 minutes): Id 1 set; Id 0 with the reason.
+        IResult RenewClientPwd(HttpRequest r)
+        {
+            JsonObject u = User(Q(r, "Id"));
+            string pwd = r.Query["Pwd"].ToString();
+            if (u == null)
+            {
+                return Reply(0, "", "用户不存在！");
+            }
+            if ((NewsData.Date(u, "_Verified") ?? DateTime.MinValue) < DateTime.Now.AddMinutes(-30))
+            {
+                return Reply(0, "", "验证已过期，请重新获取验证码！");
+            }
+            if (!GoodPassword(pwd))
+            {
+                return Reply(0, "", "密码须为6-20位！");
+            }
+            u["S3"] = pwd;
+            data.Save();
+            return Reply(1, "密码设置成功", "");
+        }
+
+        // POST multipart (AppUserInfo): "Id", "nc" nickname, "mm" password (6-20; empty keeps it), "styleSwitch1" 男/女, "jj" bio, file "excelfile"
+        // (empty: keep the avatar). The avatar goes to DATA/Upload/user/; InnerJson Id 1 with the avatar path in Appendix.
+        IResult RenewUserTXInfo(HttpRequest r)
+        {
+            if (!r.HasFormContentType)
+            {
+                return Reply(0, "", "请求格式错误");
+            }
+            JsonObject u = User(int.TryParse(FormValue(r, "Id"), out int id) ? id : 0);
+            if (u == null)
+            {
+                return Reply(0, "", "请先登录！");
+            }
+            string nc = FormValue(r, "nc").Trim(), mm = FormValue(r, "mm"), jj = FormValue(r, "jj").Trim(), sex = FormValue(r, "styleSwitch1").Trim();
+            if (mm != "" && !GoodPassword(mm))
+            {
+                return Reply(0, "", "密码须为6-20位！");
+            }
+            if (nc.Length > 20)
+            {
+                return Reply(0, "", "昵称不能超过20字！");
+            }
+            IFormFile file = r.Form.Files.FirstOrDefault(f => f.Length > 0);
+            if (file != null && file.Length > 20 * 1024 * 1024)
+            {
+                return Reply(0, "", "图片不能超过20MB！");
+            }
+            if (file != null)
+            {
+                string ext = Path.GetExtension(file.FileName ?? "").ToLowerInvariant();
+                string name = "Upload/user/" + id + "_" + DateTime.Now.ToString("yyyyMMddHHmmssfff", CultureInfo.InvariantCulture) + (ext == ".jpg" || ext == ".jpeg" || ext == ".gif" ? ext : ".png");
+                Directory.CreateDirectory(Path.Combine(data.Dir, "Upload", "user"));
+                using (Stream to = File.Create(Path.Combine(data.Dir, name)), from = file.OpenReadStream())
+                {
+                    from.CopyTo(to);
+                }
+                u["S10"] = name;
+            }
+            if (nc != "")
+            {
+                u["S1"] = nc;
+            }
+            if (mm != "")
+            {
+                u["S3"] = mm;
+            }
+            if (sex != "")
+            {
+                u["B2"] = sex == "男";
+            }
+            u["S12"] = jj;
+            data.Save();
+            return Reply(1, "更新成功", NewsData.Str(u, "S10") ?? "");
+        }
+
+        // Nums=27&Act=user: I1 registered users, I2 article reads, I3 = I4 = 0 (show both), I5 the user's points.
+        IEnumerable<JsonObject> Stats(HttpRequest r)
+        {
+            JsonObject u = User(Q(r, "Act"));
+            int reads = data.Rows("articles").Sum(o => NewsData.Int(o, "I6") + NewsData.Int(o, "_Reads"));
+            return new[] { new JsonObject { ["Id"] = 1, ["I1"] = data.Rows("users").Length, ["I2"] = reads, ["I3"] = 0, ["I4"] = 0, ["I5"] = u == null ? 0 : NewsData.Int(u, "I3") } };
+        }
+
+        // An article opened by a user (GetNewsResult with Oid): one "history" row per user and article, its Time the last visit; the article's _Reads counts every open.
+        void Visit(int user, JsonObject a)
+        {
+            int id = NewsData.Int(a, "Id");
+            a["_Reads"] = NewsData.Int(a, "_Reads") + 1;
+            if (User(user) != null)
+            {
+                JsonObject h = data.Rows("history").FirstOrDefault(o => NewsData.Int(o, "UserId") == user && NewsData.Int(o, "NewsId") == id);
+                if (h == null)
+                {
+                    data.Table("history").Add(h = new JsonObject { ["Id"] = data.NextId("history"), ["UserId"] = user, ["NewsId"] = id });
+                }
+                h["Time"] = Now();
+            }
+            data.Save();
+        }
+
+        // Nums=4&Act=user&Func=2 favourites | 1 history | 5 my comments (one row per article, its latest), newest first, paged by Dep.
+        // Each row is the article (Id, S1, S4, S7, I6) with S2 the time of the favourite, visit or comment.
+        IEnumerable<JsonObject> UserItems(HttpRequest r)
+        {
+            int user = Q(r, "Act"), func = Q(r, "Func");
+            if (User(user) == null)
+            {
+                return new JsonObject[0];
+            }
+            IEnumerable<(int News, string Time)> items = func switch
+            {
+                2 => data.Rows("marks").Where(o => NewsData.Int(o, "UserId") == user && NewsData.Int(o, "Func") == 2).Select(o => (NewsData.Int(o, "NewsId"), NewsData.Str(o, "Time"))),
+                1 => data.Rows("history").Where(o => NewsData.Int(o, "UserId") == user).Select(o => (NewsData.Int(o, "NewsId"), NewsData.Str(o, "Time"))),
+                5 => data.Rows("comments").Where(o => NewsData.Int(o, "UserId") == user).Select(o => (NewsData.Int(o, "NewsId"), NewsData.Str(o, "Time"))),
+                _ => new (int, string)[0],
+            };
+            var rows = items.Where(o => Article(o.News) != null)
+                .OrderByDescending(o => DateTime.TryParse(o.Time, CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime d) ? d : DateTime.MinValue)
+                .DistinctBy(o => o.News)
+                .Select(o =>
+                {
+                    JsonObject a = Article(o.News);
+                    return new JsonObject
+                    {
+                        ["Id"] = o.News, ["I6"] = NewsData.Int(a, "I6"), ["I15"] = 0, ["S1"] = NewsData.Str(a, "S1"), ["S2"] = o.Time,
+                        ["S4"] = NewsData.Str(a, "S4") ?? "", ["S7"] = NewsData.Str(a, "S7") ?? "",
+                    };
+                });
+            return Page(rows, r);
+        }
+
+        // POST multipart (Advices): "ph" contact (7+), "nc" content (2+), "oid" user (0: a guest), up to 5 files "excelfile" -> "advices", images in DATA/Upload/advices/.
+        IResult ClientAdvicesInfo(HttpRequest r)
+        {
+            if (!r.HasFormContentType)
+            {
+                return Reply(0, "", "请求格式错误");
+            }
+            string ph = FormValue(r, "ph").Trim(), nc = FormValue(r, "nc").Trim();
+            int user = int.TryParse(FormValue(r, "oid"), out int u) ? u : 0;
+            if (ph.Length < 7)
+            {
+                return Reply(0, "", "请填写联系方式！");
+            }
+            if (nc.Length < 2)
+            {
+                return Reply(0, "", "请填写反馈内容！");
+            }
+            var files = r.Form.Files.Where(f => f.Length > 0).ToList();
+            if (files.Count > 5)
+            {
+                return Reply(0, "", "图片不能超过5张！");
+            }
+            if (files.Any(f => f.Length > 20 * 1024 * 1024))
+            {
+                return Reply(0, "", "图片不能超过20MB！");
+            }
+            int id = data.NextId("advices");
+            var images = new JsonArray();
+            Directory.CreateDirectory(Path.Combine(data.Dir, "Upload", "advices"));
+            for (int i = 0; i < files.Count; i++)
+            {
+                string ext = Path.GetExtension(files[i].FileName ?? "").ToLowerInvariant();
+                string name = "Upload/advices/" + id + "_" + (i + 1) + (ext == ".png" || ext == ".gif" || ext == ".jpeg" ? ext : ".jpg");
+                using (Stream to = File.Create(Path.Combine(data.Dir, name)), from = files[i].OpenReadStream())
+                {
+                    from.CopyTo(to);
+                }
+                images.Add(name);
+            }
+            data.Table("advices").Add(new JsonObject { ["Id"] = id, ["UserId"] = User(user) == null ? 0 : user, ["Contact"] = ph, ["Txt"] = nc, ["Images"] = images, ["Time"] = Now() });
+            data.Save();
+            NewsServerHost.Log?.Invoke("Feedback " + id + " from " + ph + " with " + images.Count + " image(s)");
+            return Reply(1, "提交成功", "");
+        }
+
+        // GET ?Id=user&zt=font&zh=size: kept as the user's I1/I2 (a guest, Id 0, keeps them only on the phone). Id 1 is success.
+        IResult RenewUserSetting(HttpRequest r)
+        {
+            int zt = Q(r, "zt"), zh = Q(r, "zh");
+            if (zt < 0 || zh < 0 || zh > 2)
+            {
+                return Reply(0, "", "设置无效！");
+            }
+            if (Q(r, "Id") == 0)
+            {
+                return Reply(1, "设置成功", "");
+            }
+            JsonObject u = User(Q(r, "Id"));
+            if (u == null)
+            {
+                return Reply(0, "", "用户不存在！");
+            }
+            u["I1"] = zt;
+            u["I2"] = zh;
+            data.Save();
+            return Reply(1, "设置成功", "");
+        }
+
+        // GET ?AppId=: Id 1 with the current version in Name.
+        IResult ChkVer(HttpRequest r)
+        {
+            JsonObject app = AppInfo(r);
+            return app == null ? Reply(0, "", "无法获取版本信息！") : Reply(1, NewsData.Str(app, "Version"), "当前版本 " + NewsData.Str(app, "Version"));
+        }
+
+        JsonObject AppInfo(HttpRequest r)
+        {
+            var rows = data.Rows("appinfo");
+            return rows.FirstOrDefault(o => NewsData.Int(o, "AppId") == Q(r, "AppId")) ?? rows.FirstOrDefault();
+        }
+
+        // 关于我们: the app's name, its description (the channel list's row 0), version and contacts.
+        IResult AboutUs(HttpRequest r)
+        {
+            JsonObject app = AppInfo(r) ?? new JsonObject();
+            JsonObject info = data.Rows("channels").FirstOrDefault(o => NewsData.Int(o, "Id") == 0) ?? new JsonObject();
+            string body = "<p>" + WebUtility.HtmlEncode(NewsData.Str(info, "LabNew3") ?? "") + "</p>\n"
+                + Meta("版本 " + NewsData.Str(app, "Version")) + Meta(NewsData.Str(app, "Company")) + Meta("电话 " + NewsData.Str(app, "Phone") + " · 邮箱 " + NewsData.Str(app, "Email"));
+            return Html(NewsData.Str(app, "Name") ?? NewsData.Str(info, "Name"), body);
+        }
+
+        // 帮助与反馈: the questions of "faq" in order.
+        IResult AppFreQuestion(HttpRequest r)
+        {
+            var body = new StringBuilder();
+            foreach (JsonObject q in data.Rows("faq").OrderBy(o => NewsData.Int(o, "Id")))
+            {
+                body.Append("<p><b>").Append(WebUtility.HtmlEncode(NewsData.Str(q, "Q") ?? "")).Append("</b><br>").Append(WebUtility.HtmlEncode(NewsData.Str(q, "A") ?? "")).Append("</p>\n");
+            }
+            return Html("帮助与反馈", body.ToString());
+        }
+
+        // ---- search and notices (issue 7) ----
+
+        // GET ?Func=channel (0: all; a parent takes in its sub-channels)&w1=words&Dep&StartDate: the articles whose title or text holds every word, newest first, paged.
+        IResult RunDateResult(HttpRequest r)
+        {
+            string[] words = Uri.UnescapeDataString(r.Query["w1"].ToString()).Split(new[] { ' ', '\u3000', ',', '，' }, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return Json(new JsonObject[0]);
+            }
+            int func = Q(r, "Func");
+            var rows = data.Rows("articles").Where(o => InChannel(o, func) && InDates(o, "S2", r)).Where(o =>
+            {
+                string text = (NewsData.Str(o, "S1") ?? "") + "\n" + WebUtility.HtmlDecode(Regex.Replace(NewsData.Str(o, "S9") ?? "", "<[^>]*>", ""));
+                return words.All(w => text.Contains(w, StringComparison.OrdinalIgnoreCase));
+            });
+            return Json(Page(rows.OrderByDescending(o => NewsData.Date(o, "S2") ?? DateTime.MinValue).ThenByDescending(o => NewsData.Int(o, "Id")), r));
+        }
+
+        // Nums=5: notices published by StartDate, newest first (S1 title, S2 text, I1 1 = article I2); MainView posts each Id once.
+        IEnumerable<JsonObject> Notices(HttpRequest r)
+        {
+            var rows = data.Rows("notices").Where(o => InDates(o, "S3", r));
+            return Page(rows.OrderByDescending(o => NewsData.Date(o, "S3") ?? DateTime.MinValue).ThenByDescending(o => NewsData.Int(o, "Id")), r);
         }
 
         // ---- posts and TV channels ----
