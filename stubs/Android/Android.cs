@@ -1,7 +1,6 @@
 // Stand-in for Mono.Android (Android.*, Java.*), which no registry or host here serves: only the members this app calls; the phone (stubs/Device) plays the system.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using Android.Content;
 using Android.OS;
@@ -17,7 +16,6 @@ namespace Android.App
         public string Icon { get; set; }
         public bool NoHistory { get; set; }
         public string Theme { get; set; }
-        public Android.Content.PM.LaunchMode LaunchMode { get; set; }
         public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
     }
 
@@ -32,13 +30,9 @@ namespace Android.App
         public string PackageName => "com.selmelio.app";
         public bool IsFinishing { get; private set; }
 
-        // The intent that started the activity (an empty one for the launcher).
-        public Intent Intent { get; set; } = new Intent();
-
-        public static Activity Launch(Type type, Bundle bundle = null, Intent intent = null)
+        public static Activity Launch(Type type, Bundle bundle = null)
         {
             var activity = (Activity)Activator.CreateInstance(type);
-            activity.Intent = intent ?? new Intent();
             Stack.Add(activity);
             activity.OnCreate(bundle);
             return activity;
@@ -46,25 +40,6 @@ namespace Android.App
 
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
-        }
-
-        // A single-top activity already on top gets a new intent here instead of a new instance.
-        protected virtual void OnNewIntent(Intent intent)
-        {
-        }
-
-        // Called by the phone when a notification's activity intent is opened: as Android starts an activity for an intent.
-        public static void Deliver(Intent intent)
-        {
-            var top = Stack.LastOrDefault();
-            var mode = intent.Component?.GetCustomAttribute<ActivityAttribute>()?.LaunchMode ?? Android.Content.PM.LaunchMode.Standard;
-            if (top != null && top.GetType() == intent.Component && mode != Android.Content.PM.LaunchMode.Standard)
-            {
-                top.Intent = intent;
-                top.OnNewIntent(intent);
-                return;
-            }
-            Launch(intent.Component, null, intent);
         }
 
         public void StartActivity(Type type)
@@ -116,150 +91,6 @@ namespace Android.App
         }
     }
 
-    // The context for code outside an activity (the top activity).
-    public class Application : Android.Content.Context
-    {
-        public static Android.Content.Context Context => Activity.Stack.LastOrDefault() ?? new Android.Content.Context();
-    }
-
-    public enum NotificationImportance
-    {
-        Low = 2,
-        Default = 3,
-        High = 4
-    }
-
-    public class NotificationChannel
-    {
-        public NotificationChannel(string id, string name, NotificationImportance importance)
-        {
-            Id = id;
-            Name = name;
-            Importance = importance;
-        }
-
-        public NotificationChannel(string id, Java.Lang.String name, NotificationImportance importance) : this(id, name?.ToString(), importance)
-        {
-        }
-
-        public string Id { get; }
-        public string Name { get; }
-        public NotificationImportance Importance { get; }
-        public string Description { get; set; }
-    }
-
-    // The notifications the app posted stay in Posted (oldest first) for the phone to list and open.
-    public class NotificationManager
-    {
-        public static readonly List<(int Id, Notification Notification)> Posted = new List<(int, Notification)>();
-        public static readonly List<NotificationChannel> Channels = new List<NotificationChannel>();
-
-        public void CreateNotificationChannel(NotificationChannel channel)
-        {
-            Channels.Add(channel);
-        }
-
-        public void Notify(int id, Notification notification)
-        {
-            lock (Posted)
-            {
-                Posted.Add((id, notification));
-            }
-        }
-
-        public void Cancel(int id)
-        {
-            lock (Posted)
-            {
-                Posted.RemoveAll(p => p.Id == id);
-            }
-        }
-    }
-
-    public class Notification
-    {
-        public string ChannelId { get; private set; }
-        public string Title { get; private set; }
-        public string Text { get; private set; }
-        public PendingIntent ContentIntent { get; private set; }
-        public bool AutoCancel { get; private set; }
-
-        public class Builder
-        {
-            readonly Notification notification = new Notification();
-
-            public Builder(Android.Content.Context context, string channelId)
-            {
-                notification.ChannelId = channelId;
-            }
-
-            public Builder SetContentTitle(string title)
-            {
-                notification.Title = title;
-                return this;
-            }
-
-            public Builder SetContentText(string text)
-            {
-                notification.Text = text;
-                return this;
-            }
-
-            public Builder SetContentIntent(PendingIntent intent)
-            {
-                notification.ContentIntent = intent;
-                return this;
-            }
-
-            public Builder SetAutoCancel(bool autoCancel)
-            {
-                notification.AutoCancel = autoCancel;
-                return this;
-            }
-
-            public Builder SetSmallIcon(int icon)
-            {
-                return this;
-            }
-
-            public Builder SetPriority(int priority)
-            {
-                return this;
-            }
-
-            public Notification Build()
-            {
-                return notification;
-            }
-        }
-    }
-
-    [Flags]
-    public enum PendingIntentFlags
-    {
-        OneShot = 1073741824,
-        CancelCurrent = 268435456,
-        UpdateCurrent = 134217728,
-        Immutable = 67108864
-    }
-
-    // An intent the system sends later for the app: it starts an activity or reaches a broadcast receiver.
-    public class PendingIntent
-    {
-        public Android.Content.Intent Intent { get; private set; }
-        public bool IsBroadcast { get; private set; }
-
-        public static PendingIntent GetActivity(Android.Content.Context context, int requestCode, Android.Content.Intent intent, PendingIntentFlags flags)
-        {
-            return new PendingIntent { Intent = intent };
-        }
-
-        public static PendingIntent GetBroadcast(Android.Content.Context context, int requestCode, Android.Content.Intent intent, PendingIntentFlags flags)
-        {
-            return new PendingIntent { Intent = intent, IsBroadcast = true };
-        }
-    }
-
     public enum Result
     {
         Canceled = 0,
@@ -292,26 +123,6 @@ namespace Android.Content
 {
     public class Context
     {
-        public const string NotificationService = "notification";
-
-        static readonly Android.App.NotificationManager notifications = new Android.App.NotificationManager();
-
-        // Only the notification manager is served.
-        public object GetSystemService(string name)
-        {
-            return name == NotificationService ? notifications : null;
-        }
-    }
-
-    public abstract class BroadcastReceiver : Context
-    {
-        public abstract void OnReceive(Context context, Intent intent);
-    }
-
-    public sealed class BroadcastReceiverAttribute : Attribute
-    {
-        public bool Enabled { get; set; }
-        public bool Exported { get; set; }
     }
 
     // Reads what a content Uri names; the phone's picks are files, given as file:// Uris.
@@ -343,28 +154,6 @@ namespace Android.Content
         public Intent(string action)
         {
             Action = action;
-        }
-
-        // An explicit intent for one of the app's activities or receivers.
-        public Intent(Context context, Type type)
-        {
-            Component = type;
-        }
-
-        public Type Component { get; private set; }
-        // The extras, or null when none was put.
-        public Android.OS.Bundle Extras { get; private set; }
-
-        public Intent PutExtra(string name, string value)
-        {
-            Extras ??= new Android.OS.Bundle();
-            Extras.PutString(name, value);
-            return this;
-        }
-
-        public string GetStringExtra(string name)
-        {
-            return Extras?.GetString(name);
         }
 
         public string Action { get; private set; }
@@ -409,14 +198,6 @@ namespace Android.Content
 
 namespace Android.Content.PM
 {
-    public enum LaunchMode
-    {
-        Standard = 0,
-        SingleTop = 1,
-        SingleTask = 2,
-        SingleInstance = 3
-    }
-
     [Flags]
     public enum ConfigChanges
     {
@@ -437,22 +218,6 @@ namespace Android.OS
 {
     public class Bundle
     {
-        readonly System.Collections.Generic.Dictionary<string, string> values = new System.Collections.Generic.Dictionary<string, string>();
-
-        public void PutString(string key, string value)
-        {
-            values[key] = value;
-        }
-
-        public string GetString(string key)
-        {
-            return values.TryGetValue(key, out var value) ? value : null;
-        }
-
-        public bool ContainsKey(string key)
-        {
-            return values.ContainsKey(key);
-        }
     }
 
     public enum BuildVersionCodes
@@ -651,92 +416,6 @@ namespace Plugin.CurrentActivity
         public void Init(Android.App.Activity activity, Bundle bundle)
         {
             Activity = activity;
-        }
-    }
-}
-
-namespace Java.Lang
-{
-    public class String
-    {
-        readonly string text;
-
-        public String(string text)
-        {
-            this.text = text;
-        }
-
-        public override string ToString() => text;
-    }
-}
-
-namespace AndroidX.Core.App
-{
-    public static class NotificationCompat
-    {
-        public const int PriorityDefault = 0;
-        public const int PriorityHigh = 1;
-
-        // The same notification as Android.App.Notification.Builder makes.
-        public class Builder
-        {
-            readonly Android.App.Notification.Builder builder;
-
-            public Builder(Android.Content.Context context, string channelId)
-            {
-                builder = new Android.App.Notification.Builder(context, channelId);
-            }
-
-            public Builder SetContentTitle(string title)
-            {
-                builder.SetContentTitle(title);
-                return this;
-            }
-
-            public Builder SetContentText(string text)
-            {
-                builder.SetContentText(text);
-                return this;
-            }
-
-            public Builder SetContentIntent(Android.App.PendingIntent intent)
-            {
-                builder.SetContentIntent(intent);
-                return this;
-            }
-
-            public Builder SetAutoCancel(bool autoCancel)
-            {
-                builder.SetAutoCancel(autoCancel);
-                return this;
-            }
-
-            public Builder SetSmallIcon(int icon)
-            {
-                return this;
-            }
-
-            public Builder SetPriority(int priority)
-            {
-                return this;
-            }
-
-            public Android.App.Notification Build()
-            {
-                return builder.Build();
-            }
-        }
-    }
-}
-
-namespace Android
-{
-    // The system's own resources (icons for notifications).
-    public static class Resource
-    {
-        public static class Drawable
-        {
-            public const int IcDialogInfo = 17301659;
         }
     }
 }

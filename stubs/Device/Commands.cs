@@ -4,17 +4,16 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
-using Android.App;
-using Android.Content;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Application = Xamarin.Forms.Application;
 
 namespace Device
 {
     public sealed partial class Phone
     {
+        static readonly string[] Later = { "notification" };
+
         void Execute(string command)
         {
             var parts = command.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -74,9 +73,6 @@ namespace Device
                 case "file":
                     GiveFile(rest);
                     break;
-                case "notification":
-                    OpenNotification(rest);
-                    break;
                 case "network":
                     Network(rest);
                     break;
@@ -92,19 +88,13 @@ namespace Device
                 case "quit":
                     break;
                 default:
-                    Say("! unknown command: " + verb);
+                    Say(Later.Contains(verb) ? "! " + verb + ": not supported yet" : "! unknown command: " + verb);
                     break;
             }
         }
 
         void Tap(string target)
         {
-            var toolbarItem = Toolbar().FirstOrDefault(t => t.StyleId == target || t.Text == target);
-            if (toolbarItem != null)
-            {
-                toolbarItem.SendClicked();
-                return;
-            }
             var element = FindByName(target) ?? FindByText(target);
             if (element == null)
             {
@@ -507,35 +497,6 @@ namespace Device
             }
         }
 
-        // Opens the N-th posted notification (numbered as listed): its intent goes to the activity or broadcast receiver it names.
-        void OpenNotification(string rest)
-        {
-            Notification notification;
-            lock (NotificationManager.Posted)
-            {
-                if (!int.TryParse(rest, out int n) || n < 0 || n >= NotificationManager.Posted.Count)
-                {
-                    Say("! no notification " + rest + " (" + NotificationManager.Posted.Count + " posted)");
-                    return;
-                }
-                notification = NotificationManager.Posted[n].Notification;
-            }
-            var intent = notification.ContentIntent?.Intent;
-            if (intent?.Component == null)
-            {
-                Say("(the notification opens nothing)");
-                return;
-            }
-            if (notification.ContentIntent.IsBroadcast)
-            {
-                ((BroadcastReceiver)Activator.CreateInstance(intent.Component)).OnReceive(Android.App.Application.Context, intent);
-            }
-            else
-            {
-                Activity.Deliver(intent);
-            }
-        }
-
         void Network(string state)
         {
             if (state == "on" || state == "off")
@@ -577,25 +538,6 @@ namespace Device
             {
                 yield return e;
             }
-        }
-
-        // The visible page's toolbar items: on its nav bar, so none while the nav bar is hidden.
-        IReadOnlyList<ToolbarItem> Toolbar()
-        {
-            Page leaf;
-            try
-            {
-                leaf = Application?.MainPage == null ? null : PageTree.VisiblePage();
-            }
-            catch
-            {
-                leaf = null;
-            }
-            if (leaf == null || !Shell.GetNavBarIsVisible(leaf) || !NavigationPage.GetHasNavigationBar(leaf))
-            {
-                return new ToolbarItem[0];
-            }
-            return leaf.ToolbarItems.ToList();
         }
 
         Element FindByName(string name)
@@ -665,19 +607,11 @@ namespace Device
                     }
                     box.IsChecked = !box.IsChecked;
                     break;
-                case Switch toggle:
-                    if (!toggle.IsEnabled)
-                    {
-                        Say("! " + name + " is disabled");
-                        return;
-                    }
-                    toggle.IsToggled = !toggle.IsToggled;
-                    break;
                 case null:
                     Say("! no element " + name);
                     break;
                 default:
-                    Say("! " + name + " is not a check box or switch");
+                    Say("! " + name + " is not a check box");
                     break;
             }
         }

@@ -12,7 +12,6 @@ using Plugin.CurrentActivity;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Application = Xamarin.Forms.Application;
 
 namespace Device
 {
@@ -34,7 +33,6 @@ namespace Device
         int speechSeen;
         int wechatSeen;
         int warningsSeen;
-        int notificationsSeen;
         Assembly launcherAssembly;
 
         public Phone(string dataDir = null, bool offline = false)
@@ -49,11 +47,6 @@ namespace Device
             Activity.Stack.Clear();
             Activity.Sent.Clear();
             Activity.Waiting.Clear();
-            lock (NotificationManager.Posted)
-            {
-                NotificationManager.Posted.Clear();
-            }
-            NotificationManager.Channels.Clear();
             MediaPicker.Reset();
             Toast.Shown.Clear();
             lock (Share.Requests)

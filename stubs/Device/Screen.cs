@@ -11,7 +11,6 @@ using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Application = Xamarin.Forms.Application;
 
 namespace Device
 {
@@ -68,14 +67,6 @@ namespace Device
                 for (; wechatSeen < WXAPIFactory.Requests.Count; wechatSeen++)
                 {
                     sb.AppendLine("wechat: " + WXAPIFactory.Requests[wechatSeen]);
-                }
-            }
-            lock (NotificationManager.Posted)
-            {
-                for (; notificationsSeen < NotificationManager.Posted.Count; notificationsSeen++)
-                {
-                    var posted = NotificationManager.Posted[notificationsSeen].Notification;
-                    sb.AppendLine("notification " + notificationsSeen + ": " + OneLine(posted.Title) + " | " + OneLine(posted.Text));
                 }
             }
             for (; sentSeen < Activity.Sent.Count; sentSeen++)
@@ -144,11 +135,6 @@ namespace Device
                 header += " (back)";
             }
             sb.AppendLine(header);
-            var toolbar = Toolbar();
-            if (toolbar.Count > 0)
-            {
-                sb.AppendLine("toolbar: " + string.Join(" ", toolbar.Select(t => "[" + OneLine(t.Text) + "]" + (string.IsNullOrEmpty(t.StyleId) ? "" : " #" + t.StyleId))));
-            }
             var shell = chain.OfType<Shell>().FirstOrDefault();
             if (tabError != null)
             {
@@ -310,8 +296,6 @@ namespace Device
                         + "> choices: " + string.Join(" | ", picker.Items.Select((c, i) => i + " " + OneLine(c)));
                 case CheckBox box:
                     return box.IsChecked ? "[x]" : "[ ]";
-                case Switch toggle:
-                    return toggle.IsToggled ? "(switch on)" : "(switch off)";
                 case SearchBar search:
                     return "<search " + (named ? search.StyleId : "") + ": " + EntryText(search.Text, search.Placeholder, false) + ">";
                 case Image image:
@@ -325,8 +309,7 @@ namespace Device
                 case CarouselView carousel:
                     return "carousel: " + Count(carousel.ItemsSource) + " items, position " + carousel.Position;
                 case ItemsView list:
-                    return "list: " + list.Items.Count + " items" + (list.GroupHeaders.Count > 0 ? " in " + list.GroupHeaders.Count + " groups" : "")
-                        + (list is CollectionView collection && collection.ScrolledTo >= 0 ? ", scrolled to " + collection.ScrolledTo : "");
+                    return "list: " + list.Items.Count + " items" + (list.GroupHeaders.Count > 0 ? " in " + list.GroupHeaders.Count + " groups" : "");
                 case IndicatorView dots:
                     return "dots: " + dots.Position + " of " + dots.Count;
             }

@@ -56,11 +56,3 @@ namespace FFImageLoading.Transformations
     {
     }
 }
-
-namespace FFImageLoading.Extensions
-{
-    // Imported by MainView, which calls nothing in it: an internal type keeps the namespace in being.
-    internal static class Unused
-    {
-    }
-}

@@ -51,15 +51,6 @@ namespace NewsServer
         // Gets one line per request and the server's notices (SMS codes, ...); null is silent.
         public static Action<string> Log;
 
-        // The server started last (tests run one in-process).
-        static NewsRoutes current;
-
-        // The last SMS code sent to the phone by YZMRequest (kept in the data's "sms" table), or null; for tests.
-        public static string LastSmsCode(string phone)
-        {
-            return current?.LastSmsCode(phone);
-        }
-
         public static async Task<WebApplication> StartAsync(string dataDir)
         {
             Directory.CreateDirectory(dataDir);
@@ -68,7 +59,6 @@ namespace NewsServer
             Trust(cert);
             NewsData data = NewsData.Open(dataDir);
             NewsRoutes routes = new NewsRoutes(data);
-            current = routes;
 
             WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = Path.GetFullPath(dataDir) });
             builder.Logging.ClearProviders();

@@ -36,9 +36,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty LineBreakModeProperty = BindableProperty.Create(nameof(LineBreakMode), typeof(LineBreakMode), typeof(Label), LineBreakMode.WordWrap);
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Label), TextAlignment.Start);
 
-        public TextAlignment VerticalTextAlignment { get; set; }
-        public Thickness Padding { get; set; }
-
         public TextAlignment HorizontalTextAlignment
         {
             get { return (TextAlignment)GetValue(HorizontalTextAlignmentProperty); }
@@ -109,15 +106,6 @@ namespace Xamarin.Forms
     public class Button : View
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(Button), null);
-        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(System.Windows.Input.ICommand), typeof(Button), null);
-
-        // Run after Clicked when it can execute.
-        public System.Windows.Input.ICommand Command
-        {
-            get { return (System.Windows.Input.ICommand)GetValue(CommandProperty); }
-            set { SetValue(CommandProperty, value); }
-        }
-
         public static readonly BindableProperty TextColorProperty = TextElement.TextColorProperty;
         public static readonly BindableProperty FontSizeProperty = TextElement.FontSizeProperty;
         public static readonly BindableProperty FontFamilyProperty = TextElement.FontFamilyProperty;
@@ -187,10 +175,6 @@ namespace Xamarin.Forms
         public void SendClicked()
         {
             Clicked?.Invoke(this, EventArgs.Empty);
-            if (Command != null && Command.CanExecute(null))
-            {
-                Command.Execute(null);
-            }
         }
     }
 
@@ -417,8 +401,6 @@ namespace Xamarin.Forms
     // across the groups, and each group gets a header view from GroupHeaderTemplate (BindingContext = the group).
     public class ItemsView : View
     {
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
-
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(ItemsView), null,
             propertyChanged: (b, o, n) => ((ItemsView)b).OnItemsSourceChanged((IEnumerable)o, (IEnumerable)n));
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ItemsView), null,
@@ -659,12 +641,6 @@ namespace Xamarin.Forms
 
     public class CarouselView : ItemsView
     {
-        // Scrolling to an item makes it the current one at once (no animation).
-        public void ScrollTo(int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
-        {
-            Position = index;
-        }
-
         public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(int), typeof(CarouselView), 0, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((CarouselView)b).OnPositionChanged((int)o, (int)n));
         public static readonly BindableProperty CurrentItemProperty = BindableProperty.Create(nameof(CurrentItem), typeof(object), typeof(CarouselView), null, BindingMode.TwoWay,
@@ -878,8 +854,6 @@ namespace Xamarin.Forms
 
     public class Entry : InputView
     {
-        public int CursorPosition { get; set; }
-
         public static readonly BindableProperty FontSizeProperty = TextElement.FontSizeProperty;
         public static readonly BindableProperty FontFamilyProperty = TextElement.FontFamilyProperty;
         public static readonly BindableProperty FontAttributesProperty = TextElement.FontAttributesProperty;
@@ -970,67 +944,5 @@ namespace Xamarin.Forms
         {
             SearchButtonPressed?.Invoke(this, EventArgs.Empty);
         }
-    }
-
-    // A command from actions (LoginViewModel's).
-    public sealed class Command : System.Windows.Input.ICommand
-    {
-        readonly Action<object> execute;
-
-        public Command(Action execute)
-        {
-            this.execute = p => execute();
-        }
-
-        public Command(Action<object> execute)
-        {
-            this.execute = execute;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add
-            {
-            }
-            remove
-            {
-            }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
-        {
-            execute(parameter);
-        }
-    }
-
-    // Brushes are held, never drawn (PrivateArea's header gradient).
-    public abstract class Brush : BindableObject
-    {
-    }
-
-    [ContentProperty("GradientStops")]
-    public sealed class LinearGradientBrush : Brush
-    {
-        public Point StartPoint { get; set; }
-        public Point EndPoint { get; set; } = new Point(1, 0);
-        public IList<GradientStop> GradientStops { get; } = new List<GradientStop>();
-    }
-
-    public sealed class GradientStop : Element
-    {
-        public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(GradientStop), Color.Default);
-
-        public Color Color
-        {
-            get { return (Color)GetValue(ColorProperty); }
-            set { SetValue(ColorProperty, value); }
-        }
-
-        public float Offset { get; set; }
     }
 }

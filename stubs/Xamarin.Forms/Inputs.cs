@@ -143,21 +143,6 @@ namespace Xamarin.Forms
         }
     }
 
-    // An on/off switch (the phone's check NAME toggles it).
-    public class Switch : View
-    {
-        public static readonly BindableProperty IsToggledProperty = BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(Switch), false, BindingMode.TwoWay);
-
-        public bool IsToggled
-        {
-            get { return (bool)GetValue(IsToggledProperty); }
-            set { SetValue(IsToggledProperty, value); }
-        }
-
-        public Color OnColor { get; set; }
-        public Color ThumbColor { get; set; }
-    }
-
     // A list row's context action (menu LIST INDEX TEXT).
     public class MenuItem : Element
     {

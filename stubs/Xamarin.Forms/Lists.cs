@@ -260,14 +260,6 @@ namespace Xamarin.Forms
 
     public class CollectionView : ItemsView
     {
-        // For the phone: the item index last scrolled to (-1: none); the screen shows it.
-        public int ScrolledTo { get; private set; } = -1;
-
-        public void ScrollTo(int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
-        {
-            ScrolledTo = index;
-        }
-
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(CollectionView), null, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((CollectionView)b).OnSelectedItemChanged(o, n));
         public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(SelectionMode), typeof(CollectionView), SelectionMode.None);

@@ -40,7 +40,7 @@ namespace SelmeLio.Tests
                 string page = new HttpClient().GetStringAsync(url).Result;
                 Assert.Contains("辽河老街冰雪嘉年华本周六开幕", page);
 
-                Assert.DoesNotContain("NewsDetail", phone.Do("swipe right"));
+                Assert.Contains("page: AppShell \"", phone.Do("swipe right"));
             }
             using (var phone = Started())
             {

@@ -185,17 +185,6 @@ namespace SelmeLio.Services
             return new byte[0];
         }
 
-        //读出一个本地文件（上传头像）；失败时为空
-        public static byte[] File_To_Byte(string path)
-        {
-            try
-            {
-                return File.ReadAllBytes(path);
-            }
-            catch { }
-            return new byte[0];
-        }
-
         //系统分享面板分享一个链接
         public async Task ShareUri(string uri)
         {

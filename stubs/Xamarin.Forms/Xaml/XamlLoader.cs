@@ -250,11 +250,6 @@ namespace Xamarin.Forms.Xaml
             {
                 return new FontTypeConverter().ConvertFromInvariantString(t);
             }
-            if (type == typeof(Point))
-            {
-                var n = Numbers(t);
-                return n.Length == 2 ? new Point(n[0], n[1]) : throw new FormatException("Cannot convert \"" + t + "\" to Point");
-            }
             if (type == typeof(Uri))
             {
                 return new Uri(t, UriKind.RelativeOrAbsolute);

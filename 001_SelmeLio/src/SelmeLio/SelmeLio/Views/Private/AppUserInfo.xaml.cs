@@ -4,7 +4,6 @@ using Xamarin.CommunityToolkit.ObjectModel;
 using SelmeLio.Models;
 using SelmeLio.Services;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -19,7 +18,7 @@ namespace SelmeLio.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AppUserInfo : ContentPage
     {
-        private static string txfile = "";
+        static string txfile;
         RestService restService = new RestService();
 
         public AppUserInfo()

@@ -1,4 +1,5 @@
 using FFImageLoading.Extensions;
+using FontAwesome;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -228,7 +229,27 @@ namespace SelmeLio.Views
             {
                 if (TopTJNewss.Count(o => o.Id == one.Id) == 0 && nums < SubNums)
                 {
-                    if (turn >= sp)
+
+                    if (turn < sp)
+                    {
+                        OutJson outJson1 = new OutJson();
+                        Tools.PCopy(one, outJson1);
+                        outJson1.S1 = outJson1.S1.Length > 32 ? outJson1.S1.Substring(0, 32) + "..." : outJson1.S1;
+                        if (outJson1.S4 == null)
+                        {
+                            outJson1.S4 = "Logo0.png";
+                        }
+                        else if (outJson1.S4.Substring(0, 4) != "http")
+                        {
+                            outJson1.S4 = "https://www.newsportal.example/melretro/" + outJson1.S4;
+                        }
+                        outJson1.S10 = outJson1.I6.ToString();
+                        
+                        TopTJNewss.Add(outJson1);
+                        nums++;
+                        turn++;
+                    }
+                    else
                     {
                         turn = 0;
                         if (adnums < App.AdList.Count)
@@ -250,22 +271,6 @@ namespace SelmeLio.Views
                             adnums++;
                         }
                     }
-                    OutJson outJson2 = new OutJson();
-                    Tools.PCopy(one, outJson2);
-                    outJson2.S1 = outJson2.S1.Length > 32 ? outJson2.S1.Substring(0, 32) + "..." : outJson2.S1;
-                    if (outJson2.S4 == null)
-                    {
-                        outJson2.S4 = "Logo0.png";
-                    }
-                    else if (outJson2.S4.Substring(0, 4) != "http")
-                    {
-                        outJson2.S4 = "https://www.newsportal.example/melretro/" + outJson2.S4;
-                    }
-                    outJson2.S10 = outJson2.I6.ToString();
-                    
-                    TopTJNewss.Add(outJson2);
-                    nums++;
-                    turn++;
                 }
             }
             Gtop.RowDefinitions[3].Height=TopTJNewss.Count * samp2.RowHeight;
@@ -283,9 +288,6 @@ namespace SelmeLio.Views
                 TopImgNews.Clear();
                 TopTJNewss.Clear();
                 depnums = 0;
-                turn = 0;
-                adnums = 0;
-                sp = 10000;
             }
             else
             {
@@ -364,7 +366,26 @@ namespace SelmeLio.Views
                 {
                     sp = App.AdList[0].I5;
                 }
-                if (turn >= sp)
+                if (turn < sp)
+                {
+                    OutJson outJson1 = new OutJson();
+                    Tools.PCopy(one, outJson1);
+                    outJson1.S1 = outJson1.S1.Length > 32 ? outJson1.S1.Substring(0, 32) + "..." : outJson1.S1;
+                    if (outJson1.S4 == null || outJson1.S4=="")
+                    {
+                        outJson1.S4 = "Logo0.png";
+                    }
+                    else if (outJson1.S4.Substring(0,4) != "http")
+                    {
+                        outJson1.S4 = "https://www.newsportal.example/melretro/" + outJson1.S4;
+                    }
+                    outJson1.S10 = outJson1.I6.ToString();
+                    TopTJNewss.Add(outJson1);
+
+                    turn++;
+
+                }
+                else
                 {
                     if (App.AdList.Count > 0)
                     {
@@ -390,21 +411,7 @@ namespace SelmeLio.Views
                         adnums++;
                     }
                 }
-                OutJson outJson2 = new OutJson();
-                Tools.PCopy(one, outJson2);
-                outJson2.S1 = outJson2.S1.Length > 32 ? outJson2.S1.Substring(0, 32) + "..." : outJson2.S1;
-                if (outJson2.S4 == null || outJson2.S4 == "")
-                {
-                    outJson2.S4 = "Logo0.png";
-                }
-                else if (outJson2.S4.Substring(0, 4) != "http")
-                {
-                    outJson2.S4 = "https://www.newsportal.example/melretro/" + outJson2.S4;
-                }
-                outJson2.S10 = outJson2.I6.ToString();
-                TopTJNewss.Add(outJson2);
 
-                turn++;
             }
             
             

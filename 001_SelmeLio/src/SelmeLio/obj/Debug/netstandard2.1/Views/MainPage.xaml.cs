@@ -13,8 +13,8 @@ namespace SelmeLio.Views
     {
         public ObservableCollection<InnerJson2> Titles { get; private set; }
         RestService restService = new RestService();
+        private int _id;
         public int raId;
-        MainView mainView;
         public MainPage()
         {
             InitializeComponent();
@@ -23,6 +23,7 @@ namespace SelmeLio.Views
             this.LabTop2.Text = weather.temperature + "℃";
             Titles = new ObservableCollection<InnerJson2>();
             runfuncAsync(0);
+            this.MainViewF.Content = new MainView(this);
         }
         public void runfuncAsync(int Id)
         {
@@ -44,11 +45,7 @@ namespace SelmeLio.Views
                     one0.Chk = true;
                     try
                     {
-                        if (mainView == null)
-                        {
-                            mainView = new MainView(this);
-                        }
-                        MainViewF.Content = mainView;
+                        MainViewF.Content = new MainView(this);
                     }
                     catch { }
                 }
@@ -81,7 +78,7 @@ namespace SelmeLio.Views
                         {
 
 
-                            this.MenuSc.ScrollTo(i + 1, -1, ScrollToPosition.MakeVisible, true);
+                            this.MenuSc.ScrollTo(i, -1, ScrollToPosition.MakeVisible, true);
                             if (Id == 47)
                             {
 
@@ -152,6 +149,10 @@ namespace SelmeLio.Views
                     if (NewId != preId)
                     {
                         runfuncAsync(NewId);
+                        if (App.FuncList.Count(o => o.LabNew3 == NewId.ToString()) == 0)
+                            Running(NewId);
+                        else
+                            Running1(NewId);
                     }
 
 
@@ -182,7 +183,7 @@ namespace SelmeLio.Views
             if (keword != "")
             {
 
-                this.MainViewF.Content = new SeearxchNews(raId, keword);
+                this.MainViewF.Content = new SeearxchNews(_id, keword);
             }
         }
 
@@ -195,6 +196,7 @@ namespace SelmeLio.Views
         {
             var sl = sender as StackLayout;
             var Id = int.Parse(sl.ClassId);
+            _id = Id;
             Device.BeginInvokeOnMainThread(() => runfuncAsync(Id));
 
         }
