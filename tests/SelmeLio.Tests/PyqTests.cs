@@ -170,7 +170,7 @@ namespace SelmeLio.Tests
                 phone.Do("file " + Photo("sunrise.png"));
                 phone.Do("tap 选取图片");
                 phone.Do("answer 图片选择");
-                phone.Do("file " + Photo("beach.png"));
+                screen = phone.Do("file " + Photo("beach.png"));
                 Assert.Equal(2, phone.Run(() => PageTree.VisiblePage().FindByName<CollectionView>("sampUn").ItemsSource.Cast<object>().Count()));
 
                 Assert.Contains("更新成功！", phone.Do("tap 发布"));
