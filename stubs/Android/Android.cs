@@ -57,44 +57,11 @@ namespace Android.App
             Sent.Add(intent);
         }
 
-        // Activities started for a result that have not answered yet (the gallery's picker), oldest first; the phone answers them.
-        public static readonly List<(Activity Caller, int RequestCode, Intent Intent)> Waiting = new List<(Activity, int, Intent)>();
-
-        public ContentResolver ContentResolver { get; } = new ContentResolver();
-
-        public void StartActivityForResult(Intent intent, int requestCode)
-        {
-            Waiting.Add((this, requestCode, intent));
-        }
-
-        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
-        {
-        }
-
-        // Called by the phone: the started activity finished with this result (the oldest waiting one; false if none waits).
-        public static bool SendResult(Result resultCode, Intent data)
-        {
-            if (Waiting.Count == 0)
-            {
-                return false;
-            }
-            var waiting = Waiting[0];
-            Waiting.RemoveAt(0);
-            waiting.Caller.OnActivityResult(waiting.RequestCode, resultCode, data);
-            return true;
-        }
-
         public virtual void Finish()
         {
             IsFinishing = true;
             Stack.Remove(this);
         }
-    }
-
-    public enum Result
-    {
-        Canceled = 0,
-        Ok = -1
     }
 
     public enum ProgressDialogStyle
@@ -125,15 +92,6 @@ namespace Android.Content
     {
     }
 
-    // Reads what a content Uri names; the phone's picks are files, given as file:// Uris.
-    public class ContentResolver
-    {
-        public System.IO.Stream OpenInputStream(Android.Net.Uri uri)
-        {
-            return System.IO.File.OpenRead(new System.Uri(uri.ToString()).LocalPath);
-        }
-    }
-
     [Flags]
     public enum ActivityFlags
     {
@@ -144,42 +102,16 @@ namespace Android.Content
     public class Intent
     {
         public const string ActionView = "android.intent.action.VIEW";
-        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
-        public const string ActionChooser = "android.intent.action.CHOOSER";
-
-        public Intent()
-        {
-        }
 
         public Intent(string action)
         {
             Action = action;
         }
 
-        public string Action { get; private set; }
+        public string Action { get; }
         public ActivityFlags Flags { get; private set; }
         public Android.Net.Uri Data { get; private set; }
         public string Type { get; private set; }
-        // A chooser's title and the intent it offers (CreateChooser).
-        public string Title { get; private set; }
-        public Intent Target { get; private set; }
-
-        public static Intent CreateChooser(Intent target, string title)
-        {
-            return new Intent(ActionChooser) { Target = target, Title = title };
-        }
-
-        public Intent SetAction(string action)
-        {
-            Action = action;
-            return this;
-        }
-
-        public Intent SetType(string type)
-        {
-            Type = type;
-            return this;
-        }
 
         public Intent SetFlags(ActivityFlags flags)
         {

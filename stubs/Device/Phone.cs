@@ -46,8 +46,6 @@ namespace Device
             Connectivity.NetworkAccess = offline ? NetworkAccess.None : NetworkAccess.Internet;
             Activity.Stack.Clear();
             Activity.Sent.Clear();
-            Activity.Waiting.Clear();
-            MediaPicker.Reset();
             Toast.Shown.Clear();
             lock (Share.Requests)
             {

@@ -48,11 +48,3 @@ namespace FFImageLoading.Svg.Forms
     {
     }
 }
-
-namespace FFImageLoading.Transformations
-{
-    // Imported by the 活动秀 page (App/Views/PYQ, Views/PYQ), which calls nothing in it: an internal type keeps the namespace in being.
-    static class Imported
-    {
-    }
-}

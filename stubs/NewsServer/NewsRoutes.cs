@@ -33,11 +33,6 @@ namespace NewsServer
             [".mp3"] = (new byte[0], "audio/mpeg"),
         };
 
-        static readonly Dictionary<string, string> Types = new Dictionary<string, string>
-        {
-            [".png"] = "image/png", [".jpg"] = "image/jpeg", [".jpeg"] = "image/jpeg", [".gif"] = "image/gif", [".mp4"] = "video/mp4", [".mp3"] = "audio/mpeg",
-        };
-
         readonly NewsData data;
         readonly Dictionary<string, Func<HttpRequest, IResult>> routes;
         readonly Dictionary<int, Func<HttpRequest, IEnumerable<JsonObject>>> outer;
@@ -55,12 +50,6 @@ namespace NewsServer
                 ["Sys/First/BDBPages"] = BDBPages,
                 ["Sys/First/GetNewsResult"] = GetNewsResult,
                 ["NewsPolitics/NewsMsgs/FuncApp"] = FuncApp,
-                ["Sys/First/ClientNewsInfo"] = ClientNewsInfo,
-                ["Sys/First/ZBNewsPages"] = r => PostPage(Q(r, "Id")),
-                ["Sys/First/GetVideoResult"] = GetVideoResult,
-                ["NewsPolitics/NewsMsgs/VideoFuncApp"] = VideoFuncApp,
-                ["Sys/First/DSOnline"] = r => PlayerPage(Q(r, "Id"), false),
-                ["Sys/First/DSOnlineNew"] = r => PlayerPage(Q(r, "Id"), true),
                 ["Sys/First/NewsPages"] = r => ArticlePage(Q(r, "Id")),
                 ["Sys/First/NewsPages1"] = r => ArticlePage(DesId(r.Query["pw"].ToString())),
                 ["Sys/First/ActionPages"] = r => RowPage("actions", Q(r, "Id"), o => NewsData.Str(o, "_Html")),
@@ -73,9 +62,7 @@ namespace NewsServer
                 [3] = News,
                 [7] = r => data.Rows("zh").OrderBy(o => NewsData.Int(o, "I1")).ThenBy(o => NewsData.Int(o, "I4")).ThenBy(o => NewsData.Int(o, "Id")),
                 [8] = ZhItems,
-                [9] = Videos,
                 [14] = Bdb,
-                [17] = r => data.Rows("tv").OrderBy(o => NewsData.Int(o, "I4")).ThenBy(o => NewsData.Int(o, "Id")),
                 [18] = PicNews,
                 [22] = Pyq,
                 [26] = r => data.Rows("skin").Take(1),
@@ -94,12 +81,9 @@ namespace NewsServer
             }
             if (Media.TryGetValue(Path.GetExtension(parts[^1]).ToLowerInvariant(), out var media))
             {
-                string file = DataFile(parts);
-                return file != null ? Results.File(file, Types.GetValueOrDefault(Path.GetExtension(file).ToLowerInvariant(), media.Type)) : Results.Bytes(media.Body, media.Type);
+                return Results.Bytes(media.Body, media.Type);
             }
-            Match paper = Regex.Match(string.Join("/", parts), @"^ykrb/html/(\d{4}-\d{1,2})/(\d{1,2})/node_(\d+)\.htm$", RegexOptions.IgnoreCase);
-            Func<HttpRequest, IResult> handler = paper.Success ? r => NewspaperPage(paper.Groups[1].Value + "-" + paper.Groups[2].Value, int.Parse(paper.Groups[3].Value)) : null;
-            if (handler != null || routes.TryGetValue(string.Join("/", parts.Skip(1)), out handler) || routes.TryGetValue(string.Join("/", parts), out handler))
+            if (routes.TryGetValue(string.Join("/", parts.Skip(1)), out var handler) || routes.TryGetValue(string.Join("/", parts), out handler))
             {
                 lock (data.Lock)
                 {
@@ -158,36 +142,23 @@ namespace NewsServer
 
         // GET ...?Oid=user&NewsId=..&Func=0&StartDate&EndDate: the article (row 0), its related items (I10 == 1) in their stored order,
         // then its approved comments (I10 == 2), newest first.
-        // A post of the activity feed (BPNewsPage sends Func = D5 + 3, its CommNewsPage Func 0; post ids never meet article ids):
-        // the post (row 0) and its approved comments. Func >= 3 looks for a post first, otherwise for an article first.
         IResult GetNewsResult(HttpRequest r)
         {
-            int id = Q(r, "NewsId"), user = Q(r, "Oid");
-            bool postFirst = Q(r, "Func") >= 3;
-            JsonObject a = postFirst && Post(id) != null ? null : Article(id);
-            if (a != null)
-            {
-                var comments = Comments("comments", id).Where(o => InDates(o, "Time", r)).Select(CommentRow);
-                return Json(new[] { ArticleRow(a, user) }.Concat(Related(id)).Concat(comments));
-            }
-            JsonObject p = Post(id);
-            if (p == null)
+            int id = Q(r, "NewsId");
+            JsonObject a = Article(id);
+            if (a == null)
             {
                 return Json(new JsonObject[0]);
             }
-            return Json(new[] { PostDetailRow(p, user) }.Concat(Comments("postcomments", id).Where(o => InDates(o, "Time", r)).Select(CommentRow)));
+            var comments = Comments(id).Where(o => InDates(o, "Time", r)).Select(CommentRow);
+            return Json(new[] { ArticleRow(a, Q(r, "Oid")) }.Concat(Related(id)).Concat(comments));
         }
 
         // GET ...?Id=article&UserId=&Txt=&Func=2 favourite | 4 like | 5 comment&Ot=1 undo -> InnerJson; Id 0 is success.
         // Favourites and likes are rows of "marks" (one per user, article and Func); a comment waits with Approved 0 until approved in the data file.
-        // Func 11 comment | 23 favourite | 24 like act on a post of the activity feed (PostFuncApp).
         IResult FuncApp(HttpRequest r)
         {
             int id = Q(r, "Id"), user = Q(r, "UserId"), func = Q(r, "Func");
-            if (func == 11 || func == 23 || func == 24)
-            {
-                return PostFuncApp(r);
-            }
             if (Article(id) == null)
             {
                 return Answer(1, "新闻不存在");
@@ -196,154 +167,32 @@ namespace NewsServer
             {
                 return Answer(2, "请先登录");
             }
+            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
             if (func == 2 || func == 4)
             {
-                Toggle(user, id, func, Q(r, "Ot") == 1);
+                JsonArray marks = data.Table("marks");
+                JsonObject old = Marks(user, id, func).FirstOrDefault();
+                if (Q(r, "Ot") == 1 && old != null)
+                {
+                    marks.Remove(old);
+                }
+                else if (Q(r, "Ot") != 1 && old == null)
+                {
+                    marks.Add(new JsonObject { ["Id"] = data.NextId("marks"), ["UserId"] = user, ["NewsId"] = id, ["Func"] = func, ["Time"] = now });
+                }
                 data.Save();
                 return Answer(0, (Q(r, "Ot") == 1 ? "取消" : "") + (func == 2 ? "收藏" : "点赞"));
             }
-            return func == 5 ? AddComment("comments", id, user, r) : Answer(4, "未知操作");
-        }
-
-        // Txt as a comment of the item that waits with Approved 0 until approved in the data file (set "Approved": 1).
-        IResult AddComment(string table, int id, int user, HttpRequest r)
-        {
-            string txt = r.Query["Txt"].ToString().Trim();
-            if (txt == "")
+            if (func == 5)
             {
-                return Answer(3, "评论内容为空");
-            }
-            string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture);
-            data.Table(table).Add(new JsonObject { ["Id"] = data.NextId(table), ["NewsId"] = id, ["UserId"] = user, ["Txt"] = txt, ["Time"] = now, ["Approved"] = 0 });
-            data.Save();
-            return Answer(0, "评论成功,需审核后可见");
-        }
-
-        // FuncApp on a post (BPNewsPage, CommNewsPage): Func 11 comment (Txt), 23 favourite, 24 like; Ot=1 undoes. I11/I10 keep the counts.
-        IResult PostFuncApp(HttpRequest r)
-        {
-            int id = Q(r, "Id"), user = Q(r, "UserId"), func = Q(r, "Func");
-            JsonObject p = Post(id);
-            if (p == null)
-            {
-                return Answer(1, "内容不存在");
-            }
-            if (User(user) == null)
-            {
-                return Answer(2, "请先登录");
-            }
-            if (func == 11)
-            {
-                return AddComment("postcomments", id, user, r);
-            }
-            string count = func == 23 ? "I11" : "I10";
-            p[count] = Math.Max(0, NewsData.Int(p, count) + Toggle(user, id, func, Q(r, "Ot") == 1));
-            data.Save();
-            return Answer(0, (Q(r, "Ot") == 1 ? "取消" : "") + (func == 23 ? "收藏" : "点赞"));
-        }
-
-        // POST multipart/form-data from CommPage: "Id" the circle (58: the whole feed), "nc" the text, "oid" the user, files "excelfile" (up to 5 images).
-        // The post is shown at once, newest in its circle's feed and in the whole feed; the images go to DATA/Upload/pyq/. InnerJson: Id 1 is success.
-        IResult ClientNewsInfo(HttpRequest r)
-        {
-            if (!r.HasFormContentType)
-            {
-                return Answer(5, "请求格式错误");
-            }
-            int circle = int.TryParse(FormValue(r, "Id"), out int c) ? c : 0, userId = int.TryParse(FormValue(r, "oid"), out int u) ? u : 0;
-            string text = FormValue(r, "nc").Trim();
-            JsonObject user = User(userId);
-            if (user == null)
-            {
-                return Answer(2, "请先登录");
-            }
-            if (text.Length < 2)
-            {
-                return Answer(3, "请填写内容！");
-            }
-            var files = r.Form.Files.Where(f => f.Length > 0).ToList();
-            if (files.Count > 5)
-            {
-                return Answer(4, "图片不能超过5张！");
-            }
-            if (files.Any(f => f.Length > 20 * 1024 * 1024))
-            {
-                return Answer(4, "图片不能超过20MB！");
-            }
-            int id = Math.Max(1001, data.NextId("posts"));
-            var images = new JsonArray();
-            Directory.CreateDirectory(Path.Combine(data.Dir, "Upload", "pyq"));
-            for (int i = 0; i < files.Count; i++)
-            {
-                string ext = Path.GetExtension(files[i].FileName ?? "").ToLowerInvariant();
-                string name = "Upload/pyq/" + id + "_" + (i + 1) + (Types.ContainsKey(ext) && ext != ".mp4" && ext != ".mp3" ? ext : ".jpg");
-                using (Stream to = File.Create(Path.Combine(data.Dir, name)), from = files[i].OpenReadStream())
+                string txt = r.Query["Txt"].ToString().Trim();
+                if (txt == "")
                 {
-                    from.CopyTo(to);
+                    return Answer(3, "评论内容为空");
                 }
-                images.Add(name);
-            }
-            JsonObject home = data.Rows("circles").FirstOrDefault(o => NewsData.Int(o, "Id") == circle);
-            DateTime now = DateTime.Now;
-            string nick = NewsData.Str(user, "S1");
-            data.Table("posts").Add(new JsonObject
-            {
-                ["Id"] = id, ["D6"] = 0, ["I4"] = 0, ["I10"] = 0, ["I11"] = 0, ["I12"] = 0, ["S1"] = text,
-                ["S2"] = now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture), ["S4"] = NewsData.Str(user, "S10") ?? "",
-                ["S6"] = now.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture), ["S7"] = home == null ? "活动秀" : NewsData.Str(home, "S1"),
-                ["S9"] = string.IsNullOrEmpty(nick) ? NewsData.Str(user, "S2") : nick, ["D5"] = 0, ["B6"] = true,
-                ["_Circle"] = circle, ["_User"] = userId, ["_Images"] = images,
-            });
-            data.Save();
-            NewsServerHost.Log?.Invoke("Post " + id + " in circle " + circle + " by user " + userId + " with " + images.Count + " image(s)");
-            return Answer(1, "发布成功");
-        }
-
-        // GET ...?Oid=user&NewsId=TV channel&Func=0&StartDate&EndDate (DSOnline): the channel (row 0: D4 liked by the user, D5 approved comments)
-        // and its approved comments (I10 == 2: S1 name, S2 text, S4 time), newest first.
-        IResult GetVideoResult(HttpRequest r)
-        {
-            int id = Q(r, "NewsId"), user = Q(r, "Oid");
-            JsonObject tv = Tv(id);
-            if (tv == null)
-            {
-                return Json(new JsonObject[0]);
-            }
-            JsonObject o = NewsData.Out(tv);
-            o["I10"] = 0;
-            o["D4"] = Marks(user, id, 21).Any() ? 1 : 0;
-            o["D5"] = Comments("videocomments", id).Count();
-            return Json(new[] { o }.Concat(Comments("videocomments", id).Where(c => InDates(c, "Time", r)).Select(CommentRow)));
-        }
-
-        // GET ...?Id=TV channel&UserId=&Txt=&Func=18 comment | 21 like (Ot=1 unlike) | 9 visit&Ot -> InnerJson; Id 0 is success.
-        IResult VideoFuncApp(HttpRequest r)
-        {
-            int id = Q(r, "Id"), user = Q(r, "UserId"), func = Q(r, "Func");
-            JsonObject tv = Tv(id);
-            if (tv == null)
-            {
-                return Answer(1, "频道不存在");
-            }
-            if (func == 9)
-            {
-                tv["I6"] = NewsData.Int(tv, "I6") + 1;
+                data.Table("comments").Add(new JsonObject { ["Id"] = data.NextId("comments"), ["NewsId"] = id, ["UserId"] = user, ["Txt"] = txt, ["Time"] = now[..16], ["Approved"] = 0 });
                 data.Save();
-                return Answer(0, "");
-            }
-            if (User(user) == null)
-            {
-                return Answer(2, "请先登录");
-            }
-            if (func == 18)
-            {
-                return AddComment("videocomments", id, user, r);
-            }
-            if (func == 21)
-            {
-                Toggle(user, id, 21, Q(r, "Ot") == 1);
-                data.Save();
-                return Answer(0, (Q(r, "Ot") == 1 ? "取消" : "") + "点赞");
+                return Answer(0, "评论成功,需审核后可见");
             }
             return Answer(4, "未知操作");
         }
@@ -360,81 +209,6 @@ namespace NewsServer
         {
             JsonObject row = data.Rows(table).FirstOrDefault(o => NewsData.Int(o, "Id") == id);
             return row == null ? Results.NotFound() : Html(NewsData.Str(row, "S1"), body(row));
-        }
-
-        // ZBNewsPages?Id=post&UserId=&cn= (BPNewsPage's WebView and its share links): the post's poster, time, text, images and approved comments.
-        IResult PostPage(int id)
-        {
-            JsonObject p = Post(id);
-            if (p == null)
-            {
-                return Results.NotFound();
-            }
-            var body = new StringBuilder(Meta(Mask(NewsData.Str(p, "S9")) + " " + NewsData.Str(p, "S6")));
-            body.Append("<p>").Append(WebUtility.HtmlEncode(NewsData.Str(p, "S1") ?? "")).Append("</p>\n");
-            foreach (string img in (p["_Images"] as JsonArray ?? new JsonArray()).Select(o => o?.ToString()))
-            {
-                body.Append("<p><img src=\"/portal/").Append(WebUtility.HtmlEncode(img)).Append("\" style=\"width:100%\"></p>\n");
-            }
-            var comments = Comments("postcomments", id).ToList();
-            body.Append(Meta("赞 " + NewsData.Int(p, "I10") + " · 评论 " + comments.Count));
-            foreach (JsonObject c in comments.Select(CommentRow))
-            {
-                body.Append("<p><b>").Append(WebUtility.HtmlEncode(Mask(NewsData.Str(c, "S1")))).Append("</b> ").Append(WebUtility.HtmlEncode(NewsData.Str(c, "S2") ?? ""))
-                    .Append(" <span style=\"color:#828282\">").Append(NewsData.Str(c, "S4")).Append("</span></p>\n");
-            }
-            return Html(NewsData.Str(p, "S7"), body.ToString());
-        }
-
-        // DSOnline?Id= (DSOnline's 270-pixel player; BPView's bubble) and DSOnlineNew?Id= (full screen): the channel's stream in a video element.
-        // Id=0 is what the app loads on leaving, to stop the stream: an empty page.
-        IResult PlayerPage(int id, bool full)
-        {
-            if (id == 0)
-            {
-                return Results.Text("<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"></head><body style=\"background:#000\"></body></html>\n", "text/html; charset=utf-8", Encoding.UTF8);
-            }
-            JsonObject tv = Tv(id);
-            if (tv == null)
-            {
-                return Results.NotFound();
-            }
-            string name = WebUtility.HtmlEncode(NewsData.Str(tv, "S1") ?? "");
-            string label = (NewsData.Int(tv, "I1") == 2 ? "现场直播" : NewsData.Int(tv, "I1") == 1 ? "广播直播" : "电视直播") + " · " + name;
-            return Results.Text("<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\"><meta name=\"viewport\" content=\"width=device-width, initial-scale=1\"><title>" + name + "</title></head>\n"
-                + "<body style=\"margin:0;background:#000;color:#fff\">\n<video id=\"player\" src=\"" + WebUtility.HtmlEncode(NewsData.Str(tv, "_Stream") ?? "") + "\" controls autoplay playsinline"
-                + " style=\"width:100%;height:" + (full ? "100vh" : "240px") + ";background:#000\"></video>\n<p style=\"margin:4px 8px;font-size:13px\">" + label + "</p>\n</body></html>\n",
-                "text/html; charset=utf-8", Encoding.UTF8);
-        }
-
-        // The digital newspaper (DBView opens Nums=30's S1, http://www.newspaper.example/ykrb/html/yyyy-MM/dd/node_N.htm, over http):
-        // the edition of that day, page N: its articles' headlines, four to a page, each linking to the article; the other pages and the day before.
-        IResult NewspaperPage(string date, int node)
-        {
-            if (!DateTime.TryParseExact(date, "yyyy-M-d", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime day))
-            {
-                return Results.NotFound();
-            }
-            string paper = data.Rows("newspaper").Select(o => NewsData.Str(o, "S2")).FirstOrDefault() ?? "营口日报";
-            var all = data.Rows("articles").Where(o => NewsData.Date(o, "S2")?.Date == day.Date).OrderBy(o => NewsData.Int(o, "_Channel")).ThenByDescending(o => NewsData.Date(o, "S2")).ToList();
-            int pages = Math.Max(1, (all.Count + 3) / 4);
-            var body = new StringBuilder(Meta(day.ToString("yyyy年M月d日", CultureInfo.InvariantCulture) + " 第" + node.ToString("00") + "版 共" + pages + "版"));
-            foreach (JsonObject a in all.Skip((node - 1) * 4).Take(node < 1 ? 0 : 4))
-            {
-                body.Append("<p><a href=\"/newsapp/Sys/First/NewsPages?Id=").Append(NewsData.Int(a, "Id")).Append("\">").Append(WebUtility.HtmlEncode(NewsData.Str(a, "S1") ?? "")).Append("</a></p>\n");
-            }
-            if (all.Count == 0 || node < 1 || node > pages)
-            {
-                body.Append("<p>本版暂无内容</p>\n");
-            }
-            body.Append("<p>");
-            for (int i = 1; i <= pages; i++)
-            {
-                body.Append("<a href=\"node_").Append(i).Append(".htm\">第").Append(i.ToString("00")).Append("版</a> ");
-            }
-            DateTime before = day.AddDays(-1);
-            body.Append("<a href=\"/ykrb/html/").Append(before.ToString("yyyy-MM/dd", CultureInfo.InvariantCulture)).Append("/node_1.htm\">上一期</a></p>\n");
-            return Html(paper + " " + day.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture), body.ToString());
         }
 
         // ---- OuterRequest queries ----
@@ -475,21 +249,8 @@ namespace NewsServer
             int func = Q(r, "Func");
             bool all = func == 58 || func == 0;
             var posts = data.Rows("posts").Where(o => all || NewsData.Int(o, "_Circle") == func)
-                .OrderByDescending(o => NewsData.Str(o, "S2"), StringComparer.Ordinal).ThenByDescending(o => NewsData.Int(o, "Id"));
-            return (all ? data.Rows("circles") : new JsonObject[0]).Concat(Page(posts, r).Select(PostRow));
-        }
-
-        // Nums=9: the videos of channel Func (its sub-channels included; 0: all), for Videos' two columns: the articles with a video, newest first,
-        // published by StartDate, paged by Dep. I7 is the article (Videos opens it), S8 its source, S4 its picture.
-        IEnumerable<JsonObject> Videos(HttpRequest r)
-        {
-            int func = Q(r, "Func");
-            var rows = data.Rows("articles").Where(o => (NewsData.Str(o, "S9") ?? "").Contains("<video") && InChannel(o, func) && InDates(o, "S2", r));
-            return Page(rows.OrderByDescending(o => NewsData.Date(o, "S2") ?? DateTime.MinValue).ThenByDescending(o => NewsData.Int(o, "Id")), r).Select(a => new JsonObject
-            {
-                ["Id"] = NewsData.Int(a, "Id"), ["I6"] = NewsData.Int(a, "I6"), ["I7"] = NewsData.Int(a, "Id"), ["S1"] = NewsData.Str(a, "S1"), ["S2"] = NewsData.Str(a, "S2"),
-                ["S4"] = NewsData.Str(a, "S4"), ["S7"] = NewsData.Str(a, "S7"), ["S8"] = NewsData.Str(a, "S7"),
-            });
+                .OrderByDescending(o => NewsData.Str(o, "S2"), StringComparer.Ordinal);
+            return (all ? data.Rows("circles") : new JsonObject[0]).Concat(Page(posts, r));
         }
 
         // Nums=8: the 智慧政务 items of category Func, published by StartDate, newest first, paged by Dep; I6 is the view count.
@@ -498,47 +259,6 @@ namespace NewsServer
             int func = Q(r, "Func");
             var rows = data.Rows("zhitems").Where(o => NewsData.Int(o, "_Category") == func && InDates(o, "S2", r));
             return Page(rows.OrderByDescending(o => NewsData.Date(o, "S2") ?? DateTime.MinValue).ThenByDescending(o => NewsData.Int(o, "Id")), r);
-        }
-
-        // ---- posts and TV channels ----
-
-        JsonObject Post(int id)
-        {
-            return data.Rows("posts").FirstOrDefault(o => NewsData.Int(o, "Id") == id);
-        }
-
-        JsonObject Tv(int id)
-        {
-            return id == 0 ? null : data.Rows("tv").FirstOrDefault(o => NewsData.Int(o, "Id") == id);
-        }
-
-        // A post as the feeds read it: I12 its approved comments (I10 likes and I11 favourites are kept on the row).
-        JsonObject PostRow(JsonObject p)
-        {
-            JsonObject o = NewsData.Out(p);
-            o["I12"] = Comments("postcomments", NewsData.Int(p, "Id")).Count();
-            return o;
-        }
-
-        // The post as BPNewsPage reads it (row 0 of GetNewsResult): D3 favourited and D4 liked by the user, D5 its approved comments, S10 no audio;
-        // I10 0, since CommNewsPage keeps the rows with I10 == 2 as comments.
-        JsonObject PostDetailRow(JsonObject p, int user)
-        {
-            int id = NewsData.Int(p, "Id");
-            JsonObject o = PostRow(p);
-            o["I10"] = 0;
-            o["S10"] = "";
-            o["S11"] = Summary(NewsData.Str(p, "S1"));
-            o["D3"] = Marks(user, id, 23).Any() ? 1 : 0;
-            o["D4"] = Marks(user, id, 24).Any() ? 1 : 0;
-            o["D5"] = Comments("postcomments", id).Count();
-            return o;
-        }
-
-        // "13804171234" -> "138****1234", as the app shows phones; other names stay.
-        static string Mask(string s)
-        {
-            return s != null && s.Length == 11 && s.All(char.IsAsciiDigit) ? s[..3] + "****" + s[7..] : s ?? "";
         }
 
         // ---- articles ----
@@ -558,28 +278,9 @@ namespace NewsServer
             return data.Rows("marks").Where(o => NewsData.Int(o, "UserId") == user && NewsData.Int(o, "NewsId") == id && NewsData.Int(o, "Func") == func);
         }
 
-        // Sets (undo false) or clears the user's mark of Func on the item; gives +1, -1 or 0 (no change).
-        int Toggle(int user, int id, int func, bool undo)
+        IEnumerable<JsonObject> Comments(int id)
         {
-            JsonObject old = Marks(user, id, func).FirstOrDefault();
-            if (undo && old != null)
-            {
-                data.Table("marks").Remove(old);
-                return -1;
-            }
-            if (!undo && old == null)
-            {
-                string now = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-                data.Table("marks").Add(new JsonObject { ["Id"] = data.NextId("marks"), ["UserId"] = user, ["NewsId"] = id, ["Func"] = func, ["Time"] = now });
-                return 1;
-            }
-            return 0;
-        }
-
-        // Approved comments of an item, newest first: "comments" (articles), "postcomments" (posts), "videocomments" (TV channels); NewsId is the item.
-        IEnumerable<JsonObject> Comments(string table, int id)
-        {
-            return data.Rows(table).Where(o => NewsData.Int(o, "NewsId") == id && NewsData.Int(o, "Approved") == 1)
+            return data.Rows("comments").Where(o => NewsData.Int(o, "NewsId") == id && NewsData.Int(o, "Approved") == 1)
                 .OrderByDescending(o => NewsData.Date(o, "Time") ?? DateTime.MinValue).ThenByDescending(o => NewsData.Int(o, "Id"));
         }
 
@@ -595,7 +296,7 @@ namespace NewsServer
             o["S11"] = NewsData.Str(a, "S11") ?? Summary(NewsData.Str(a, "S9"));
             o["D3"] = Marks(user, id, 2).Any() ? 1 : 0;
             o["D4"] = Marks(user, id, 4).Any() ? 1 : 0;
-            o["D5"] = Comments("comments", id).Count();
+            o["D5"] = Comments(id).Count();
             return o;
         }
 
@@ -625,11 +326,7 @@ namespace NewsServer
         {
             JsonObject u = User(NewsData.Int(c, "UserId"));
             string name = u == null ? "游客" : string.IsNullOrEmpty(NewsData.Str(u, "S1")) ? NewsData.Str(u, "S2") : NewsData.Str(u, "S1");
-            return new JsonObject
-            {
-                ["Id"] = NewsData.Int(c, "Id"), ["I10"] = 2, ["S1"] = name, ["S2"] = NewsData.Str(c, "Txt"), ["S3"] = NewsData.Str(c, "Time"), ["S4"] = NewsData.Str(c, "Time"),
-                ["S15"] = u == null ? "" : NewsData.Str(u, "S10") ?? "",
-            };
+            return new JsonObject { ["Id"] = NewsData.Int(c, "Id"), ["I10"] = 2, ["S1"] = name, ["S2"] = NewsData.Str(c, "Txt"), ["S4"] = NewsData.Str(c, "Time") };
         }
 
         // "Upload/a.jpg" -> "/Upload/a_s.jpg"; absolute URLs and thumbnails stay.
@@ -706,31 +403,6 @@ namespace NewsServer
         static IEnumerable<JsonObject> Page(IEnumerable<JsonObject> rows, HttpRequest r)
         {
             return rows.Skip(Math.Max(0, Q(r, "Dep")) * PageSize).Take(PageSize);
-        }
-
-        // A file the app uploaded, by its path with or without the app's prefix (/portal/Upload/pyq/1006_1.jpg); null when there is none.
-        string DataFile(string[] parts)
-        {
-            if (parts.Any(o => o == ".." || o.Contains('\\')))
-            {
-                return null;
-            }
-            string root = Path.GetFullPath(data.Dir) + Path.DirectorySeparatorChar;
-            foreach (var rel in new[] { parts.Skip(1), parts })
-            {
-                string file = Path.GetFullPath(Path.Combine(root, Path.Combine(rel.ToArray())));
-                if (rel.Any() && file.StartsWith(root, StringComparison.Ordinal) && File.Exists(file))
-                {
-                    return file;
-                }
-            }
-            return null;
-        }
-
-        // A form field; CommPage quotes its field names ("\"Id\"").
-        static string FormValue(HttpRequest r, string key)
-        {
-            return r.Form.FirstOrDefault(o => o.Key.Trim('"').Equals(key, StringComparison.OrdinalIgnoreCase)).Value.ToString() ?? "";
         }
 
         public static int Q(HttpRequest r, string key)

@@ -73,15 +73,7 @@ namespace NewsServer
                 await next();
                 Log?.Invoke(ctx.Request.Method + " " + ctx.Request.Scheme + "://" + ctx.Request.Host + ctx.Request.Path + ctx.Request.QueryString + " -> " + ctx.Response.StatusCode);
             });
-            app.Map("/{**path}", async (HttpContext ctx) =>
-            {
-                // A posted form (ClientNewsInfo's multipart) is read here, outside the data lock; the handler then finds it in Request.Form.
-                if (ctx.Request.HasFormContentType)
-                {
-                    await ctx.Request.ReadFormAsync();
-                }
-                return routes.Handle(ctx.Request);
-            });
+            app.Map("/{**path}", (HttpContext ctx) => routes.Handle(ctx.Request));
             await app.StartAsync();
             return app;
         }

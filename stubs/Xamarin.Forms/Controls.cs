@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 
@@ -33,20 +32,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty LineHeightProperty = BindableProperty.Create(nameof(LineHeight), typeof(double), typeof(Label), -1d);
         public static readonly BindableProperty MaxLinesProperty = BindableProperty.Create(nameof(MaxLines), typeof(int), typeof(Label), -1);
         public static readonly BindableProperty TextTypeProperty = BindableProperty.Create(nameof(TextType), typeof(TextType), typeof(Label), TextType.Text);
-        public static readonly BindableProperty LineBreakModeProperty = BindableProperty.Create(nameof(LineBreakMode), typeof(LineBreakMode), typeof(Label), LineBreakMode.WordWrap);
-        public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Label), TextAlignment.Start);
-
-        public TextAlignment HorizontalTextAlignment
-        {
-            get { return (TextAlignment)GetValue(HorizontalTextAlignmentProperty); }
-            set { SetValue(HorizontalTextAlignmentProperty, value); }
-        }
-
-        public LineBreakMode LineBreakMode
-        {
-            get { return (LineBreakMode)GetValue(LineBreakModeProperty); }
-            set { SetValue(LineBreakModeProperty, value); }
-        }
 
         public string Text
         {
@@ -113,13 +98,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(Button), Color.Default);
         public static readonly BindableProperty BorderWidthProperty = BindableProperty.Create(nameof(BorderWidth), typeof(double), typeof(Button), -1d);
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(int), typeof(Button), -1);
-        public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Button), default(Thickness));
-
-        public Thickness Padding
-        {
-            get { return (Thickness)GetValue(PaddingProperty); }
-            set { SetValue(PaddingProperty, value); }
-        }
 
         public string Text
         {
@@ -397,8 +375,6 @@ namespace Xamarin.Forms
 
     // An items view realises one view per item from ItemTemplate (BindingContext = the item) when ItemViews is read.
     // A template may make a View or a ViewCell (ListView): the cell is the item's root, its View is the item's view.
-    // Grouped (CollectionView.IsGrouped): ItemsSource is a list of groups, each a list of items; the items are numbered
-    // across the groups, and each group gets a header view from GroupHeaderTemplate (BindingContext = the group).
     public class ItemsView : View
     {
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(ItemsView), null,
@@ -407,7 +383,6 @@ namespace Xamarin.Forms
             propertyChanged: (b, o, n) => ((ItemsView)b).ResetViews());
 
         List<Element> roots = new List<Element>();
-        List<(int First, object Group, View Header)> headers = new List<(int, object, View)>();
         bool dirty;
 
         public IEnumerable ItemsSource
@@ -436,57 +411,12 @@ namespace Xamarin.Forms
             }
         }
 
-        // For the phone: each group, the index of its first item and its header view (none without GroupHeaderTemplate); grouped lists only.
-        public IReadOnlyList<(int First, object Group, View Header)> GroupHeaders
-        {
-            get
-            {
-                Realize();
-                return headers;
-            }
-        }
-
-        // The items (across the groups when grouped).
-        public IReadOnlyList<object> Items
-        {
-            get
-            {
-                var list = new List<object>();
-                if (ItemsSource != null)
-                {
-                    foreach (var x in ItemsSource)
-                    {
-                        if (IsGroupedList && x is IEnumerable group)
-                        {
-                            list.AddRange(group.Cast<object>());
-                        }
-                        else if (!IsGroupedList)
-                        {
-                            list.Add(x);
-                        }
-                    }
-                }
-                return list;
-            }
-        }
-
-        internal virtual bool IsGroupedList
-        {
-            get { return false; }
-        }
-
-        internal virtual DataTemplate HeaderTemplate
-        {
-            get { return null; }
-        }
-
-        // Items first (index i = item i), then the group headers.
         public override IReadOnlyList<Element> LogicalChildren
         {
             get
             {
                 Realize();
-                return headers.Count == 0 ? roots : roots.Concat(headers.Where(h => h.Header != null).Select(h => (Element)h.Header)).ToList();
+                return roots;
             }
         }
 
@@ -513,7 +443,7 @@ namespace Xamarin.Forms
             dirty = true;
         }
 
-        internal void ResetViews()
+        void ResetViews()
         {
             foreach (var v in roots)
             {
@@ -539,29 +469,7 @@ namespace Xamarin.Forms
                 }
             }
             var list = new List<Element>();
-            foreach (var h in headers.Where(h => h.Header != null))
-            {
-                h.Header.Parent = null;
-            }
-            headers = new List<(int, object, View)>();
-            if (IsGroupedList && ItemsSource != null)
-            {
-                foreach (var group in ItemsSource)
-                {
-                    var header = HeaderTemplate?.CreateContent() as View;
-                    if (header != null)
-                    {
-                        header.BindingContext = group;
-                        header.Parent = this;
-                    }
-                    headers.Add((list.Count, group, header));
-                    foreach (var item in (group as IEnumerable)?.Cast<object>() ?? new object[0])
-                    {
-                        list.Add(item != null && old.Remove(item, out var kept) ? kept : MakeRoot(item));
-                    }
-                }
-            }
-            else if (ItemsSource != null)
+            if (ItemsSource != null)
             {
                 foreach (var item in ItemsSource)
                 {
@@ -570,7 +478,20 @@ namespace Xamarin.Forms
                         list.Add(kept);
                         continue;
                     }
-                    list.Add(MakeRoot(item));
+                    Element root;
+                    if (ItemTemplate == null)
+                    {
+                        root = new Label { Text = item?.ToString() };
+                    }
+                    else
+                    {
+                        var content = ItemTemplate.CreateContent();
+                        root = content as View ?? content as ViewCell as Element
+                            ?? throw new InvalidOperationException("ItemTemplate must create a View or a ViewCell, not " + content?.GetType().FullName);
+                    }
+                    root.BindingContext = item;
+                    root.Parent = this;
+                    list.Add(root);
                 }
             }
             foreach (var v in old.Values)
@@ -580,38 +501,53 @@ namespace Xamarin.Forms
             roots = list;
         }
 
-        Element MakeRoot(object item)
-        {
-            Element root;
-            if (ItemTemplate == null)
-            {
-                root = new Label { Text = item?.ToString() };
-            }
-            else
-            {
-                var content = ItemTemplate.CreateContent();
-                root = content as View ?? content as ViewCell as Element
-                    ?? throw new InvalidOperationException("ItemTemplate must create a View or a ViewCell, not " + content?.GetType().FullName);
-            }
-            root.BindingContext = item;
-            root.Parent = this;
-            return root;
-        }
-
         internal object ItemAt(int index)
         {
-            var items = Items;
-            return index >= 0 && index < items.Count ? items[index] : null;
+            int i = 0;
+            if (ItemsSource != null)
+            {
+                foreach (var item in ItemsSource)
+                {
+                    if (i++ == index)
+                    {
+                        return item;
+                    }
+                }
+            }
+            return null;
         }
 
         internal int IndexOf(object item)
         {
-            return Items.ToList().FindIndex(x => Equals(x, item));
+            int i = 0;
+            if (ItemsSource != null)
+            {
+                foreach (var x in ItemsSource)
+                {
+                    if (Equals(x, item))
+                    {
+                        return i;
+                    }
+                    i++;
+                }
+            }
+            return -1;
         }
 
         internal int Count
         {
-            get { return Items.Count; }
+            get
+            {
+                int n = 0;
+                if (ItemsSource != null)
+                {
+                    foreach (var item in ItemsSource)
+                    {
+                        n++;
+                    }
+                }
+                return n;
+            }
         }
     }
 
@@ -861,13 +797,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Entry), TextAlignment.Start);
         public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create(nameof(VerticalTextAlignment), typeof(TextAlignment), typeof(Entry), TextAlignment.Center);
         public static readonly BindableProperty ReturnTypeProperty = BindableProperty.Create(nameof(ReturnType), typeof(ReturnType), typeof(Entry), ReturnType.Default);
-        public static readonly BindableProperty IsPasswordProperty = BindableProperty.Create(nameof(IsPassword), typeof(bool), typeof(Entry), false);
-
-        public bool IsPassword
-        {
-            get { return (bool)GetValue(IsPasswordProperty); }
-            set { SetValue(IsPasswordProperty, value); }
-        }
 
         public double FontSize
         {
@@ -935,14 +864,6 @@ namespace Xamarin.Forms
         {
             get { return (string)GetValue(FontFamilyProperty); }
             set { SetValue(FontFamilyProperty, value); }
-        }
-
-        public event EventHandler SearchButtonPressed;
-
-        // Called by the phone (enter NAME).
-        public void SendSearchButtonPressed()
-        {
-            SearchButtonPressed?.Invoke(this, EventArgs.Empty);
         }
     }
 }

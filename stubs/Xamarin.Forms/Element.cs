@@ -231,7 +231,7 @@ namespace Xamarin.Forms
         }
     }
 
-    public partial class VisualElement : NavigableElement
+    public class VisualElement : NavigableElement
     {
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
         public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true);
@@ -245,14 +245,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty AnchorYProperty = BindableProperty.Create(nameof(AnchorY), typeof(double), typeof(VisualElement), 0.5);
         public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty TranslationYProperty = BindableProperty.Create(nameof(TranslationY), typeof(double), typeof(VisualElement), 0d);
-        public static readonly BindableProperty RotationProperty = BindableProperty.Create(nameof(Rotation), typeof(double), typeof(VisualElement), 0d);
-
-        // Held only: nothing is drawn.
-        public double Rotation
-        {
-            get { return (double)GetValue(RotationProperty); }
-            set { SetValue(RotationProperty, value); }
-        }
 
         ResourceDictionary resources;
 
@@ -362,30 +354,6 @@ namespace Xamarin.Forms
         internal override ResourceDictionary LocalResources
         {
             get { return resources; }
-        }
-    }
-
-    public partial class VisualElement
-    {
-        // Never raised: the phone has no keyboard focus.
-        public event EventHandler<FocusEventArgs> Focused
-        {
-            add
-            {
-            }
-            remove
-            {
-            }
-        }
-
-        public event EventHandler<FocusEventArgs> Unfocused
-        {
-            add
-            {
-            }
-            remove
-            {
-            }
         }
     }
 

@@ -60,7 +60,7 @@ namespace SelmeLio.Tests
             using var phone = new Phone(ServerFixture.WriteSettings(Later()));
             string screen = phone.Start();
             Assert.Contains("portal/Upload/launch1.jpg", screen);
-            Assert.Matches("跳过 [1-5] 秒", screen);
+            Assert.Contains("跳过 5 秒", screen);
 
             screen = phone.Do("wait 6");
             AssertTabBar(screen);

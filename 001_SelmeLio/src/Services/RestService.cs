@@ -208,28 +208,6 @@ namespace SelmeLio.Services
             return true;
         }
 
-        //相机拍照，照片存到本地，返回其路径；取消时为空
-        public async Task<string> TakePhotoAsync()
-        {
-            try
-            {
-                FileResult photo = await MediaPicker.CapturePhotoAsync();
-                if (photo == null)
-                {
-                    return null;
-                }
-                string newFile = Path.Combine(FileSystem.AppDataDirectory, photo.FileName);
-                using (Stream stream = await photo.OpenReadAsync())
-                using (FileStream newStream = File.OpenWrite(newFile))
-                {
-                    await stream.CopyToAsync(newStream);
-                }
-                return newFile;
-            }
-            catch { }
-            return null;
-        }
-
         //停止朗读
         public void CancelSpeech()
         {

@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SelmeLio.Services;
 using SelmeLio.ViewModels;
+using Java.Util;
 using SelmeLio.Models;
 
 namespace SelmeLio.Views

@@ -1,6 +1,5 @@
 using System;
 using Android.App;
-using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Com.Tencent.MM.Opensdk.Modelmsg;
@@ -26,16 +25,6 @@ namespace SelmeLio.Droid
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
             SubscribeWeChat();
             LoadApplication(new App());
-        }
-
-        //选图等 Activity 的结果
-        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
-        {
-            base.OnActivityResult(requestCode, resultCode, data);
-            if (requestCode == PhotoPickerService.PickImageId)
-            {
-                PhotoPickerService.OnPickImageResult(this, resultCode, data);
-            }
         }
 
         //微信：页面发来的注册与分享

@@ -230,8 +230,7 @@ namespace Xamarin.Forms.Xaml
             }
             if (type == typeof(Rectangle))
             {
-                // AutoSize (the view's own size) is AbsoluteLayout.AutoSize.
-                var n = Numbers(System.Text.RegularExpressions.Regex.Replace(t, @"\bAutoSize\b", "-1"));
+                var n = Numbers(t);
                 return n.Length == 4 ? new Rectangle(n[0], n[1], n[2], n[3]) : throw new FormatException("Cannot convert \"" + t + "\" to Rectangle");
             }
             if (type == typeof(GridLength))

@@ -1,3 +1,4 @@
+using FontAwesome;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -66,7 +66,6 @@ namespace SelmeLio.Views
             var n = new InnerJson();
             n.Id = 0;
             n.Name = await restService.TakePhotoAsync();
-            if (n.Name == null) return;
             vs.Add(n.Name);
             TopNM.Add(n);
         }

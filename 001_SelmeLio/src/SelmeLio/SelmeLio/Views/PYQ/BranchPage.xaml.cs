@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SelmeLio.Services;
 using SelmeLio.ViewModels;
+using SelmeLio.Views.PYQ;
 
 namespace SelmeLio.Views
 {
