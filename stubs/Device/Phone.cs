@@ -19,7 +19,7 @@ namespace Device
     {
         // Idle means nothing ran on the main thread and no HTTP answer came for this long, and no request is open.
         // Shorter than the app's timers (a second or more): time runs between commands, and "wait" lets a person watch it.
-        public static TimeSpan IdleTime = TimeSpan.FromSeconds(0.5);
+        public static TimeSpan IdleTime = TimeSpan.FromSeconds(0.9);
         static readonly TimeSpan Poll = TimeSpan.FromMilliseconds(50);
         // A command's loop gives up waiting for idle after this long (a timer that never stops).
         public static TimeSpan MaxRun = TimeSpan.FromSeconds(20);
