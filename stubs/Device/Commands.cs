@@ -4,16 +4,17 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using Android.App;
+using Android.Content;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Application = Xamarin.Forms.Application;
 
 namespace Device
 {
     public sealed partial class Phone
     {
-        static readonly string[] Later = { "pick", "check", "menu", "scroll", "refresh", "file", "notification" };
-
         void Execute(string command)
         {
             var parts = command.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
@@ -55,6 +56,27 @@ namespace Device
                 case "open":
                     Open(rest);
                     break;
+                case "pick":
+                    Pick(rest);
+                    break;
+                case "check":
+                    Check(rest);
+                    break;
+                case "scroll":
+                    Scroll(rest);
+                    break;
+                case "refresh":
+                    Refresh(rest);
+                    break;
+                case "menu":
+                    Menu(rest);
+                    break;
+                case "file":
+                    GiveFile(rest);
+                    break;
+                case "notification":
+                    OpenNotification(rest);
+                    break;
                 case "network":
                     Network(rest);
                     break;
@@ -70,13 +92,19 @@ namespace Device
                 case "quit":
                     break;
                 default:
-                    Say(Later.Contains(verb) ? "! " + verb + ": not supported yet" : "! unknown command: " + verb);
+                    Say("! unknown command: " + verb);
                     break;
             }
         }
 
         void Tap(string target)
         {
+            var toolbarItem = Toolbar().FirstOrDefault(t => t.StyleId == target || t.Text == target);
+            if (toolbarItem != null)
+            {
+                toolbarItem.SendClicked();
+                return;
+            }
             var element = FindByName(target) ?? FindByText(target);
             if (element == null)
             {
@@ -96,7 +124,7 @@ namespace Device
                         list.SendItemTapped(RowOf(list, child));
                         return;
                     case CollectionView collection when RowOf(collection, child) >= 0 && collection.SelectionMode != SelectionMode.None:
-                        collection.SelectedItem = collection.ItemsSource.Cast<object>().ElementAt(RowOf(collection, child));
+                        collection.SelectedItem = collection.Items[RowOf(collection, child)];
                         return;
                     case Button button:
                         if (!button.IsEnabled)
@@ -135,15 +163,15 @@ namespace Device
             var parts = rest.Split(' ', 2);
             var name = parts[0];
             var text = parts.Length > 1 ? parts[1] : "";
-            var element = FindByName(name) ?? Visible().FirstOrDefault(e => e is Entry entry && entry.Placeholder == name || e is SearchBar bar && bar.Placeholder == name);
+            var element = FindByName(name) ?? Visible().FirstOrDefault(e => e is InputView input && input.Placeholder == name);
             switch (element)
             {
-                case Entry entry:
-                    // The keyboard takes no more than MaxLength characters.
-                    entry.Text = text.Length > entry.MaxLength ? text.Substring(0, entry.MaxLength) : text;
-                    break;
                 case SearchBar bar:
                     bar.Text = text;
+                    break;
+                case InputView input:
+                    // An Entry or Editor; the keyboard takes no more than MaxLength characters.
+                    input.Text = text.Length > input.MaxLength ? text.Substring(0, input.MaxLength) : text;
                     break;
                 case null:
                     Say("! no element " + name);
@@ -156,10 +184,13 @@ namespace Device
 
         void Enter(string name)
         {
-            switch (FindByName(name))
+            switch (FindByName(name) ?? Visible().FirstOrDefault(e => e is InputView input && input.Placeholder == name))
             {
                 case Entry entry:
                     entry.SendCompleted();
+                    break;
+                case SearchBar bar:
+                    bar.SendSearchButtonPressed();
                     break;
                 case null:
                     Say("! no element " + name);
@@ -207,7 +238,7 @@ namespace Device
                         Say("(" + parts[0] + " selects nothing)");
                         return;
                     }
-                    collection.SelectedItem = collection.ItemsSource.Cast<object>().ElementAt(index);
+                    collection.SelectedItem = collection.Items[index];
                     break;
                 case null:
                     Say("! no element " + parts[0]);
@@ -222,12 +253,12 @@ namespace Device
         static int RowOf(ItemsView items, Element child)
         {
             int index = child == null ? -1 : items.LogicalChildren.ToList().IndexOf(child);
-            return index < Count(items.ItemsSource) ? index : -1;
+            return index < items.Items.Count ? index : -1;
         }
 
         bool CheckIndex(string name, ItemsView items, int index)
         {
-            int count = Count(items.ItemsSource);
+            int count = items.Items.Count;
             if (index < 0 || index >= count)
             {
                 Say("! " + name + " has " + count + " items");
@@ -317,6 +348,16 @@ namespace Device
                 dialog.Answer(dialog.Cancel);
                 return;
             }
+            // Back leaves the camera or the gallery without a photo.
+            if (MediaPicker.CameraWaiting)
+            {
+                MediaPicker.AnswerCamera(null);
+                return;
+            }
+            if (Android.App.Activity.SendResult(Android.App.Result.Canceled, null))
+            {
+                return;
+            }
             var modals = app.MainPage.Navigation.ModalStack;
             var top = modals.Count > 0 ? modals[modals.Count - 1] : app.MainPage;
             if (top.SendBackButtonPressed())
@@ -368,7 +409,7 @@ namespace Device
             return false;
         }
 
-        // Pushes a page of the app by class name; parameters of the App's type get the running App, the others the arguments (objects as JSON).
+        // Pushes a page of the app by class name (a view, such as DSViews, on a page of its own); parameters of the App's type get the running App, the others the arguments (objects as JSON).
         void Open(string rest)
         {
             var args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -379,7 +420,7 @@ namespace Device
             }
             var app = Application;
             var types = AppAssemblies().SelectMany(a => a.GetTypes())
-                .Where(t => typeof(Page).IsAssignableFrom(t) && !t.IsAbstract && (t.Name == args[0] || t.FullName == args[0])).ToList();
+                .Where(t => (typeof(Page).IsAssignableFrom(t) || typeof(View).IsAssignableFrom(t)) && !t.IsAbstract && (t.Name == args[0] || t.FullName == args[0])).ToList();
             if (types.Count == 0)
             {
                 Say("! no page class " + args[0]);
@@ -401,7 +442,8 @@ namespace Device
                     {
                         values[i] = IsApp(parameters[i].ParameterType, app) ? app : Convert(given[next++], parameters[i].ParameterType);
                     }
-                    Push((Page)ctor.Invoke(values));
+                    var created = ctor.Invoke(values);
+                    Push(created as Page ?? new ContentPage { Content = (View)created });
                     return;
                 }
             }
@@ -465,6 +507,35 @@ namespace Device
             }
         }
 
+        // Opens the N-th posted notification (numbered as listed): its intent goes to the activity or broadcast receiver it names.
+        void OpenNotification(string rest)
+        {
+            Notification notification;
+            lock (NotificationManager.Posted)
+            {
+                if (!int.TryParse(rest, out int n) || n < 0 || n >= NotificationManager.Posted.Count)
+                {
+                    Say("! no notification " + rest + " (" + NotificationManager.Posted.Count + " posted)");
+                    return;
+                }
+                notification = NotificationManager.Posted[n].Notification;
+            }
+            var intent = notification.ContentIntent?.Intent;
+            if (intent?.Component == null)
+            {
+                Say("(the notification opens nothing)");
+                return;
+            }
+            if (notification.ContentIntent.IsBroadcast)
+            {
+                ((BroadcastReceiver)Activator.CreateInstance(intent.Component)).OnReceive(Android.App.Application.Context, intent);
+            }
+            else
+            {
+                Activity.Deliver(intent);
+            }
+        }
+
         void Network(string state)
         {
             if (state == "on" || state == "off")
@@ -508,6 +579,25 @@ namespace Device
             }
         }
 
+        // The visible page's toolbar items: on its nav bar, so none while the nav bar is hidden.
+        IReadOnlyList<ToolbarItem> Toolbar()
+        {
+            Page leaf;
+            try
+            {
+                leaf = Application?.MainPage == null ? null : PageTree.VisiblePage();
+            }
+            catch
+            {
+                leaf = null;
+            }
+            if (leaf == null || !Shell.GetNavBarIsVisible(leaf) || !NavigationPage.GetHasNavigationBar(leaf))
+            {
+                return new ToolbarItem[0];
+            }
+            return leaf.ToolbarItems.ToList();
+        }
+
         Element FindByName(string name)
         {
             return Visible().FirstOrDefault(e => e.StyleId == name);
@@ -534,6 +624,156 @@ namespace Device
                     return imageButton.Source?.ToString();
             }
             return null;
+        }
+
+        void Pick(string rest)
+        {
+            var parts = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 2 || !int.TryParse(parts[1], out int index))
+            {
+                Say("! usage: pick NAME INDEX");
+                return;
+            }
+            switch (FindByName(parts[0]))
+            {
+                case Picker picker:
+                    if (index < 0 || index >= picker.Items.Count)
+                    {
+                        Say("! " + parts[0] + " has " + picker.Items.Count + " choices");
+                        return;
+                    }
+                    picker.SelectedIndex = index;
+                    break;
+                case null:
+                    Say("! no element " + parts[0]);
+                    break;
+                default:
+                    Say("! " + parts[0] + " is not a picker");
+                    break;
+            }
+        }
+
+        void Check(string name)
+        {
+            switch (FindByName(name))
+            {
+                case CheckBox box:
+                    if (!box.IsEnabled)
+                    {
+                        Say("! " + name + " is disabled");
+                        return;
+                    }
+                    box.IsChecked = !box.IsChecked;
+                    break;
+                case Switch toggle:
+                    if (!toggle.IsEnabled)
+                    {
+                        Say("! " + name + " is disabled");
+                        return;
+                    }
+                    toggle.IsToggled = !toggle.IsToggled;
+                    break;
+                case null:
+                    Say("! no element " + name);
+                    break;
+                default:
+                    Say("! " + name + " is not a check box or switch");
+                    break;
+            }
+        }
+
+        // To the end of a scroll view (Scrolled) or a list (the last item's ItemAppearing).
+        void Scroll(string name)
+        {
+            switch (FindByName(name))
+            {
+                case ScrollView scroll:
+                    scroll.SendScrolledToEnd();
+                    break;
+                case ListView list:
+                    list.SendLastItemAppearing();
+                    break;
+                case null:
+                    Say("! no element " + name);
+                    break;
+                default:
+                    Say("! " + name + " can't be scrolled");
+                    break;
+            }
+        }
+
+        // Pull to refresh: the named RefreshView, or the one around the named element (no ListView here enables its own pull to refresh).
+        void Refresh(string name)
+        {
+            var element = FindByName(name);
+            if (element == null)
+            {
+                Say("! no element " + name);
+                return;
+            }
+            for (var e = element; e != null && !(e is Page); e = e.Parent)
+            {
+                if (e is RefreshView refresh)
+                {
+                    refresh.IsRefreshing = true;
+                    return;
+                }
+            }
+            Say("! " + name + " can't be refreshed");
+        }
+
+        // A row's context action (a long press, then the action's text).
+        void Menu(string rest)
+        {
+            var parts = rest.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length != 3 || !int.TryParse(parts[1], out int index))
+            {
+                Say("! usage: menu LIST INDEX TEXT");
+                return;
+            }
+            if (!(FindByName(parts[0]) is ListView list))
+            {
+                Say("! no list " + parts[0]);
+                return;
+            }
+            if (!CheckIndex(parts[0], list, index))
+            {
+                return;
+            }
+            var actions = (list.LogicalChildren[index] as ViewCell)?.ContextActions ?? new List<MenuItem>();
+            var action = actions.FirstOrDefault(a => a.Text == parts[2]);
+            if (action == null)
+            {
+                Say("! no action " + parts[2] + " (actions: " + string.Join(", ", actions.Select(a => a.Text)) + ")");
+                return;
+            }
+            action.SendClicked();
+        }
+
+        // A photo for whoever waits: the camera (MediaPicker) first, else the activity started for a result (the gallery).
+        void GiveFile(string path)
+        {
+            if (path.Length == 0)
+            {
+                Say("! usage: file PATH");
+                return;
+            }
+            var full = System.IO.Path.GetFullPath(path);
+            if (!System.IO.File.Exists(full))
+            {
+                Say("! no file " + full);
+                return;
+            }
+            if (MediaPicker.CameraWaiting)
+            {
+                MediaPicker.AnswerCamera(full);
+                return;
+            }
+            var data = new Android.Content.Intent().SetDataAndType(Android.Net.Uri.FromFile(new Java.IO.File(full)), "image/*");
+            if (!Android.App.Activity.SendResult(Android.App.Result.Ok, data))
+            {
+                Say("! nothing waits for a file");
+            }
         }
     }
 }

@@ -12,6 +12,7 @@ using Plugin.CurrentActivity;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Application = Xamarin.Forms.Application;
 
 namespace Device
 {
@@ -33,6 +34,7 @@ namespace Device
         int speechSeen;
         int wechatSeen;
         int warningsSeen;
+        int notificationsSeen;
         Assembly launcherAssembly;
 
         public Phone(string dataDir = null, bool offline = false)
@@ -46,6 +48,13 @@ namespace Device
             Connectivity.NetworkAccess = offline ? NetworkAccess.None : NetworkAccess.Internet;
             Activity.Stack.Clear();
             Activity.Sent.Clear();
+            Activity.Waiting.Clear();
+            lock (NotificationManager.Posted)
+            {
+                NotificationManager.Posted.Clear();
+            }
+            NotificationManager.Channels.Clear();
+            MediaPicker.Reset();
             Toast.Shown.Clear();
             lock (Share.Requests)
             {

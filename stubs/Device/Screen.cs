@@ -4,12 +4,14 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Android.App;
+using Android.Content;
 using Android.Widget;
 using Com.Tencent.MM.Opensdk.Openapi;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
+using Application = Xamarin.Forms.Application;
 
 namespace Device
 {
@@ -68,6 +70,14 @@ namespace Device
                     sb.AppendLine("wechat: " + WXAPIFactory.Requests[wechatSeen]);
                 }
             }
+            lock (NotificationManager.Posted)
+            {
+                for (; notificationsSeen < NotificationManager.Posted.Count; notificationsSeen++)
+                {
+                    var posted = NotificationManager.Posted[notificationsSeen].Notification;
+                    sb.AppendLine("notification " + notificationsSeen + ": " + OneLine(posted.Title) + " | " + OneLine(posted.Text));
+                }
+            }
             for (; sentSeen < Activity.Sent.Count; sentSeen++)
             {
                 var intent = Activity.Sent[sentSeen];
@@ -82,6 +92,16 @@ namespace Device
                         sb.AppendLine("warning: " + Log.Messages[warningsSeen]);
                     }
                 }
+            }
+            if (MediaPicker.CameraWaiting)
+            {
+                sb.AppendLine("camera waiting: answer with file PATH (back: no photo)");
+            }
+            foreach (var waiting in Activity.Waiting)
+            {
+                var intent = waiting.Intent.Target ?? waiting.Intent;
+                sb.AppendLine((intent.Action == Intent.ActionGetContent && intent.Type != null && intent.Type.StartsWith("image") ? "gallery waiting" : "activity waiting (" + intent.Action + ")")
+                    + (waiting.Intent.Title == null ? "" : " \"" + waiting.Intent.Title + "\"") + ": answer with file PATH (back: none)");
             }
             foreach (var line in events)
             {
@@ -124,6 +144,11 @@ namespace Device
                 header += " (back)";
             }
             sb.AppendLine(header);
+            var toolbar = Toolbar();
+            if (toolbar.Count > 0)
+            {
+                sb.AppendLine("toolbar: " + string.Join(" ", toolbar.Select(t => "[" + OneLine(t.Text) + "]" + (string.IsNullOrEmpty(t.StyleId) ? "" : " #" + t.StyleId))));
+            }
             var shell = chain.OfType<Shell>().FirstOrDefault();
             if (tabError != null)
             {
@@ -224,10 +249,32 @@ namespace Device
                     return;
                 }
                 var selected = (items as CollectionView)?.SelectedItem;
-                for (int i = 0; i < views.Count; i++)
+                var headers = items.GroupHeaders;
+                var roots = items.LogicalChildren;
+                for (int i = 0; i <= views.Count; i++)
                 {
+                    foreach (var header in headers.Where(h => h.First == i))
+                    {
+                        // A group's header, then its items; without a header template, the group's Name (or its text).
+                        if (header.Header != null)
+                        {
+                            sb.Append(' ', depth * 2).AppendLine("group:");
+                            RenderElement(sb, header.Header, depth + 1, hidden);
+                        }
+                        else
+                        {
+                            var name = header.Group?.GetType().GetProperty("Name")?.GetValue(header.Group) ?? header.Group;
+                            sb.Append(' ', depth * 2).AppendLine("group: " + OneLine(name?.ToString()));
+                        }
+                    }
+                    if (i == views.Count)
+                    {
+                        break;
+                    }
                     bool isSelected = selected != null && Equals(views[i].BindingContext, selected);
-                    sb.Append(' ', depth * 2).AppendLine("[" + i + "]" + (isSelected ? " (selected)" : ""));
+                    var actions = (roots[i] as ViewCell)?.ContextActions;
+                    sb.Append(' ', depth * 2).AppendLine("[" + i + "]" + (isSelected ? " (selected)" : "")
+                        + (actions == null || actions.Count == 0 ? "" : " (menu: " + string.Join(", ", actions.Select(a => a.Text)) + ")"));
                     RenderElement(sb, views[i], depth + 1, hidden);
                 }
                 if (items is ListView list && list.Footer is View footer)
@@ -255,7 +302,16 @@ namespace Device
                 case ImageButton imageButton:
                     return "[image: " + (imageButton.Source?.ToString() ?? "none") + "]";
                 case Entry entry:
-                    return "<" + (named ? entry.StyleId : "entry") + ": " + EntryText(entry.Text, entry.Placeholder, false) + ">";
+                    return "<" + (named ? entry.StyleId : "entry") + ": " + EntryText(entry.Text, entry.Placeholder, entry.IsPassword) + ">";
+                case Editor editor:
+                    return "<editor " + (named ? editor.StyleId : "") + ": " + EntryText(editor.Text, editor.Placeholder, false) + ">";
+                case Picker picker:
+                    return "<picker " + (named ? picker.StyleId : "") + ": " + (picker.SelectedIndex >= 0 ? OneLine(picker.Items[picker.SelectedIndex]) : "(" + OneLine(picker.Title) + ")")
+                        + "> choices: " + string.Join(" | ", picker.Items.Select((c, i) => i + " " + OneLine(c)));
+                case CheckBox box:
+                    return box.IsChecked ? "[x]" : "[ ]";
+                case Switch toggle:
+                    return toggle.IsToggled ? "(switch on)" : "(switch off)";
                 case SearchBar search:
                     return "<search " + (named ? search.StyleId : "") + ": " + EntryText(search.Text, search.Placeholder, false) + ">";
                 case Image image:
@@ -269,7 +325,8 @@ namespace Device
                 case CarouselView carousel:
                     return "carousel: " + Count(carousel.ItemsSource) + " items, position " + carousel.Position;
                 case ItemsView list:
-                    return "list: " + Count(list.ItemsSource) + " items";
+                    return "list: " + list.Items.Count + " items" + (list.GroupHeaders.Count > 0 ? " in " + list.GroupHeaders.Count + " groups" : "")
+                        + (list is CollectionView collection && collection.ScrolledTo >= 0 ? ", scrolled to " + collection.ScrolledTo : "");
                 case IndicatorView dots:
                     return "dots: " + dots.Position + " of " + dots.Count;
             }
@@ -294,7 +351,7 @@ namespace Device
         static string Tags(Element element, bool hidden)
         {
             var tags = "";
-            if (!string.IsNullOrEmpty(element.StyleId) && !(element is Entry) && !(element is SearchBar))
+            if (!string.IsNullOrEmpty(element.StyleId) && !(element is Entry) && !(element is SearchBar) && !(element is Editor) && !(element is Picker))
             {
                 tags += " #" + element.StyleId;
             }
@@ -316,6 +373,10 @@ namespace Device
                 {
                     tags += " (scale " + view.Scale.ToString(System.Globalization.CultureInfo.InvariantCulture) + ")";
                 }
+            }
+            if (element is RefreshView refresh && refresh.IsRefreshing || element is ListView list && list.IsRefreshing)
+            {
+                tags += " (refreshing)";
             }
             if (element is ScrollView scroll && scroll.ScrolledTo != null)
             {

@@ -48,3 +48,19 @@ namespace FFImageLoading.Svg.Forms
     {
     }
 }
+
+namespace FFImageLoading.Transformations
+{
+    // Imported by the 活动秀 page (App/Views/PYQ, Views/PYQ), which calls nothing in it: an internal type keeps the namespace in being.
+    static class Imported
+    {
+    }
+}
+
+namespace FFImageLoading.Extensions
+{
+    // Imported by MainView, which calls nothing in it: an internal type keeps the namespace in being.
+    internal static class Unused
+    {
+    }
+}

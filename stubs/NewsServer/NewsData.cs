@@ -20,6 +20,9 @@ namespace NewsServer
 
         public object Lock { get; } = new object();
 
+        // The data folder: data.json, and the files the app uploads (Upload/...), served back on their path.
+        public string Dir => Path.GetDirectoryName(Path.GetFullPath(path));
+
         NewsData(string path, JsonObject root)
         {
             this.path = path;

@@ -51,6 +51,15 @@ namespace NewsServer
         // Gets one line per request and the server's notices (SMS codes, ...); null is silent.
         public static Action<string> Log;
 
+        // The server started last (tests run one in-process).
+        static NewsRoutes current;
+
+        // The last SMS code sent to the phone by YZMRequest (kept in the data's "sms" table), or null; for tests.
+        public static string LastSmsCode(string phone)
+        {
+            return current?.LastSmsCode(phone);
+        }
+
         public static async Task<WebApplication> StartAsync(string dataDir)
         {
             Directory.CreateDirectory(dataDir);
@@ -59,6 +68,7 @@ namespace NewsServer
             Trust(cert);
             NewsData data = NewsData.Open(dataDir);
             NewsRoutes routes = new NewsRoutes(data);
+            current = routes;
 
             WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions { ContentRootPath = Path.GetFullPath(dataDir) });
             builder.Logging.ClearProviders();
@@ -73,7 +83,15 @@ namespace NewsServer
                 await next();
                 Log?.Invoke(ctx.Request.Method + " " + ctx.Request.Scheme + "://" + ctx.Request.Host + ctx.Request.Path + ctx.Request.QueryString + " -> " + ctx.Response.StatusCode);
             });
-            app.Map("/{**path}", (HttpContext ctx) => routes.Handle(ctx.Request));
+            app.Map("/{**path}", async (HttpContext ctx) =>
+            {
+                // A posted form (ClientNewsInfo's multipart) is read here, outside the data lock; the handler then finds it in Request.Form.
+                if (ctx.Request.HasFormContentType)
+                {
+                    await ctx.Request.ReadFormAsync();
+                }
+                return routes.Handle(ctx.Request);
+            });
             await app.StartAsync();
             return app;
         }

@@ -31,6 +31,22 @@ namespace Xamarin.CommunityToolkit.Extensions
     }
 }
 
+namespace Xamarin.CommunityToolkit.Effects
+{
+    // Imported by the 活动秀 page (Views/Main/PYQ), which calls nothing in it: an internal type keeps the namespace in being.
+    static class Imported
+    {
+    }
+}
+
+namespace Xamarin.CommunityToolkit.UI.Views.Options
+{
+    // Imported by the 活动秀 page and Branchs, which call nothing in it: an internal type keeps the namespace in being.
+    static class Imported
+    {
+    }
+}
+
 namespace Xamarin.CommunityToolkit.Core
 {
     // A string is an address (http/https) or a file; an empty string is no source.
@@ -92,6 +108,7 @@ namespace Xamarin.CommunityToolkit.UI.Views
         public static readonly BindableProperty SourceProperty = BindableProperty.Create(nameof(Source), typeof(MediaSource), typeof(MediaElement), null,
             propertyChanged: (b, o, n) => ((MediaElement)b).Open());
         public static readonly BindableProperty AutoPlayProperty = BindableProperty.Create(nameof(AutoPlay), typeof(bool), typeof(MediaElement), true);
+        public static readonly BindableProperty AspectProperty = BindableProperty.Create(nameof(Aspect), typeof(Aspect), typeof(MediaElement), Aspect.AspectFit);
         public static readonly BindableProperty ShowsPlaybackControlsProperty = BindableProperty.Create(nameof(ShowsPlaybackControls), typeof(bool), typeof(MediaElement), false);
         public static readonly BindableProperty CurrentStateProperty = BindableProperty.Create(nameof(CurrentState), typeof(MediaElementState), typeof(MediaElement), MediaElementState.Closed);
 
@@ -101,6 +118,12 @@ namespace Xamarin.CommunityToolkit.UI.Views
         {
             get { return (MediaSource)GetValue(SourceProperty); }
             set { SetValue(SourceProperty, value); }
+        }
+
+        public Aspect Aspect
+        {
+            get { return (Aspect)GetValue(AspectProperty); }
+            set { SetValue(AspectProperty, value); }
         }
 
         public bool AutoPlay

@@ -115,4 +115,53 @@ namespace Xamarin.Essentials
             return Task.CompletedTask;
         }
     }
+
+    // A file the user chose or shot.
+    public class FileResult
+    {
+        public FileResult(string fullPath)
+        {
+            FullPath = fullPath;
+            FileName = Path.GetFileName(fullPath);
+        }
+
+        public string FullPath { get; private set; }
+        public string FileName { get; private set; }
+
+        public Task<Stream> OpenReadAsync()
+        {
+            return Task.FromResult<Stream>(File.OpenRead(FullPath));
+        }
+    }
+
+    public static class MediaPicker
+    {
+        static TaskCompletionSource<FileResult> shot;
+
+        // True while the camera waits for a shot (the phone answers with "file PATH", or back).
+        public static bool CameraWaiting
+        {
+            get { return shot != null; }
+        }
+
+        public static Task<FileResult> CapturePhotoAsync()
+        {
+            shot = new TaskCompletionSource<FileResult>();
+            return shot.Task;
+        }
+
+        // Called by the phone for a new app process: the old camera request is gone, unanswered.
+        public static void Reset()
+        {
+            shot = null;
+        }
+
+        // Called by the phone: the shot taken (a file path), or null when the camera was left.
+        public static void AnswerCamera(string path)
+        {
+            var waiting = shot;
+            shot = null;
+            waiting?.SetResult(path == null ? null : new FileResult(path));
+        }
+    }
 }

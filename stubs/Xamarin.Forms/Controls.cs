@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 
@@ -32,6 +33,23 @@ namespace Xamarin.Forms
         public static readonly BindableProperty LineHeightProperty = BindableProperty.Create(nameof(LineHeight), typeof(double), typeof(Label), -1d);
         public static readonly BindableProperty MaxLinesProperty = BindableProperty.Create(nameof(MaxLines), typeof(int), typeof(Label), -1);
         public static readonly BindableProperty TextTypeProperty = BindableProperty.Create(nameof(TextType), typeof(TextType), typeof(Label), TextType.Text);
+        public static readonly BindableProperty LineBreakModeProperty = BindableProperty.Create(nameof(LineBreakMode), typeof(LineBreakMode), typeof(Label), LineBreakMode.WordWrap);
+        public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Label), TextAlignment.Start);
+
+        public TextAlignment VerticalTextAlignment { get; set; }
+        public Thickness Padding { get; set; }
+
+        public TextAlignment HorizontalTextAlignment
+        {
+            get { return (TextAlignment)GetValue(HorizontalTextAlignmentProperty); }
+            set { SetValue(HorizontalTextAlignmentProperty, value); }
+        }
+
+        public LineBreakMode LineBreakMode
+        {
+            get { return (LineBreakMode)GetValue(LineBreakModeProperty); }
+            set { SetValue(LineBreakModeProperty, value); }
+        }
 
         public string Text
         {
@@ -91,6 +109,15 @@ namespace Xamarin.Forms
     public class Button : View
     {
         public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(Button), null);
+        public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(System.Windows.Input.ICommand), typeof(Button), null);
+
+        // Run after Clicked when it can execute.
+        public System.Windows.Input.ICommand Command
+        {
+            get { return (System.Windows.Input.ICommand)GetValue(CommandProperty); }
+            set { SetValue(CommandProperty, value); }
+        }
+
         public static readonly BindableProperty TextColorProperty = TextElement.TextColorProperty;
         public static readonly BindableProperty FontSizeProperty = TextElement.FontSizeProperty;
         public static readonly BindableProperty FontFamilyProperty = TextElement.FontFamilyProperty;
@@ -98,6 +125,13 @@ namespace Xamarin.Forms
         public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(Button), Color.Default);
         public static readonly BindableProperty BorderWidthProperty = BindableProperty.Create(nameof(BorderWidth), typeof(double), typeof(Button), -1d);
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(int), typeof(Button), -1);
+        public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Button), default(Thickness));
+
+        public Thickness Padding
+        {
+            get { return (Thickness)GetValue(PaddingProperty); }
+            set { SetValue(PaddingProperty, value); }
+        }
 
         public string Text
         {
@@ -153,6 +187,10 @@ namespace Xamarin.Forms
         public void SendClicked()
         {
             Clicked?.Invoke(this, EventArgs.Empty);
+            if (Command != null && Command.CanExecute(null))
+            {
+                Command.Execute(null);
+            }
         }
     }
 
@@ -375,14 +413,19 @@ namespace Xamarin.Forms
 
     // An items view realises one view per item from ItemTemplate (BindingContext = the item) when ItemViews is read.
     // A template may make a View or a ViewCell (ListView): the cell is the item's root, its View is the item's view.
+    // Grouped (CollectionView.IsGrouped): ItemsSource is a list of groups, each a list of items; the items are numbered
+    // across the groups, and each group gets a header view from GroupHeaderTemplate (BindingContext = the group).
     public class ItemsView : View
     {
+        public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
+
         public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(ItemsView), null,
             propertyChanged: (b, o, n) => ((ItemsView)b).OnItemsSourceChanged((IEnumerable)o, (IEnumerable)n));
         public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ItemsView), null,
             propertyChanged: (b, o, n) => ((ItemsView)b).ResetViews());
 
         List<Element> roots = new List<Element>();
+        List<(int First, object Group, View Header)> headers = new List<(int, object, View)>();
         bool dirty;
 
         public IEnumerable ItemsSource
@@ -411,12 +454,57 @@ namespace Xamarin.Forms
             }
         }
 
+        // For the phone: each group, the index of its first item and its header view (none without GroupHeaderTemplate); grouped lists only.
+        public IReadOnlyList<(int First, object Group, View Header)> GroupHeaders
+        {
+            get
+            {
+                Realize();
+                return headers;
+            }
+        }
+
+        // The items (across the groups when grouped).
+        public IReadOnlyList<object> Items
+        {
+            get
+            {
+                var list = new List<object>();
+                if (ItemsSource != null)
+                {
+                    foreach (var x in ItemsSource)
+                    {
+                        if (IsGroupedList && x is IEnumerable group)
+                        {
+                            list.AddRange(group.Cast<object>());
+                        }
+                        else if (!IsGroupedList)
+                        {
+                            list.Add(x);
+                        }
+                    }
+                }
+                return list;
+            }
+        }
+
+        internal virtual bool IsGroupedList
+        {
+            get { return false; }
+        }
+
+        internal virtual DataTemplate HeaderTemplate
+        {
+            get { return null; }
+        }
+
+        // Items first (index i = item i), then the group headers.
         public override IReadOnlyList<Element> LogicalChildren
         {
             get
             {
                 Realize();
-                return roots;
+                return headers.Count == 0 ? roots : roots.Concat(headers.Where(h => h.Header != null).Select(h => (Element)h.Header)).ToList();
             }
         }
 
@@ -443,7 +531,7 @@ namespace Xamarin.Forms
             dirty = true;
         }
 
-        void ResetViews()
+        internal void ResetViews()
         {
             foreach (var v in roots)
             {
@@ -469,7 +557,29 @@ namespace Xamarin.Forms
                 }
             }
             var list = new List<Element>();
-            if (ItemsSource != null)
+            foreach (var h in headers.Where(h => h.Header != null))
+            {
+                h.Header.Parent = null;
+            }
+            headers = new List<(int, object, View)>();
+            if (IsGroupedList && ItemsSource != null)
+            {
+                foreach (var group in ItemsSource)
+                {
+                    var header = HeaderTemplate?.CreateContent() as View;
+                    if (header != null)
+                    {
+                        header.BindingContext = group;
+                        header.Parent = this;
+                    }
+                    headers.Add((list.Count, group, header));
+                    foreach (var item in (group as IEnumerable)?.Cast<object>() ?? new object[0])
+                    {
+                        list.Add(item != null && old.Remove(item, out var kept) ? kept : MakeRoot(item));
+                    }
+                }
+            }
+            else if (ItemsSource != null)
             {
                 foreach (var item in ItemsSource)
                 {
@@ -478,20 +588,7 @@ namespace Xamarin.Forms
                         list.Add(kept);
                         continue;
                     }
-                    Element root;
-                    if (ItemTemplate == null)
-                    {
-                        root = new Label { Text = item?.ToString() };
-                    }
-                    else
-                    {
-                        var content = ItemTemplate.CreateContent();
-                        root = content as View ?? content as ViewCell as Element
-                            ?? throw new InvalidOperationException("ItemTemplate must create a View or a ViewCell, not " + content?.GetType().FullName);
-                    }
-                    root.BindingContext = item;
-                    root.Parent = this;
-                    list.Add(root);
+                    list.Add(MakeRoot(item));
                 }
             }
             foreach (var v in old.Values)
@@ -501,53 +598,38 @@ namespace Xamarin.Forms
             roots = list;
         }
 
+        Element MakeRoot(object item)
+        {
+            Element root;
+            if (ItemTemplate == null)
+            {
+                root = new Label { Text = item?.ToString() };
+            }
+            else
+            {
+                var content = ItemTemplate.CreateContent();
+                root = content as View ?? content as ViewCell as Element
+                    ?? throw new InvalidOperationException("ItemTemplate must create a View or a ViewCell, not " + content?.GetType().FullName);
+            }
+            root.BindingContext = item;
+            root.Parent = this;
+            return root;
+        }
+
         internal object ItemAt(int index)
         {
-            int i = 0;
-            if (ItemsSource != null)
-            {
-                foreach (var item in ItemsSource)
-                {
-                    if (i++ == index)
-                    {
-                        return item;
-                    }
-                }
-            }
-            return null;
+            var items = Items;
+            return index >= 0 && index < items.Count ? items[index] : null;
         }
 
         internal int IndexOf(object item)
         {
-            int i = 0;
-            if (ItemsSource != null)
-            {
-                foreach (var x in ItemsSource)
-                {
-                    if (Equals(x, item))
-                    {
-                        return i;
-                    }
-                    i++;
-                }
-            }
-            return -1;
+            return Items.ToList().FindIndex(x => Equals(x, item));
         }
 
         internal int Count
         {
-            get
-            {
-                int n = 0;
-                if (ItemsSource != null)
-                {
-                    foreach (var item in ItemsSource)
-                    {
-                        n++;
-                    }
-                }
-                return n;
-            }
+            get { return Items.Count; }
         }
     }
 
@@ -577,6 +659,12 @@ namespace Xamarin.Forms
 
     public class CarouselView : ItemsView
     {
+        // Scrolling to an item makes it the current one at once (no animation).
+        public void ScrollTo(int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
+        {
+            Position = index;
+        }
+
         public static readonly BindableProperty PositionProperty = BindableProperty.Create(nameof(Position), typeof(int), typeof(CarouselView), 0, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((CarouselView)b).OnPositionChanged((int)o, (int)n));
         public static readonly BindableProperty CurrentItemProperty = BindableProperty.Create(nameof(CurrentItem), typeof(object), typeof(CarouselView), null, BindingMode.TwoWay,
@@ -790,6 +878,8 @@ namespace Xamarin.Forms
 
     public class Entry : InputView
     {
+        public int CursorPosition { get; set; }
+
         public static readonly BindableProperty FontSizeProperty = TextElement.FontSizeProperty;
         public static readonly BindableProperty FontFamilyProperty = TextElement.FontFamilyProperty;
         public static readonly BindableProperty FontAttributesProperty = TextElement.FontAttributesProperty;
@@ -797,6 +887,13 @@ namespace Xamarin.Forms
         public static readonly BindableProperty HorizontalTextAlignmentProperty = BindableProperty.Create(nameof(HorizontalTextAlignment), typeof(TextAlignment), typeof(Entry), TextAlignment.Start);
         public static readonly BindableProperty VerticalTextAlignmentProperty = BindableProperty.Create(nameof(VerticalTextAlignment), typeof(TextAlignment), typeof(Entry), TextAlignment.Center);
         public static readonly BindableProperty ReturnTypeProperty = BindableProperty.Create(nameof(ReturnType), typeof(ReturnType), typeof(Entry), ReturnType.Default);
+        public static readonly BindableProperty IsPasswordProperty = BindableProperty.Create(nameof(IsPassword), typeof(bool), typeof(Entry), false);
+
+        public bool IsPassword
+        {
+            get { return (bool)GetValue(IsPasswordProperty); }
+            set { SetValue(IsPasswordProperty, value); }
+        }
 
         public double FontSize
         {
@@ -865,5 +962,75 @@ namespace Xamarin.Forms
             get { return (string)GetValue(FontFamilyProperty); }
             set { SetValue(FontFamilyProperty, value); }
         }
+
+        public event EventHandler SearchButtonPressed;
+
+        // Called by the phone (enter NAME).
+        public void SendSearchButtonPressed()
+        {
+            SearchButtonPressed?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    // A command from actions (LoginViewModel's).
+    public sealed class Command : System.Windows.Input.ICommand
+    {
+        readonly Action<object> execute;
+
+        public Command(Action execute)
+        {
+            this.execute = p => execute();
+        }
+
+        public Command(Action<object> execute)
+        {
+            this.execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add
+            {
+            }
+            remove
+            {
+            }
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public void Execute(object parameter)
+        {
+            execute(parameter);
+        }
+    }
+
+    // Brushes are held, never drawn (PrivateArea's header gradient).
+    public abstract class Brush : BindableObject
+    {
+    }
+
+    [ContentProperty("GradientStops")]
+    public sealed class LinearGradientBrush : Brush
+    {
+        public Point StartPoint { get; set; }
+        public Point EndPoint { get; set; } = new Point(1, 0);
+        public IList<GradientStop> GradientStops { get; } = new List<GradientStop>();
+    }
+
+    public sealed class GradientStop : Element
+    {
+        public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(GradientStop), Color.Default);
+
+        public Color Color
+        {
+            get { return (Color)GetValue(ColorProperty); }
+            set { SetValue(ColorProperty, value); }
+        }
+
+        public float Offset { get; set; }
     }
 }

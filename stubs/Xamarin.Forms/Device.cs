@@ -194,3 +194,11 @@ namespace Xamarin.Forms.PlatformConfiguration
     {
     }
 }
+
+namespace Xamarin.Forms.StyleSheets
+{
+    // Imported by Poliotical, which calls nothing in it: an internal type keeps the namespace in being.
+    internal static class Unused
+    {
+    }
+}

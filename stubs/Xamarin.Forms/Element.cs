@@ -98,6 +98,19 @@ namespace Xamarin.Forms
             return null;
         }
 
+        // Every element below this one through LogicalChildren, depth first (for tests).
+        public IEnumerable<Element> Descendants()
+        {
+            foreach (var child in LogicalChildren.ToList())
+            {
+                yield return child;
+                foreach (var e in child.Descendants())
+                {
+                    yield return e;
+                }
+            }
+        }
+
         public T FindByName<T>(string name)
         {
             return (T)FindByName(name);
@@ -231,7 +244,7 @@ namespace Xamarin.Forms
         }
     }
 
-    public class VisualElement : NavigableElement
+    public partial class VisualElement : NavigableElement
     {
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
         public static readonly BindableProperty IsVisibleProperty = BindableProperty.Create(nameof(IsVisible), typeof(bool), typeof(VisualElement), true);
@@ -245,6 +258,14 @@ namespace Xamarin.Forms
         public static readonly BindableProperty AnchorYProperty = BindableProperty.Create(nameof(AnchorY), typeof(double), typeof(VisualElement), 0.5);
         public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty TranslationYProperty = BindableProperty.Create(nameof(TranslationY), typeof(double), typeof(VisualElement), 0d);
+        public static readonly BindableProperty RotationProperty = BindableProperty.Create(nameof(Rotation), typeof(double), typeof(VisualElement), 0d);
+
+        // Held only: nothing is drawn.
+        public double Rotation
+        {
+            get { return (double)GetValue(RotationProperty); }
+            set { SetValue(RotationProperty, value); }
+        }
 
         ResourceDictionary resources;
 
@@ -354,6 +375,72 @@ namespace Xamarin.Forms
         internal override ResourceDictionary LocalResources
         {
             get { return resources; }
+        }
+    }
+
+    public partial class VisualElement
+    {
+        public Brush Background { get; set; }
+
+        // The look asked for ("Material"); nothing draws it.
+        public string Visual { get; set; }
+
+        // The phone has no keyboard: Focus only says yes.
+        public bool Focus()
+        {
+            return true;
+        }
+
+        // Triggers added from code (DataTrigger): each one follows its binding from the moment it is added.
+        public IList<TriggerBase> Triggers
+        {
+            get
+            {
+                if (triggers == null)
+                {
+                    triggers = new TriggerList(this);
+                }
+                return triggers;
+            }
+        }
+
+        TriggerList triggers;
+
+        sealed class TriggerList : System.Collections.ObjectModel.Collection<TriggerBase>
+        {
+            readonly VisualElement owner;
+
+            public TriggerList(VisualElement owner)
+            {
+                this.owner = owner;
+            }
+
+            protected override void InsertItem(int index, TriggerBase item)
+            {
+                base.InsertItem(index, item);
+                item.Attach(owner);
+            }
+        }
+
+        // Never raised: the phone has no keyboard focus.
+        public event EventHandler<FocusEventArgs> Focused
+        {
+            add
+            {
+            }
+            remove
+            {
+            }
+        }
+
+        public event EventHandler<FocusEventArgs> Unfocused
+        {
+            add
+            {
+            }
+            remove
+            {
+            }
         }
     }
 
@@ -479,6 +566,82 @@ namespace Xamarin.Forms
         public void SendPinch(View sender, GestureStatus status, double scale, Point origin)
         {
             PinchUpdated?.Invoke(sender, new PinchGestureUpdatedEventArgs(status, scale, origin));
+        }
+    }
+
+    public abstract class TriggerBase : BindableObject
+    {
+        public IList<Setter> Setters { get; } = new List<Setter>();
+
+        internal abstract void Attach(VisualElement target);
+    }
+
+    // Applies its setters while the bound value equals Value (compared as text, ignoring case, as XAML gives it), and takes them back otherwise.
+    public sealed class DataTrigger : TriggerBase
+    {
+        static readonly BindableProperty ProbeProperty = BindableProperty.Create("Probe", typeof(object), typeof(DataTrigger), null,
+            propertyChanged: (b, o, n) => ((Probe)b).Trigger.Update(((Probe)b).Target, n));
+
+        public DataTrigger(Type targetType)
+        {
+            TargetType = targetType;
+        }
+
+        public Type TargetType { get; }
+        public BindingBase Binding { get; set; }
+        public object Value { get; set; }
+
+        sealed class Probe : BindableObject
+        {
+            public DataTrigger Trigger;
+            public VisualElement Target;
+        }
+
+        internal override void Attach(VisualElement target)
+        {
+            var probe = new Probe { Trigger = this, Target = target, BindingContext = target.BindingContext };
+            target.BindingContextChanged += (s, e) => probe.BindingContext = target.BindingContext;
+            probe.SetBinding(ProbeProperty, Binding);
+        }
+
+        void Update(VisualElement target, object value)
+        {
+            var text = Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+            var want = Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture);
+            bool on = value != null && (Equals(value, Value) || string.Equals(text, want, StringComparison.OrdinalIgnoreCase));
+            if (on == applied)
+            {
+                return;
+            }
+            applied = on;
+            // Applied setters win over the element's own values, which come back when the condition ends.
+            foreach (var setter in Setters)
+            {
+                if (on)
+                {
+                    if (!saved.ContainsKey(setter.Property))
+                    {
+                        saved[setter.Property] = target.GetValue(setter.Property);
+                    }
+                    target.SetValue(setter.Property, Xaml.XamlConvert.To(setter.Value, setter.Property.ReturnType));
+                }
+                else if (saved.TryGetValue(setter.Property, out var old))
+                {
+                    target.SetValue(setter.Property, old);
+                    saved.Remove(setter.Property);
+                }
+            }
+        }
+
+        bool applied;
+        readonly Dictionary<BindableProperty, object> saved = new Dictionary<BindableProperty, object>();
+    }
+
+    public static class NameScopeExtensions
+    {
+        public static T FindByName<T>(this Element element, string name)
+        {
+            return element.FindByName<T>(name);
         }
     }
 }

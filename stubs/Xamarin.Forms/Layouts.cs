@@ -1,4 +1,5 @@
 // Stand-in for Xamarin.Forms, which no registry here serves: only the members this app calls.
+using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
@@ -62,6 +63,7 @@ namespace Xamarin.Forms
 
     public class AbsoluteLayout : Layout<View>
     {
+        public const double AutoSize = -1;
         public static readonly BindableProperty LayoutBoundsProperty = BindableProperty.CreateAttached("LayoutBounds", typeof(Rectangle), typeof(AbsoluteLayout), new Rectangle(0, 0, -1, -1));
         public static readonly BindableProperty LayoutFlagsProperty = BindableProperty.CreateAttached("LayoutFlags", typeof(AbsoluteLayoutFlags), typeof(AbsoluteLayout), AbsoluteLayoutFlags.None);
 
@@ -260,6 +262,13 @@ namespace Xamarin.Forms
         public static readonly BindableProperty BorderColorProperty = BindableProperty.Create(nameof(BorderColor), typeof(Color), typeof(Frame), Color.Default);
         public static readonly BindableProperty CornerRadiusProperty = BindableProperty.Create(nameof(CornerRadius), typeof(float), typeof(Frame), -1f);
         public static readonly BindableProperty HasShadowProperty = BindableProperty.Create(nameof(HasShadow), typeof(bool), typeof(Frame), true);
+        public static readonly BindableProperty IsClippedToBoundsProperty = BindableProperty.Create(nameof(IsClippedToBounds), typeof(bool), typeof(Frame), false);
+
+        public bool IsClippedToBounds
+        {
+            get { return (bool)GetValue(IsClippedToBoundsProperty); }
+            set { SetValue(IsClippedToBoundsProperty, value); }
+        }
 
         public Color BorderColor
         {
@@ -280,11 +289,37 @@ namespace Xamarin.Forms
         }
     }
 
+    public class ScrolledEventArgs : EventArgs
+    {
+        public ScrolledEventArgs(double x, double y)
+        {
+            ScrollX = x;
+            ScrollY = y;
+        }
+
+        public double ScrollX { get; private set; }
+        public double ScrollY { get; private set; }
+    }
+
+    // Pull to refresh around its content: the phone's refresh NAME sets IsRefreshing (the app watches PropertyChanged).
+    public class RefreshView : ContentView
+    {
+        public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Create(nameof(IsRefreshing), typeof(bool), typeof(RefreshView), false, BindingMode.TwoWay);
+
+        public bool IsRefreshing
+        {
+            get { return (bool)GetValue(IsRefreshingProperty); }
+            set { SetValue(IsRefreshingProperty, value); }
+        }
+    }
+
     [ContentProperty("Content")]
     public class ScrollView : Layout
     {
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ScrollView), null,
             propertyChanged: (b, o, n) => ContentView.Reparent((Element)b, o, n));
+
+        public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
 
         public View Content
         {
@@ -292,8 +327,28 @@ namespace Xamarin.Forms
             set { SetValue(ContentProperty, value); }
         }
 
+        public ScrollBarVisibility VerticalScrollBarVisibility
+        {
+            get { return (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); }
+            set { SetValue(VerticalScrollBarVisibilityProperty, value); }
+        }
+
         // For the phone: the element the app last scrolled to (no layout, so no offsets).
         public Element ScrolledTo { get; private set; }
+
+        // Nothing is laid out: the content has no size, and the phone's scroll to the end leaves ScrollY at ContentSize.Height - Height.
+        public Size ContentSize { get; private set; }
+        public double ScrollX { get; private set; }
+        public double ScrollY { get; private set; }
+
+        public event EventHandler<ScrolledEventArgs> Scrolled;
+
+        // Called by the phone (scroll NAME): to the end, then Scrolled.
+        public void SendScrolledToEnd()
+        {
+            ScrollY = Math.Max(0, ContentSize.Height - Height);
+            Scrolled?.Invoke(this, new ScrolledEventArgs(ScrollX, ScrollY));
+        }
 
         public override IReadOnlyList<Element> LogicalChildren
         {

@@ -28,6 +28,14 @@ namespace Xamarin.Forms
         {
             get { return view == null ? new Element[0] : new Element[] { view }; }
         }
+
+        // The row's context actions (long press; the phone's menu LIST INDEX TEXT); they take the row's BindingContext.
+        public IList<MenuItem> ContextActions { get; } = new List<MenuItem>();
+
+        internal override IEnumerable<Element> PropagationChildren
+        {
+            get { return base.PropagationChildren.Concat(ContextActions); }
+        }
     }
 
     public class ItemTappedEventArgs : EventArgs
@@ -40,6 +48,18 @@ namespace Xamarin.Forms
         }
 
         public object Group { get; private set; }
+        public object Item { get; private set; }
+        public int ItemIndex { get; private set; }
+    }
+
+    public class ItemVisibilityEventArgs : EventArgs
+    {
+        public ItemVisibilityEventArgs(object item, int itemIndex)
+        {
+            Item = item;
+            ItemIndex = itemIndex;
+        }
+
         public object Item { get; private set; }
         public int ItemIndex { get; private set; }
     }
@@ -67,6 +87,7 @@ namespace Xamarin.Forms
         public static readonly BindableProperty SeparatorVisibilityProperty = BindableProperty.Create(nameof(SeparatorVisibility), typeof(SeparatorVisibility), typeof(ListView), SeparatorVisibility.Default);
         public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ListView), ScrollBarVisibility.Default);
         public static readonly BindableProperty IsRefreshingProperty = BindableProperty.Create(nameof(IsRefreshing), typeof(bool), typeof(ListView), false, BindingMode.TwoWay);
+        public static readonly BindableProperty SeparatorColorProperty = BindableProperty.Create(nameof(SeparatorColor), typeof(Color), typeof(ListView), Color.Default);
         public static readonly BindableProperty FooterProperty = BindableProperty.Create(nameof(Footer), typeof(object), typeof(ListView), null,
             propertyChanged: (b, o, n) => ContentView.Reparent((Element)b, o, n));
 
@@ -112,6 +133,12 @@ namespace Xamarin.Forms
             set { SetValue(IsRefreshingProperty, value); }
         }
 
+        public Color SeparatorColor
+        {
+            get { return (Color)GetValue(SeparatorColorProperty); }
+            set { SetValue(SeparatorColorProperty, value); }
+        }
+
         public object Footer
         {
             get { return GetValue(FooterProperty); }
@@ -120,6 +147,18 @@ namespace Xamarin.Forms
 
         public event EventHandler<ItemTappedEventArgs> ItemTapped;
         public event EventHandler<SelectedItemChangedEventArgs> ItemSelected;
+        // Raised by the phone's scroll NAME for the last item only (nothing is laid out, so nothing else "appears").
+        public event EventHandler<ItemVisibilityEventArgs> ItemAppearing;
+
+        // Called by the phone (scroll NAME): the last item comes into view.
+        public void SendLastItemAppearing()
+        {
+            int count = Count;
+            if (count > 0)
+            {
+                ItemAppearing?.Invoke(this, new ItemVisibilityEventArgs(ItemAt(count - 1), count - 1));
+            }
+        }
 
         public override IReadOnlyList<Element> LogicalChildren
         {
@@ -168,7 +207,7 @@ namespace Xamarin.Forms
             Orientation = orientation;
         }
 
-        public ItemsLayoutOrientation Orientation { get; private set; }
+        public ItemsLayoutOrientation Orientation { get; set; }
 
         public static implicit operator ItemsLayout(string text)
         {
@@ -188,28 +227,56 @@ namespace Xamarin.Forms
 
     public class LinearItemsLayout : ItemsLayout
     {
+        public LinearItemsLayout() : base(ItemsLayoutOrientation.Vertical)
+        {
+        }
+
         public LinearItemsLayout(ItemsLayoutOrientation orientation) : base(orientation)
         {
         }
+
+        public double ItemSpacing { get; set; }
     }
 
     public class GridItemsLayout : ItemsLayout
     {
+        public GridItemsLayout() : this(1, ItemsLayoutOrientation.Vertical)
+        {
+        }
+
+        public GridItemsLayout(ItemsLayoutOrientation orientation) : this(1, orientation)
+        {
+        }
+
         public GridItemsLayout(int span, ItemsLayoutOrientation orientation) : base(orientation)
         {
             Span = span;
         }
 
         public int Span { get; set; }
+        public double VerticalItemSpacing { get; set; }
+        public double HorizontalItemSpacing { get; set; }
     }
 
     public class CollectionView : ItemsView
     {
+        // For the phone: the item index last scrolled to (-1: none); the screen shows it.
+        public int ScrolledTo { get; private set; } = -1;
+
+        public void ScrollTo(int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
+        {
+            ScrolledTo = index;
+        }
+
         public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(CollectionView), null, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((CollectionView)b).OnSelectedItemChanged(o, n));
         public static readonly BindableProperty SelectionModeProperty = BindableProperty.Create(nameof(SelectionMode), typeof(SelectionMode), typeof(CollectionView), SelectionMode.None);
         public static readonly BindableProperty ItemsLayoutProperty = BindableProperty.Create(nameof(ItemsLayout), typeof(ItemsLayout), typeof(CollectionView), null,
             defaultValueCreator: b => new LinearItemsLayout(ItemsLayoutOrientation.Vertical));
+        public static readonly BindableProperty IsGroupedProperty = BindableProperty.Create(nameof(IsGrouped), typeof(bool), typeof(CollectionView), false,
+            propertyChanged: (b, o, n) => ((CollectionView)b).ResetViews());
+        public static readonly BindableProperty GroupHeaderTemplateProperty = BindableProperty.Create(nameof(GroupHeaderTemplate), typeof(DataTemplate), typeof(CollectionView), null,
+            propertyChanged: (b, o, n) => ((CollectionView)b).ResetViews());
 
         public object SelectedItem
         {
@@ -227,6 +294,28 @@ namespace Xamarin.Forms
         {
             get { return (ItemsLayout)GetValue(ItemsLayoutProperty); }
             set { SetValue(ItemsLayoutProperty, value); }
+        }
+
+        public bool IsGrouped
+        {
+            get { return (bool)GetValue(IsGroupedProperty); }
+            set { SetValue(IsGroupedProperty, value); }
+        }
+
+        public DataTemplate GroupHeaderTemplate
+        {
+            get { return (DataTemplate)GetValue(GroupHeaderTemplateProperty); }
+            set { SetValue(GroupHeaderTemplateProperty, value); }
+        }
+
+        internal override bool IsGroupedList
+        {
+            get { return IsGrouped; }
+        }
+
+        internal override DataTemplate HeaderTemplate
+        {
+            get { return GroupHeaderTemplate; }
         }
 
         public event EventHandler<SelectionChangedEventArgs> SelectionChanged;

@@ -85,6 +85,19 @@ namespace Xamarin.Forms
         {
             return null;
         }
+
+        // The buttons of the page's nav bar (the phone shows them while the nav bar is visible; tap NAME|TEXT).
+        public IList<ToolbarItem> ToolbarItems { get; } = new List<ToolbarItem>();
+
+        internal override IEnumerable<Element> PropagationChildren
+        {
+            get { return base.PropagationChildren.Concat(ToolbarItems); }
+        }
+    }
+
+    public class ToolbarItem : MenuItem
+    {
+        public ImageSource IconImageSource { get; set; }
     }
 
     [ContentProperty("Content")]
@@ -260,6 +273,18 @@ namespace Xamarin.Forms
         public NavigationPage(Page root)
         {
             Push(root);
+        }
+
+        public static readonly BindableProperty IconColorProperty = BindableProperty.CreateAttached("IconColor", typeof(Color), typeof(NavigationPage), Color.Default);
+
+        public static Color GetIconColor(BindableObject page)
+        {
+            return (Color)page.GetValue(IconColorProperty);
+        }
+
+        public static void SetIconColor(BindableObject page, Color value)
+        {
+            page.SetValue(IconColorProperty, value);
         }
 
         public static bool GetHasNavigationBar(BindableObject page)

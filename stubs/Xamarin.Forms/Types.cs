@@ -89,6 +89,16 @@ namespace Xamarin.Forms
         End
     }
 
+    public enum LineBreakMode
+    {
+        NoWrap,
+        WordWrap,
+        CharacterWrap,
+        HeadTruncation,
+        TailTruncation,
+        MiddleTruncation
+    }
+
     public enum ScrollBarVisibility
     {
         Default,
@@ -427,6 +437,18 @@ namespace Xamarin.Forms
         {
             return X + "," + Y + "," + Width + "," + Height;
         }
+    }
+
+    public struct Size
+    {
+        public Size(double width, double height)
+        {
+            Width = width;
+            Height = height;
+        }
+
+        public double Width { get; set; }
+        public double Height { get; set; }
     }
 
     public struct Point

@@ -15,9 +15,19 @@ namespace SelmeLio.Tests
     {
         WebApplication server;
 
+        // The server's data folder (data.json and the uploaded files), for tests that check what it stored.
+        public static string ServerDir { get; private set; }
+
         public async Task InitializeAsync()
         {
-            server = await NewsServerHost.StartAsync(NewFolder());
+            ServerDir = NewFolder();
+            server = await NewsServerHost.StartAsync(ServerDir);
+        }
+
+        // The server's data as it stands (data.json).
+        public static JObject ServerData()
+        {
+            return JObject.Parse(File.ReadAllText(Path.Combine(ServerDir, "data.json")));
         }
 
         public async Task DisposeAsync()

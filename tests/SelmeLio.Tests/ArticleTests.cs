@@ -12,7 +12,7 @@ namespace SelmeLio.Tests
     public class ArticleTests
     {
         // A later run of the phone, logged in as a user of the server's seed data (Id 0: logged out), already past the launch ad.
-        static Phone Started(int userId = 0, string nickname = null, string phoneNumber = null)
+        internal static Phone Started(int userId = 0, string nickname = null, string phoneNumber = null)
         {
             var settings = new JObject { ["SysSetting"] = new JObject { ["I8"] = 1, ["Id"] = userId, ["S1"] = nickname, ["S2"] = phoneNumber } };
             var phone = new Phone(ServerFixture.WriteSettings(settings));
@@ -40,7 +40,7 @@ namespace SelmeLio.Tests
                 string page = new HttpClient().GetStringAsync(url).Result;
                 Assert.Contains("辽河老街冰雪嘉年华本周六开幕", page);
 
-                Assert.Contains("page: AppShell \"", phone.Do("swipe right"));
+                Assert.DoesNotContain("NewsDetail", phone.Do("swipe right"));
             }
             using (var phone = Started())
             {

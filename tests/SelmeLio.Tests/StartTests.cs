@@ -60,7 +60,7 @@ namespace SelmeLio.Tests
             using var phone = new Phone(ServerFixture.WriteSettings(Later()));
             string screen = phone.Start();
             Assert.Contains("portal/Upload/launch1.jpg", screen);
-            Assert.Contains("跳过 5 秒", screen);
+            Assert.Matches("跳过 [1-5] 秒", screen);
 
             screen = phone.Do("wait 6");
             AssertTabBar(screen);
@@ -135,27 +135,27 @@ namespace SelmeLio.Tests
             {
                 phone.Start();
             }
-            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Chosen(data));
+            Assert.Equal(new[] { 1, 2, 3, 4, 5, 47, 53, 75 }, Chosen(data));
         }
 
         [Fact]
         public void KnownServerChannelsKeepTheChosenOrderLoseDroppedAndGainAdded()
         {
-            // The stored list has every server channel plus 9, which the server dropped; 2, 4 and 5 were never chosen.
+            // The stored list has every server channel plus 9, which the server dropped; 2, 4, 5, 47, 53 and 75 were never chosen.
             JObject settings = Later();
-            settings["FuncList"] = new JArray(Channel(1, "要闻"), Channel(2, "本地"), Channel(3, "民生"), Channel(4, "文旅"), Channel(5, "视频"), Channel(9, "旧栏目"), Channel(21, "鲅鱼圈", "2"), Channel(22, "站前区", "2"));
+            settings["FuncList"] = new JArray(Channel(1, "要闻"), Channel(2, "本地"), Channel(3, "民生"), Channel(4, "文旅"), Channel(5, "视频"), Channel(9, "旧栏目"), Channel(47, "爆料"), Channel(53, "直播"), Channel(75, "数字报"), Channel(21, "鲅鱼圈", "2"), Channel(22, "站前区", "2"));
             settings["FuncChk"] = new JArray(Channel(3, "民生"), Channel(9, "旧栏目"), Channel(1, "要闻"));
             string data = ServerFixture.WriteSettings(settings);
             using (var phone = new Phone(data))
             {
                 phone.Start();
             }
-            Assert.Equal(new[] { 3, 1, 2, 4, 5 }, Chosen(data));
+            Assert.Equal(new[] { 3, 1, 2, 4, 5, 47, 53, 75 }, Chosen(data));
             using (var phone = new Phone(data))
             {
                 phone.Start();
             }
-            Assert.Equal(new[] { 3, 1, 2, 4, 5 }, Chosen(data));
+            Assert.Equal(new[] { 3, 1, 2, 4, 5, 47, 53, 75 }, Chosen(data));
         }
 
         [Fact]

@@ -185,6 +185,17 @@ namespace SelmeLio.Services
             return new byte[0];
         }
 
+        //读出一个本地文件（上传头像）；失败时为空
+        public static byte[] File_To_Byte(string path)
+        {
+            try
+            {
+                return File.ReadAllBytes(path);
+            }
+            catch { }
+            return new byte[0];
+        }
+
         //系统分享面板分享一个链接
         public async Task ShareUri(string uri)
         {
@@ -206,6 +217,28 @@ namespace SelmeLio.Services
             speechCts = new CancellationTokenSource();
             TextToSpeech.SpeakAsync(words, speechCts.Token);
             return true;
+        }
+
+        //相机拍照，照片存到本地，返回其路径；取消时为空
+        public async Task<string> TakePhotoAsync()
+        {
+            try
+            {
+                FileResult photo = await MediaPicker.CapturePhotoAsync();
+                if (photo == null)
+                {
+                    return null;
+                }
+                string newFile = Path.Combine(FileSystem.AppDataDirectory, photo.FileName);
+                using (Stream stream = await photo.OpenReadAsync())
+                using (FileStream newStream = File.OpenWrite(newFile))
+                {
+                    await stream.CopyToAsync(newStream);
+                }
+                return newFile;
+            }
+            catch { }
+            return null;
         }
 
         //停止朗读

@@ -10,7 +10,7 @@ namespace SelmeLio.Views
         public DSOnlineNew(int Id)
         {
             InitializeComponent();
-            DependencyService.Get<IStatusBarColor>().SetColoredStatusBar("#000000", false);
+            DependencyService.Get<IStatusBarColor>().SetColoredStatusBar("#000000", true);
 
             webView.Source = "https://www.citynews.example/app/sys/first/DSOnlinenew?Id=" + Id;
         }

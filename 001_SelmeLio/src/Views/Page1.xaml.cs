@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SelmeLio.Services;
 using SelmeLio.ViewModels;
-using Java.Util;
 using SelmeLio.Models;
 
 namespace SelmeLio.Views

@@ -1,5 +1,6 @@
 using System;
 using Android.App;
+using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Com.Tencent.MM.Opensdk.Modelmsg;
@@ -10,7 +11,7 @@ using Xamarin.Forms;
 
 namespace SelmeLio.Droid
 {
-    [Activity(Label = "掌上新营口", Icon = "@mipmap/icon", Theme = "@style/MainTheme", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    [Activity(Label = "掌上新营口", Icon = "@mipmap/icon", Theme = "@style/MainTheme", LaunchMode = LaunchMode.SingleTop, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {
         //微信开放平台的应用 AppID
@@ -25,6 +26,33 @@ namespace SelmeLio.Droid
             global::Xamarin.Forms.Forms.Init(this, savedInstanceState);
             SubscribeWeChat();
             LoadApplication(new App());
+            CreateNotificationFromIntent(Intent);
+        }
+
+        //点开通知：已在运行时由 OnNewIntent 带回
+        protected override void OnNewIntent(Intent intent)
+        {
+            base.OnNewIntent(intent);
+            CreateNotificationFromIntent(intent);
+        }
+
+        void CreateNotificationFromIntent(Intent intent)
+        {
+            string data = intent?.GetStringExtra(AndroidNotificationManager.DataKey);
+            if (data != null)
+            {
+                DependencyService.Get<INotificationManager>().ReceiveNotification(data);
+            }
+        }
+
+        //选图等 Activity 的结果
+        protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+            base.OnActivityResult(requestCode, resultCode, data);
+            if (requestCode == PhotoPickerService.PickImageId)
+            {
+                PhotoPickerService.OnPickImageResult(this, resultCode, data);
+            }
         }
 
         //微信：页面发来的注册与分享

@@ -230,7 +230,8 @@ namespace Xamarin.Forms.Xaml
             }
             if (type == typeof(Rectangle))
             {
-                var n = Numbers(t);
+                // AutoSize (the view's own size) is AbsoluteLayout.AutoSize.
+                var n = Numbers(System.Text.RegularExpressions.Regex.Replace(t, @"\bAutoSize\b", "-1"));
                 return n.Length == 4 ? new Rectangle(n[0], n[1], n[2], n[3]) : throw new FormatException("Cannot convert \"" + t + "\" to Rectangle");
             }
             if (type == typeof(GridLength))
@@ -248,6 +249,11 @@ namespace Xamarin.Forms.Xaml
             if (type == typeof(Font))
             {
                 return new FontTypeConverter().ConvertFromInvariantString(t);
+            }
+            if (type == typeof(Point))
+            {
+                var n = Numbers(t);
+                return n.Length == 2 ? new Point(n[0], n[1]) : throw new FormatException("Cannot convert \"" + t + "\" to Point");
             }
             if (type == typeof(Uri))
             {

@@ -1,4 +1,3 @@
-using FontAwesome;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

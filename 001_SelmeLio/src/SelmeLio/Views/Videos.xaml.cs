@@ -61,7 +61,7 @@ namespace SelmeLio.Views
         private void samp_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             OutJson current = samp.SelectedItem as OutJson;
-            Navigation.PushAsync(new VideoDetails(current.I7, current.S8));
+            Navigation.PushAsync(new NewsPage(current.I7, current.S8));
         }
 
        

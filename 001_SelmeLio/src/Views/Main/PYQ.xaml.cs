@@ -5,7 +5,6 @@ using SelmeLio.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using FontAwesome;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.CommunityToolkit.UI.Views.Options;
 using FFImageLoading.Svg.Forms;
@@ -15,8 +14,36 @@ namespace SelmeLio.Views
 {
     public partial class PYQ : ContentPage
     {
+        //热门圈子（sampUn）的模板
+        private sealed partial class gd
+        {
+            internal object[] parentValues;
+            internal PYQ root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.CreateLightButtonTemplate().CreateContent();
+            }
+        }
+
+        //热门圈子第二组（sampUn1）的模板
+        private sealed partial class ge
+        {
+            internal object[] parentValues;
+            internal PYQ root;
+
+            internal object LoadDataTemplate()
+            {
+                return root.CreateAccentButtonTemplate().CreateContent();
+            }
+        }
+
+        //活动圈（MenuSc）的模板
         private sealed partial class gf
         {
+            internal object[] parentValues;
+            internal PYQ root;
+
             internal object LoadDataTemplate()
             {
                 StackLayout stackLayout = new StackLayout
@@ -69,12 +96,18 @@ namespace SelmeLio.Views
             }
         }
 
+        //帖子列表（samp2）的模板
         private sealed partial class gg
         {
             internal object[] parentValues;
             internal PYQ root;
             public gg()
             {
+            }
+
+            internal object LoadDataTemplate()
+            {
+                return root.CreatePostCell();
             }
         }
     }

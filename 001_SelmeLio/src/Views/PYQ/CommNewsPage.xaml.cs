@@ -55,8 +55,8 @@ namespace SelmeLio.Views
 
             foreach (OutJson item in items)
             {
-                int number = 0;
-                if (int.TryParse(item.S1, out number) && item.S1.Length == 11)
+                long number = 0;
+                if (long.TryParse(item.S1, out number) && item.S1.Length == 11)
                 {
                     item.S1 = item.S1.Substring(0, 3) + "****" + item.S1.Substring(7);
                 }

@@ -66,6 +66,7 @@ namespace SelmeLio.Views
             var n = new InnerJson();
             n.Id = 0;
             n.Name = await restService.TakePhotoAsync();
+            if (n.Name == null) return;
             vs.Add(n.Name);
             TopNM.Add(n);
         }

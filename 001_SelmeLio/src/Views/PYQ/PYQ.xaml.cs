@@ -8,24 +8,15 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using SelmeLio.Models;
 using SelmeLio.Services;
 
 namespace SelmeLio.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PYQ : ContentPage
     {
-        public PYQ()
-        {
-            InitializeComponent();
-            Shell.SetNavBarHasShadow(this, false);
-            Shell.SetNavBarIsVisible(this, false);
-            Gtop.BackgroundColor = (Color)Application.Current.Resources["TabBarBackgroundColor"];
-
-        }
-
         Grid Gtop;
         CollectionView sampUn;
         CollectionView sampUn1;
@@ -276,66 +267,17 @@ namespace SelmeLio.Views
             AbsoluteLayout.SetLayoutFlags(a1, AbsoluteLayoutFlags.PositionProportional);
             page.Children.Add(a1);
 
+            var nameScope = new NameScope();
+            NameScope.SetNameScope(this, nameScope);
+            RegisterCellName(nameScope, "Gtop", Gtop);
+            RegisterCellName(nameScope, "sampUn", sampUn);
+            RegisterCellName(nameScope, "sampUn1", sampUn1);
+            RegisterCellName(nameScope, "MenuSc", MenuSc);
+            RegisterCellName(nameScope, "samp2", samp2);
+            RegisterCellName(nameScope, "ShareF", ShareF);
+            RegisterCellName(nameScope, "a1", a1);
+
             Content = page;
-        }
-
-        ObservableCollection<YKNGSend> TopNM;
-        ObservableCollection<YKNGSend> TopNM1;
-        ObservableCollection<YKNGSend> TopZB;
-        ObservableCollection<YKNDETAIL> TopNews;
-        private void Top_Clicked(object sender, EventArgs e)
-        {
-            TopNM = new ObservableCollection<YKNGSend>() { new YKNGSend { sort = "推荐", title = "洛杉矶热点" }, new YKNGSend { sort = "视频", title = "球员将来参观" }, new YKNGSend { sort = "知识库", title = "断层指路" } , new YKNGSend { sort = "传说", title = "传说人物无限连", img = "http://files.example/group1/default/20210625/14/05/8/hupu_nba-%e6%8e%92%e8%a1%8c%e6%a6%9c-%e5%89%8d%e5%8d%81%e6%9c%80%e5%a4%9a%e5%8a%a9%e6%94%bb%e7%90%83%e5%91%98.jpg" } };
-            TopNM1= new ObservableCollection<YKNGSend>() { new YKNGSend { sort = "技术", title = "精准打击" }, new YKNGSend { sort = "运营", title = "腾讯服信息" }, new YKNGSend { sort = "技术", title = "两组相关性" }, new YKNGSend { sort = "传说", title = "教练春芽换取" } };
-            sampUn.ItemsSource = TopNM;
-            sampUn1.ItemsSource = TopNM1;
-
-            TopNews = new ObservableCollection<YKNDETAIL>() { new YKNDETAIL {ImageSent= "http://files.example/group1/default/20210625/14/05/8/hupu_nba-%e6%8e%92%e8%a1%8c%e6%a6%9c-%e5%89%8d%e5%8d%81%e6%9c%80%e5%a4%9a%e5%8a%a9%e6%94%bb%e7%90%83%e5%91%98.jpg", Title="卫报：身价压力下不可能密集引进主力，米基尔发展顺利给巴萨上一课"} };
-            TopZB = new ObservableCollection<YKNGSend>() { new YKNGSend { sort = "直播", title = "连续季" }, new YKNGSend { sort = "直播", title = "梦幻挑战赛" }, new YKNGSend { sort = "直播", title = "实力超群" } , new YKNGSend { sort = "直播", title = "慢节奏" } , new YKNGSend { sort = "直播", title = "对比赛" } };
-
-            MenuSc.ItemsSource = TopZB;
-            samp2.ItemsSource = TopNews;
-
-        }
-
-        private void TapGestureRecogniP_Tapped(object sender, EventArgs e)
-        {
-            Navigation.PopAsync();
-        }
-
-        async void samp2_ItemAppearing(object sender, ItemVisibilityEventArgs e)
-        {
-            var ielist = ((ListView)sender).ItemsSource;
-            IList list = new List<YKNDETAIL>(ielist.Cast<YKNDETAIL>());
-            if (!((YKNDETAIL)e.Item).IsShow)
-            {
-                ((YKNDETAIL)e.Item).IsShow = true;
-                var value = list.IndexOf(e.Item) + 1;
-                string Url = $"http://203.0.113.19:8000/article/?num={value}&page={list.Count / 10 + 1}";
-                try
-                {
-                    InfoIndex Inf = MyAPI.GameInfoList(Url);
-                    foreach (var item in Inf.results)
-                    {
-                        if (!TopNews.Any(x => x.UID == item.UID))
-                        {
-                            TopNews.Add(item);
-                        }
-                    }
-
-                }
-                catch (Exception ex)
-                {
-
-                }
-            }
-        }
-
-        private void samp2_ItemTapped(object sender, ItemTappedEventArgs e)
-        {
-            YKNDETAIL list = (YKNDETAIL)e.Item;
-
-            Navigation.PushAsync(new NewsDetail(list.UID));
         }
     }
 }

@@ -7,13 +7,11 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SelmeLio.Models;
-using SelmeLio.API;
 using Xamarin.CommunityToolkit.UI.Views.Options;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.CommunityToolkit.UI.Views;
 using FFImageLoading.Transformations;
 using Newtonsoft.Json;
-using SelmeLio.Views.BMapPages;
 
 
 namespace SelmeLio.Views

@@ -155,7 +155,7 @@ namespace SelmeLio.Views
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
             var obj = sender as StackLayout;
-            var v = TopNM.SingleOrDefault(o => o.Id.ToString() == obj.ClassId);
+            var v = TopZB.SingleOrDefault(o => o.Id.ToString() == obj.ClassId);
             Navigation.PushAsync(new BranchPage(v.Id, v.S1));
         }
 

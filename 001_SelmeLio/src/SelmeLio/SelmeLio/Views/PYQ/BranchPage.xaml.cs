@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using SelmeLio.Services;
 using SelmeLio.ViewModels;
-using SelmeLio.Views.PYQ;
 
 namespace SelmeLio.Views
 {

@@ -2,19 +2,12 @@ using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Security.Cryptography;
-using SelmeLio.ViewModels.Main;
-using SelmeLio.Views.Article;
 using Newtonsoft.Json;
 using SelmeLio.Models;
-using SelmeLio.Infrastructure.Token;
 using System.Linq.Expressions;
-using SelmeLio.Views.UserCenter;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using SelmeLio.Infrastructure.Helper;
-using SelmeLio.ViewModels.News;
 using FFImageLoading;
-using SelmeLio.Views.NewComponents;
 
 namespace SelmeLio.Views
 {

@@ -4,6 +4,7 @@ using Xamarin.CommunityToolkit.ObjectModel;
 using SelmeLio.Models;
 using SelmeLio.Services;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -18,7 +19,7 @@ namespace SelmeLio.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AppUserInfo : ContentPage
     {
-        static string txfile;
+        private static string txfile = "";
         RestService restService = new RestService();
 
         public AppUserInfo()

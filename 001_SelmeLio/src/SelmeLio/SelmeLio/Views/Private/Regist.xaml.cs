@@ -72,9 +72,9 @@ namespace SelmeLio.Views
 
         void OnButtonClicked(object sender, EventArgs e)
         {
-            string strVal = "请填写验证码！";
+            string strVal = "请填写密码";
             if (stat)
-                strVal = "请填写密码";
+                strVal = "请填写验证码！";
             if (usn.Text == null)
             {
                 DisplayAlert("提示", "请填写手机号码！", "确定");

@@ -1,5 +1,4 @@
 using FFImageLoading.Extensions;
-using FontAwesome;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -229,27 +228,7 @@ namespace SelmeLio.Views
             {
                 if (TopTJNewss.Count(o => o.Id == one.Id) == 0 && nums < SubNums)
                 {
-
-                    if (turn < sp)
-                    {
-                        OutJson outJson1 = new OutJson();
-                        Tools.PCopy(one, outJson1);
-                        outJson1.S1 = outJson1.S1.Length > 32 ? outJson1.S1.Substring(0, 32) + "..." : outJson1.S1;
-                        if (outJson1.S4 == null)
-                        {
-                            outJson1.S4 = "Logo0.png";
-                        }
-                        else if (outJson1.S4.Substring(0, 4) != "http")
-                        {
-                            outJson1.S4 = "https://www.newsportal.example/melretro/" + outJson1.S4;
-                        }
-                        outJson1.S10 = outJson1.I6.ToString();
-                        
-                        TopTJNewss.Add(outJson1);
-                        nums++;
-                        turn++;
-                    }
-                    else
+                    if (turn >= sp)
                     {
                         turn = 0;
                         if (adnums < App.AdList.Count)
@@ -271,6 +250,22 @@ namespace SelmeLio.Views
                             adnums++;
                         }
                     }
+                    OutJson outJson2 = new OutJson();
+                    Tools.PCopy(one, outJson2);
+                    outJson2.S1 = outJson2.S1.Length > 32 ? outJson2.S1.Substring(0, 32) + "..." : outJson2.S1;
+                    if (outJson2.S4 == null)
+                    {
+                        outJson2.S4 = "Logo0.png";
+                    }
+                    else if (outJson2.S4.Substring(0, 4) != "http")
+                    {
+                        outJson2.S4 = "https://www.newsportal.example/melretro/" + outJson2.S4;
+                    }
+                    outJson2.S10 = outJson2.I6.ToString();
+                    
+                    TopTJNewss.Add(outJson2);
+                    nums++;
+                    turn++;
                 }
             }
             Gtop.RowDefinitions[3].Height=TopTJNewss.Count * samp2.RowHeight;
@@ -288,6 +283,9 @@ namespace SelmeLio.Views
                 TopImgNews.Clear();
                 TopTJNewss.Clear();
                 depnums = 0;
+                turn = 0;
+                adnums = 0;
+                sp = 10000;
             }
             else
             {
@@ -366,26 +364,7 @@ namespace SelmeLio.Views
                 {
                     sp = App.AdList[0].I5;
                 }
-                if (turn < sp)
-                {
-                    OutJson outJson1 = new OutJson();
-                    Tools.PCopy(one, outJson1);
-                    outJson1.S1 = outJson1.S1.Length > 32 ? outJson1.S1.Substring(0, 32) + "..." : outJson1.S1;
-                    if (outJson1.S4 == null || outJson1.S4=="")
-                    {
-                        outJson1.S4 = "Logo0.png";
-                    }
-                    else if (outJson1.S4.Substring(0,4) != "http")
-                    {
-                        outJson1.S4 = "https://www.newsportal.example/melretro/" + outJson1.S4;
-                    }
-                    outJson1.S10 = outJson1.I6.ToString();
-                    TopTJNewss.Add(outJson1);
-
-                    turn++;
-
-                }
-                else
+                if (turn >= sp)
                 {
                     if (App.AdList.Count > 0)
                     {
@@ -411,7 +390,21 @@ namespace SelmeLio.Views
                         adnums++;
                     }
                 }
+                OutJson outJson2 = new OutJson();
+                Tools.PCopy(one, outJson2);
+                outJson2.S1 = outJson2.S1.Length > 32 ? outJson2.S1.Substring(0, 32) + "..." : outJson2.S1;
+                if (outJson2.S4 == null || outJson2.S4 == "")
+                {
+                    outJson2.S4 = "Logo0.png";
+                }
+                else if (outJson2.S4.Substring(0, 4) != "http")
+                {
+                    outJson2.S4 = "https://www.newsportal.example/melretro/" + outJson2.S4;
+                }
+                outJson2.S10 = outJson2.I6.ToString();
+                TopTJNewss.Add(outJson2);
 
+                turn++;
             }
             
             

@@ -94,7 +94,7 @@ namespace SelmeLio.Views
         private async Task sendvisitAsync(OutJson outJson1)
         {
 
-            String url = "https://www.newsmedia.example/melretro/NewsPolitics/NewsMsgs/VideoFuncApp?Id=" + this.Id.ToString()
+            String url = "https://www.newsmedia.example/melretro/NewsPolitics/NewsMsgs/VideoFuncApp?Id=" + outJson1.Id.ToString()
                 + "&UserId=" + App.SysSetting.Id.ToString()
                 + "&Txt=&Func=9&Ot=0";
 

@@ -13,8 +13,8 @@ namespace SelmeLio.Views
     {
         public ObservableCollection<InnerJson2> Titles { get; private set; }
         RestService restService = new RestService();
-        private int _id;
         public int raId;
+        MainView mainView;
         public MainPage()
         {
             InitializeComponent();
@@ -23,7 +23,6 @@ namespace SelmeLio.Views
             this.LabTop2.Text = weather.temperature + "℃";
             Titles = new ObservableCollection<InnerJson2>();
             runfuncAsync(0);
-            this.MainViewF.Content = new MainView(this);
         }
         public void runfuncAsync(int Id)
         {
@@ -45,7 +44,11 @@ namespace SelmeLio.Views
                     one0.Chk = true;
                     try
                     {
-                        MainViewF.Content = new MainView(this);
+                        if (mainView == null)
+                        {
+                            mainView = new MainView(this);
+                        }
+                        MainViewF.Content = mainView;
                     }
                     catch { }
                 }
@@ -78,7 +81,7 @@ namespace SelmeLio.Views
                         {
 
 
-                            this.MenuSc.ScrollTo(i, -1, ScrollToPosition.MakeVisible, true);
+                            this.MenuSc.ScrollTo(i + 1, -1, ScrollToPosition.MakeVisible, true);
                             if (Id == 47)
                             {
 
@@ -149,10 +152,6 @@ namespace SelmeLio.Views
                     if (NewId != preId)
                     {
                         runfuncAsync(NewId);
-                        if (App.FuncList.Count(o => o.LabNew3 == NewId.ToString()) == 0)
-                            Running(NewId);
-                        else
-                            Running1(NewId);
                     }
 
 
@@ -183,7 +182,7 @@ namespace SelmeLio.Views
             if (keword != "")
             {
 
-                this.MainViewF.Content = new SeearxchNews(_id, keword);
+                this.MainViewF.Content = new SeearxchNews(raId, keword);
             }
         }
 
@@ -196,7 +195,6 @@ namespace SelmeLio.Views
         {
             var sl = sender as StackLayout;
             var Id = int.Parse(sl.ClassId);
-            _id = Id;
             Device.BeginInvokeOnMainThread(() => runfuncAsync(Id));
 
         }
