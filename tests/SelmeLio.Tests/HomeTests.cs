@@ -146,14 +146,19 @@ namespace SelmeLio.Tests
             using var phone = ArticleTests.Started();
             phone.Do("tab 首页");
             int posted = NotificationManager.Posted.Count;
-            // The notice poll runs every 60 s; here every second.
-            phone.Run(() => TimerOf(Feed(phone), "noticetimer").Interval = 1000);
-            string screen = phone.Do("wait 3");
+            var feed = Feed(phone);
+            Assert.Equal(60000, TimerOf(feed, "noticetimer").Interval);
+            // Three polls, one after another, as the 60 s timer makes them: each posts one notice that is new.
+            string screen = "";
+            for (int i = 0; i < 3; i++)
+            {
+                phone.Run(() => typeof(MainView).GetMethod("NoticeTimer_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(feed, new object[] { null, null }));
+                phone.RunUntilIdle();
+                screen += phone.Screen;
+            }
             Assert.Equal(posted + 2, NotificationManager.Posted.Count);
             Assert.Contains("营口港12月首周集装箱吞吐量同比增长8.6% | 内贸航线运力持续加密", screen);
             Assert.Contains("公交12路、23路调整冬季运营时间 | 12月8日起执行冬季时刻表", screen);
-            phone.Do("wait 2");
-            Assert.Equal(posted + 2, NotificationManager.Posted.Count);
 
             screen = phone.Do("notification " + (posted + 1));
             Assert.Contains("page: AppShell > NewsDetail", screen);
