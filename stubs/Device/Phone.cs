@@ -222,21 +222,32 @@ namespace Device
             events.Add(line);
         }
 
-        void StopTimers(Element root)
+        // Stops the timers of every element below root, and of the views the app keeps in its fields while another one is shown.
+        void StopTimers(Element root, HashSet<Element> seen = null)
         {
             if (root == null)
             {
                 return;
             }
+            seen ??= new HashSet<Element>();
             foreach (var element in Descendants(root, true))
             {
+                if (!seen.Add(element))
+                {
+                    continue;
+                }
                 for (var type = element.GetType(); type != null && type.Assembly != typeof(Element).Assembly; type = type.BaseType)
                 {
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (field.GetValue(element) is System.Timers.Timer timer)
+                        var value = field.GetValue(element);
+                        if (value is System.Timers.Timer timer)
                         {
                             timer.Stop();
+                        }
+                        else if (value is Element kept && !seen.Contains(kept))
+                        {
+                            StopTimers(kept, seen);
                         }
                     }
                 }
