@@ -80,6 +80,9 @@ namespace Device
                 case "network":
                     Network(rest);
                     break;
+                case "web":
+                    Web(rest);
+                    break;
                 case "wait":
                     if (!double.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out var seconds) || seconds < 0)
                     {
@@ -548,6 +551,31 @@ namespace Device
             }
         }
 
+        // What a HybridWebView's renderer does when the page's script calls invokeCSharpAction(DATA): the view's InvokeAction(DATA).
+        void Web(string rest)
+        {
+            var parts = rest.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                Say("! usage: web NAME DATA");
+                return;
+            }
+            var element = FindByName(parts[0]);
+            var invoke = element is WebView ? element.GetType().GetMethod("InvokeAction", new[] { typeof(string) }) : null;
+            if (element == null)
+            {
+                Say("! no element " + parts[0]);
+            }
+            else if (invoke == null)
+            {
+                Say("! " + parts[0] + " is not a HybridWebView");
+            }
+            else
+            {
+                invoke.Invoke(element, new object[] { parts.Length > 1 ? parts[1] : "" });
+            }
+        }
+
         // The elements a person can reach now: the visible page's title view and content, in screen order.
         IEnumerable<Element> Visible()
         {
@@ -565,7 +593,8 @@ namespace Device
             {
                 yield break;
             }
-            var titleView = Shell.GetTitleView(leaf);
+            // The Shell's nav bar shows the title view of the page on its stack (a TabbedPage's, not its tab's).
+            var titleView = Shell.GetTitleView(PageTree.VisibleChain().OfType<Shell>().FirstOrDefault()?.CurrentPage ?? leaf);
             if (titleView != null)
             {
                 foreach (var e in Descendants(titleView, false))

@@ -157,7 +157,7 @@ namespace Device
             }
             else if (leaf != null)
             {
-                var titleView = shell != null ? Shell.GetTitleView(leaf) : null;
+                var titleView = shell != null ? Shell.GetTitleView(shell.CurrentPage ?? leaf) : null;
                 if (titleView != null)
                 {
                     RenderElement(sb, titleView, 1, false);

@@ -76,6 +76,8 @@ namespace NewsServer
                 ["Sys/First/AboutUs"] = AboutUs,
                 ["Sys/First/AppFreQuestion"] = AppFreQuestion,
                 ["Sys/First/RunDateResult"] = RunDateResult,
+                ["Sys/First/OrderGoodsApp"] = OrderGoodsApp,
+                ["Sys/First/MKDetailPages"] = r => RowPage("goods", Q(r, "Id"), o => Meta("所需积分 " + NewsData.Int(o, "D1") + " · 剩余 " + NewsData.Int(o, "I2") + " · 兑奖地址 " + NewsData.Str(o, "S3")) + NewsData.Str(o, "S9")),
             };
             // Sys/First/OuterRequest by Nums.
             outer = new Dictionary<int, Func<HttpRequest, IEnumerable<JsonObject>>>
@@ -90,6 +92,8 @@ namespace NewsServer
                 [8] = ZhItems,
                 [9] = Videos,
                 [14] = Bdb,
+                [15] = Goods,
+                [16] = GoodsOrders,
                 [17] = r => data.Rows("tv").OrderBy(o => NewsData.Int(o, "I4")).ThenBy(o => NewsData.Int(o, "Id")),
                 [18] = PicNews,
                 [22] = Pyq,
@@ -883,6 +887,72 @@ namespace NewsServer
         {
             var rows = data.Rows("notices").Where(o => InDates(o, "S3", r));
             return Page(rows.OrderByDescending(o => NewsData.Date(o, "S3") ?? DateTime.MinValue).ThenByDescending(o => NewsData.Int(o, "Id")), r);
+        }
+
+        // ---- points mall (issue 8) ----
+
+        JsonObject OneGoods(int id)
+        {
+            return data.Rows("goods").FirstOrDefault(o => NewsData.Int(o, "Id") == id);
+        }
+
+        // Nums=15: the goods on sale by StartDate (S2), in order: S1 name, S3 where to collect it, S4 picture (a thumbnail "_s" that Goods widens),
+        // S9 details (HTML), D1 the price in points, I2 how many are left.
+        IEnumerable<JsonObject> Goods(HttpRequest r)
+        {
+            return data.Rows("goods").Where(o => InDates(o, "S2", r)).OrderBy(o => NewsData.Int(o, "I4")).ThenBy(o => NewsData.Int(o, "Id"));
+        }
+
+        // Nums=16&Act=user: the user's orders, newest first: the goods (S1, S4, D1 and I2 as they stand) with I4 the number bought,
+        // I5 1 collected (blue stamp "已领取") or 0 waiting (orange "待领取"), S2 the time.
+        IEnumerable<JsonObject> GoodsOrders(HttpRequest r)
+        {
+            int user = Q(r, "Act");
+            return data.Rows("orders").Where(o => user != 0 && NewsData.Int(o, "UserId") == user && OneGoods(NewsData.Int(o, "GoodsId")) != null)
+                .OrderByDescending(o => NewsData.Date(o, "Time") ?? DateTime.MinValue).ThenByDescending(o => NewsData.Int(o, "Id"))
+                .Select(o =>
+                {
+                    JsonObject g = OneGoods(NewsData.Int(o, "GoodsId"));
+                    return new JsonObject
+                    {
+                        ["Id"] = NewsData.Int(o, "Id"), ["S1"] = NewsData.Str(g, "S1"), ["S2"] = NewsData.Str(o, "Time"), ["S4"] = NewsData.Str(g, "S4") ?? "",
+                        ["D1"] = NewsData.Int(g, "D1"), ["I2"] = NewsData.Int(g, "I2"), ["I4"] = NewsData.Int(o, "I4"), ["I5"] = NewsData.Int(o, "I5"),
+                        ["S9"] = NewsData.Int(o, "I5") == 1 ? "已领取" : "待领取",
+                    };
+                });
+        }
+
+        // GET ?Id=goods&UserId=user: one of the goods for its price in the user's points (I3, which 我的 shows); the stock and the points go down
+        // and the order waits to be collected (set "I5": 1 in the data file when it is). InnerJson: Id 0 done; otherwise the refusal in Appendix.
+        IResult OrderGoodsApp(HttpRequest r)
+        {
+            JsonObject u = User(Q(r, "UserId")), g = OneGoods(Q(r, "Id"));
+            if (u == null)
+            {
+                return Answer(2, "请先登录！");
+            }
+            if (g == null || (NewsData.Date(g, "S2") ?? DateTime.MinValue) > DateTime.Now)
+            {
+                return Answer(1, "商品不存在！");
+            }
+            int price = NewsData.Int(g, "D1"), points = NewsData.Int(u, "I3");
+            if (NewsData.Int(g, "I2") <= 0)
+            {
+                return Answer(3, "商品已兑完！");
+            }
+            if (points < price)
+            {
+                return Answer(4, "积分不足！兑换需要" + price + "积分，您有" + points + "积分。");
+            }
+            u["I3"] = points - price;
+            g["I2"] = NewsData.Int(g, "I2") - 1;
+            data.Table("orders").Add(new JsonObject
+            {
+                ["Id"] = data.NextId("orders"), ["UserId"] = NewsData.Int(u, "Id"), ["GoodsId"] = NewsData.Int(g, "Id"), ["I4"] = 1, ["I5"] = 0, ["Points"] = price, ["Time"] = Now(),
+            });
+            data.Save();
+            NewsServerHost.Log?.Invoke("Order of goods " + NewsData.Int(g, "Id") + " by user " + NewsData.Int(u, "Id") + " for " + price + " points");
+            return Answer(0, "兑换成功");
         }
 
         // ---- posts and TV channels ----

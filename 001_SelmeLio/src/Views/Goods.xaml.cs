@@ -23,7 +23,7 @@ namespace SelmeLio.Views
             {
                 outJson.S4 = "YKXWCM.png";
             }
-            else
+            else if (outJson.S4.Substring(0, 4) == "http")
             {
                 outJson.S4 = outJson.S4.Substring(0, outJson.S4.LastIndexOf('.') - 2) + outJson.S4.Substring(outJson.S4.LastIndexOf('.'));
             }

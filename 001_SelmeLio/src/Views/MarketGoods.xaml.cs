@@ -38,7 +38,7 @@ namespace SelmeLio.Views
                 if (sampRF.IsRefreshing)
                 {
                     IsLVRefrashing = true;
-                    GetDataAsync(false);
+                    GetDataAsync(true);
                     IsLVRefrashing = false;
                 }
                 sampRF.IsRefreshing = false;

@@ -1,4 +1,3 @@
-using FontAwesome;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
