@@ -1,9 +1,11 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using NewsServer;
 using Newtonsoft.Json.Linq;
+using Xamarin.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -44,6 +46,24 @@ namespace SelmeLio.Tests
         public static JObject ReadSettings(string dataDir)
         {
             return JObject.Parse(File.ReadAllText(Path.Combine(dataDir, "SysSetting.txt")));
+        }
+
+        // A one-pixel picture in a file of the given name, for the camera and the gallery.
+        public static string Photo(string name)
+        {
+            string path = Path.Combine(NewFolder(), name);
+            File.WriteAllBytes(path, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP4//8/AwAI/AL+eMSysAAAAABJRU5ErkJggg=="));
+            return path;
+        }
+
+        // The first label below element with the given text.
+        public static Label LabelOf(Element element, string text)
+        {
+            if (element is Label label && label.Text == text)
+            {
+                return label;
+            }
+            return element.LogicalChildren.Select(e => LabelOf(e, text)).FirstOrDefault(e => e != null);
         }
 
         public static string WriteSettings(JObject settings)

@@ -7,6 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
 
+using static SelmeLio.Tests.ServerFixture;
+
 namespace SelmeLio.Tests
 {
     [Collection("app")]
@@ -37,15 +39,6 @@ namespace SelmeLio.Tests
         static System.Timers.Timer TimerOf(MainView view, string name)
         {
             return (System.Timers.Timer)typeof(MainView).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(view);
-        }
-
-        static Label LabelOf(Element element, string text)
-        {
-            if (element is Label label && label.Text == text)
-            {
-                return label;
-            }
-            return element.LogicalChildren.Select(o => LabelOf(o, text)).FirstOrDefault(o => o != null);
         }
 
         [Fact]

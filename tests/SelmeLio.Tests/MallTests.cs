@@ -6,16 +6,13 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
 
+using static SelmeLio.Tests.ServerFixture;
+
 namespace SelmeLio.Tests
 {
     [Collection("app")]
     public class MallTests
     {
-        static Label LabelOf(Element element, string text)
-        {
-            return element is Label label && label.Text == text ? label : element.LogicalChildren.Select(e => LabelOf(e, text)).FirstOrDefault(e => e != null);
-        }
-
         [Fact]
         public void TheMallListsTheGoodsOnSaleAndRefreshesWithoutRepeatingThem()
         {

@@ -10,13 +10,13 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
 
+using static SelmeLio.Tests.ServerFixture;
+
 namespace SelmeLio.Tests
 {
     [Collection("app")]
     public class PyqTests
     {
-        static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP4//8/AwAI/AL+eMSysAAAAABJRU5ErkJggg==");
-
         // The rows that a list of the visible page shows (the list may sit in a view with names of its own).
         static List<OutJson> Rows(Phone phone, string list)
         {
@@ -30,13 +30,6 @@ namespace SelmeLio.Tests
                 return found;
             }
             return element.LogicalChildren.Select(e => Named<T>(e, name)).FirstOrDefault(e => e != null);
-        }
-
-        static string Photo(string name)
-        {
-            string path = Path.Combine(ServerFixture.NewFolder(), name);
-            File.WriteAllBytes(path, Png);
-            return path;
         }
 
         [Fact]

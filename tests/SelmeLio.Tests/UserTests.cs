@@ -10,20 +10,13 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
 
+using static SelmeLio.Tests.ServerFixture;
+
 namespace SelmeLio.Tests
 {
     [Collection("app")]
     public class UserTests
     {
-        static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP4//8/AwAI/AL+eMSysAAAAABJRU5ErkJggg==");
-
-        static string Photo(string name)
-        {
-            string path = Path.Combine(ServerFixture.NewFolder(), name);
-            File.WriteAllBytes(path, Png);
-            return path;
-        }
-
         static JObject ServerUser(string phoneNumber)
         {
             return ServerFixture.ServerData()["users"].Cast<JObject>().FirstOrDefault(u => (string)u["S2"] == phoneNumber);
@@ -138,15 +131,6 @@ namespace SelmeLio.Tests
             {
                 Assert.Contains(number + " #UseName", LogIn(phone, number, "newpass1"));
             }
-        }
-
-        static Label LabelOf(Element element, string text)
-        {
-            if (element is Label label && label.Text == text)
-            {
-                return label;
-            }
-            return element.LogicalChildren.Select(e => LabelOf(e, text)).FirstOrDefault(e => e != null);
         }
 
         [Fact]
