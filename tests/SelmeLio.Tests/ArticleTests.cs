@@ -137,7 +137,7 @@ namespace SelmeLio.Tests
             phone.Do("back");
             Assert.Contains("ZHLevel1", phone.Do("item samp2 2"));
             phone.Do("back");
-            Assert.Contains("AdsPages?Id=2", phone.Do("item samp2 3"));
+            Assert.Contains("AdsPages?Id=102", phone.Do("item samp2 3"));
         }
 
         [Fact]

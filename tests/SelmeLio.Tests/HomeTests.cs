@@ -110,7 +110,7 @@ namespace SelmeLio.Tests
             Assert.Contains("list: 18 items #samp2", screen);
             Assert.Contains("营口市区新增200个公共充电桩", screen);
 
-            Assert.Contains("page: AppShell > ZHLevel1", phone.Do("item samp2 3"));
+            Assert.Contains("AdsPages?Id=101", phone.Do("item samp2 3"));
             phone.Do("back");
             Assert.Contains("page: AppShell > NewsDetail", phone.Do("item samp2 0"));
             phone.Do("back");
@@ -214,18 +214,22 @@ namespace SelmeLio.Tests
                 phone.Do("tab 首页");
                 string screen = phone.Do("tap icon:f067");
                 Assert.Contains("page: AppShell > FuncListCont", screen);
-                Assert.Contains("list: 5 items #sampUn", screen);
+                Assert.Contains("list: 8 items #sampUn", screen);
                 Assert.Contains("list: 0 items #sampUn1", screen);
-                phone.Do("tap 要闻");
+                Assert.Contains("page: AppShell > MainPage", phone.Do("tap icon:f104"));
+                Assert.Equal(new[] { "推荐 S7", "要闻 S8", "本地 S8", "民生 S8", "文旅 S8", "视频 S8", "爆料 S8", "直播 S8", "数字报 S8" }, Strip(phone));
+
+                phone.Do("tap icon:f067");
+                phone.Do("tap 民生");
                 phone.Do("tap 爆料");
                 screen = phone.Do("tap 爆料");
-                Assert.Contains("list: 4 items #sampUn", screen);
+                Assert.Contains("list: 7 items #sampUn", screen);
                 Assert.Contains("list: 1 items #sampUn1", screen);
                 screen = phone.Do("tap icon:f104");
                 Assert.Contains("page: AppShell > MainPage", screen);
-                Assert.Equal(new[] { "推荐 S7", "本地 S8", "直播 S8", "数字报 S8", "爆料 S8" }, Strip(phone));
+                Assert.Equal(new[] { "推荐 S7", "要闻 S8", "本地 S8", "文旅 S8", "视频 S8", "直播 S8", "数字报 S8", "爆料 S8" }, Strip(phone));
                 dataDir = phone.DataDir;
-                Assert.Equal(new[] { "本地", "直播", "数字报", "爆料" }, ServerFixture.ReadSettings(dataDir)["FuncChk"].Select(o => (string)o["Name"]));
+                Assert.Equal(new[] { "要闻", "本地", "文旅", "视频", "直播", "数字报", "爆料" }, ServerFixture.ReadSettings(dataDir)["FuncChk"].Select(o => (string)o["Name"]));
             }
             using (var phone = new Phone(dataDir))
             {
@@ -233,7 +237,7 @@ namespace SelmeLio.Tests
                 phone.Do("tap bt");
                 phone.Do("tab 首页");
                 // App adds back, after the saved set, the server's channels that the set lacks.
-                Assert.Equal(new[] { "推荐 S7", "本地 S8", "直播 S8", "数字报 S8", "爆料 S8" }, Strip(phone).Take(5));
+                Assert.Equal(new[] { "推荐 S7", "要闻 S8", "本地 S8", "文旅 S8", "视频 S8", "直播 S8", "数字报 S8", "爆料 S8", "民生 S8" }, Strip(phone));
             }
         }
 

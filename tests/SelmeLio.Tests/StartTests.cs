@@ -126,36 +126,36 @@ namespace SelmeLio.Tests
         [Fact]
         public void ANewServerChannelResetsTheChosenChannelsToAllTopChannels()
         {
-            // The stored list lacks the server's channel 5 (视频).
+            // The stored list lacks the server's channel 18 (视频).
             JObject settings = Later();
-            settings["FuncList"] = new JArray(Channel(1, "要闻"), Channel(2, "本地"), Channel(3, "民生"), Channel(4, "文旅"), Channel(21, "鲅鱼圈", "2"), Channel(22, "站前区", "2"));
-            settings["FuncChk"] = new JArray(Channel(3, "民生"), Channel(1, "要闻"));
+            settings["FuncList"] = new JArray(Channel(1, "要闻"), Channel(2, "本地"), Channel(16, "民生"), Channel(17, "文旅"), Channel(21, "鲅鱼圈", "2"), Channel(22, "站前区", "2"));
+            settings["FuncChk"] = new JArray(Channel(16, "民生"), Channel(1, "要闻"));
             string data = ServerFixture.WriteSettings(settings);
             using (var phone = new Phone(data))
             {
                 phone.Start();
             }
-            Assert.Equal(new[] { 1, 2, 3, 4, 5, 47, 53, 75 }, Chosen(data));
+            Assert.Equal(new[] { 1, 2, 16, 17, 18, 47, 53, 75 }, Chosen(data));
         }
 
         [Fact]
         public void KnownServerChannelsKeepTheChosenOrderLoseDroppedAndGainAdded()
         {
-            // The stored list has every server channel plus 9, which the server dropped; 2, 4, 5, 47, 53 and 75 were never chosen.
+            // The stored list has every server channel plus 9, which the server dropped; 2, 17, 18, 47, 53 and 75 were never chosen.
             JObject settings = Later();
-            settings["FuncList"] = new JArray(Channel(1, "要闻"), Channel(2, "本地"), Channel(3, "民生"), Channel(4, "文旅"), Channel(5, "视频"), Channel(9, "旧栏目"), Channel(47, "爆料"), Channel(53, "直播"), Channel(75, "数字报"), Channel(21, "鲅鱼圈", "2"), Channel(22, "站前区", "2"));
-            settings["FuncChk"] = new JArray(Channel(3, "民生"), Channel(9, "旧栏目"), Channel(1, "要闻"));
+            settings["FuncList"] = new JArray(Channel(1, "要闻"), Channel(2, "本地"), Channel(16, "民生"), Channel(17, "文旅"), Channel(18, "视频"), Channel(9, "旧栏目"), Channel(47, "爆料"), Channel(53, "直播"), Channel(75, "数字报"), Channel(21, "鲅鱼圈", "2"), Channel(22, "站前区", "2"));
+            settings["FuncChk"] = new JArray(Channel(16, "民生"), Channel(9, "旧栏目"), Channel(1, "要闻"));
             string data = ServerFixture.WriteSettings(settings);
             using (var phone = new Phone(data))
             {
                 phone.Start();
             }
-            Assert.Equal(new[] { 3, 1, 2, 4, 5, 47, 53, 75 }, Chosen(data));
+            Assert.Equal(new[] { 16, 1, 2, 17, 18, 47, 53, 75 }, Chosen(data));
             using (var phone = new Phone(data))
             {
                 phone.Start();
             }
-            Assert.Equal(new[] { 3, 1, 2, 4, 5, 47, 53, 75 }, Chosen(data));
+            Assert.Equal(new[] { 16, 1, 2, 17, 18, 47, 53, 75 }, Chosen(data));
         }
 
         [Fact]

@@ -181,7 +181,7 @@ namespace SelmeLio.Tests
         public void TheVideoChannelShowsTheWeatherAndItsVideosAndOpensOne()
         {
             using var phone = ArticleTests.Started();
-            string screen = phone.Do("open Videos 5 视频");
+            string screen = phone.Do("open Videos 18 视频");
             Assert.Contains("Videos \"视频\"", screen);
             Assert.Contains("营口 / -3℃ #LabTop", screen);
             Assert.Contains("image: W00 #ImgTop", screen);
