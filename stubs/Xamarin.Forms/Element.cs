@@ -231,6 +231,12 @@ namespace Xamarin.Forms
 
         INavigation navigation;
 
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            (navigation as PageNavigation)?.Attached();
+        }
+
         void UpdateStyle()
         {
             var style = Style ?? (Style)GetValue(ImplicitStyleProperty);

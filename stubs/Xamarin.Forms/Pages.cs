@@ -155,6 +155,8 @@ namespace Xamarin.Forms
     internal sealed class PageNavigation : INavigation
     {
         readonly Element owner;
+        // Pages pushed while the element's tree hangs from nothing: Forms keeps them and pushes them once the tree is attached again.
+        readonly List<Page> waiting = new List<Page>();
 
         public PageNavigation(Element owner)
         {
@@ -198,8 +200,28 @@ namespace Xamarin.Forms
 
         public Task PushAsync(Page page)
         {
+            var top = owner;
+            while (top.Parent != null)
+            {
+                top = top.Parent;
+            }
+            if (Host == null && !(top is Page) && top is NavigableElement detached)
+            {
+                ((PageNavigation)detached.Navigation).waiting.Add(page);
+                return Task.CompletedTask;
+            }
             RequireHost().Push(page);
             return Task.CompletedTask;
+        }
+
+        internal void Attached()
+        {
+            var pages = waiting.ToList();
+            waiting.Clear();
+            foreach (var page in pages)
+            {
+                PushAsync(page);
+            }
         }
 
         public Task PushAsync(Page page, bool animated)

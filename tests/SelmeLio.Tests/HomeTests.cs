@@ -156,6 +156,14 @@ namespace SelmeLio.Tests
             screen = phone.Do("notification " + (posted + 1));
             Assert.Contains("page: AppShell > NewsDetail", screen);
             Assert.Contains("NewsPages1?pw=", screen);
+
+            // With another channel shown, the feed is off the page: it keeps the notice's page and pushes it once 推荐 shows it again.
+            phone.Do("back");
+            phone.Do("tap 要闻");
+            screen = phone.Do("notification " + posted);
+            Assert.DoesNotContain("! error", screen);
+            Assert.Contains("page: AppShell > MainPage", screen);
+            Assert.Contains("page: AppShell > NewsDetail", phone.Do("tap 推荐"));
         }
 
         [Fact]
