@@ -200,22 +200,30 @@ namespace Xamarin.Forms
 
         public Task PushAsync(Page page)
         {
-            var top = owner;
-            while (top.Parent != null)
+            var host = Host;
+            if (host == null)
             {
-                top = top.Parent;
+                var top = owner;
+                while (top.Parent != null)
+                {
+                    top = top.Parent;
+                }
+                if (!(top is Page) && top is NavigableElement detached)
+                {
+                    ((PageNavigation)detached.Navigation).waiting.Add(page);
+                    return Task.CompletedTask;
+                }
             }
-            if (Host == null && !(top is Page) && top is NavigableElement detached)
-            {
-                ((PageNavigation)detached.Navigation).waiting.Add(page);
-                return Task.CompletedTask;
-            }
-            RequireHost().Push(page);
+            (host ?? RequireHost()).Push(page);
             return Task.CompletedTask;
         }
 
         internal void Attached()
         {
+            if (waiting.Count == 0)
+            {
+                return;
+            }
             var pages = waiting.ToList();
             waiting.Clear();
             foreach (var page in pages)
