@@ -1,4 +1,4 @@
-// The phone's eye on the network: counts the app's HTTP requests still waiting for an answer (through HttpClient's diagnostic events), so the loop is not called idle while a page is loading.
+// The phone's eye on the network: counts the app's HTTP requests still waiting for an answer (through HttpClient's diagnostic events), so the loop is not called idle while a page is loading; with the network off it fails them.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -54,6 +54,11 @@ namespace Device
             }
             if (e.Key == "System.Net.Http.Request")
             {
+                // With the network off, a request fails as it does on a phone without network.
+                if (Xamarin.Essentials.Connectivity.NetworkAccess != Xamarin.Essentials.NetworkAccess.Internet)
+                {
+                    throw new System.Net.Http.HttpRequestException("Network is unreachable");
+                }
                 open[id] = DateTime.UtcNow;
             }
             else
