@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using System.Web;
 using Device;
 using SelmeLio.Models;
 using Xamarin.Forms;
@@ -114,6 +115,22 @@ namespace SelmeLio.Tests
 
                 phone.Do("tap icon:f1e0");
                 Assert.Contains("wechat: 微信好友: ", phone.Do("tap wx"));
+                // QZone and Weibo get the post's whole link as one parameter.
+                phone.Do("tap icon:f1e0");
+                var qzone = HttpUtility.ParseQueryString(new Uri(Regex.Match(phone.Do("tap qqkj"), @"web: (\S+)").Groups[1].Value).Query);
+                Assert.Contains("ZBNewsPages?Id=1003&UserId=0&cn=", qzone["url"]);
+                phone.Do("back");
+                phone.Do("tap icon:f1e0");
+                var weibo = HttpUtility.ParseQueryString(new Uri(Regex.Match(phone.Do("tap wb"), @"web: (\S+)").Groups[1].Value).Query);
+                Assert.Contains("ZBNewsPages?Id=1003&UserId=0&cn=", weibo["sourceUrl"]);
+                phone.Do("back");
+
+                // A post opened without network still opens its comments.
+                phone.Do("back");
+                phone.Do("network off");
+                phone.Do("tap 冰雪嘉年华的冰雕");
+                phone.Do("network on");
+                Assert.Contains("评 #pl", phone.Do("tap comm"));
             }
             using (var phone = ArticleTests.Started())
             {
@@ -195,10 +212,13 @@ namespace SelmeLio.Tests
             string screen = phone.Do("open Branchs 0 全部");
             Assert.Contains("Branchs \"全部\"", screen);
             var first = Rows(phone, "samp2");
+            var top = Rows(phone, "samp").Select(o => o.Id).ToList();
             phone.Do("scroll sv1");
             var more = Rows(phone, "samp2");
             Assert.True(more.Count > first.Count);
             Assert.Equal(more.Count, more.Select(o => o.Id).Distinct().Count());
+            // The header keeps the first page's top articles.
+            Assert.Equal(top, Rows(phone, "samp").Select(o => o.Id));
             phone.Do("refresh sampRF");
             Assert.Equal(first.Select(o => o.Id), Rows(phone, "samp2").Select(o => o.Id));
 

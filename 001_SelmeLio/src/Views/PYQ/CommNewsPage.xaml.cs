@@ -147,6 +147,7 @@ namespace SelmeLio.Views
             }
             catch
             {
+                await DisplayAlert("", "操作失败！", "确定");
             }
             a1.Opacity = 0;
         }

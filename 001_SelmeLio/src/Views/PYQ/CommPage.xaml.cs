@@ -121,12 +121,12 @@ namespace SelmeLio.Views
             dField.Add("nc", fc);
             dField.Add("oid", App.SysSetting.Id.ToString());
             InnerJson j = await PostToServerAsync(url, vs, dField);
-            if (j.Id == 1) {
+            if (j != null && j.Id == 1) {
                 await DisplayAlert("", "更新成功！", "确定");
                 await Navigation.PopAsync();
             }
             else {
-                await DisplayAlert("", j.Appendix, "确定");
+                await DisplayAlert("", j == null ? "更新失败！" : j.Appendix, "确定");
             }
         }
     }

@@ -116,7 +116,10 @@ namespace SelmeLio.Views
                 }
 
             }
-            catch  {}
+            catch
+            {
+                await Application.Current.MainPage.DisplayAlert("", "加载失败！", "确定");
+            }
             nnn = true;
             Dis = -1;
             a1.Opacity = 0;
@@ -144,7 +147,7 @@ namespace SelmeLio.Views
             Navigation.PushAsync(new BPNewsPage(aItem.Id,aItem.S7,aItem.D5,aItem.B6));
 
         }
-        void samp2_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        async void samp2_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "IsRefreshing")
             {
@@ -153,8 +156,8 @@ namespace SelmeLio.Views
                 if (sampRF.IsRefreshing)
                 {
                     IsLVRefrashing = true;
-                    ReNewNewsAsync(true);
-                    Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
+                    await ReNewNewsAsync(true);
+                    await Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
                     IsLVRefrashing = false;
                 }
 

@@ -78,33 +78,36 @@ namespace SelmeLio.Views
             var Idss = l3.Select(o => o.Id).ToList();
             var l1 = l.OrderBy(o => o.I4).ThenByDescending(p => p.S2).ToList();
 
-            TopImgNews.Clear();
-            if (l3.Count == 0)
+            if (state)
             {
-                samp.HeightRequest = 0;
-                sl1.Margin = 0;
-            }
-            else
-            {
-                foreach (var one in l3)
+                TopImgNews.Clear();
+                if (l3.Count == 0)
                 {
-                    OutJson one3 = new OutJson();
-                    Tools.PCopy(one, one3);
-                    one3.S1 = one3.S1.Length > 12 ? one3.S1.Substring(0, 12) + "..." : one3.S1;
-                    if (one3.S4 == null || one3.S4 == "")
+                    samp.HeightRequest = 0;
+                    sl1.Margin = 0;
+                }
+                else
+                {
+                    foreach (var one in l3)
                     {
-                        one3.S4 = "Logo0.png";
-                    }
-                    else
-                    {
-                        if (one3.S4.Substring(0, 4) != "http")
+                        OutJson one3 = new OutJson();
+                        Tools.PCopy(one, one3);
+                        one3.S1 = one3.S1.Length > 12 ? one3.S1.Substring(0, 12) + "..." : one3.S1;
+                        if (one3.S4 == null || one3.S4 == "")
                         {
-                            one3.S4 = "https://news.example/melretro" + one3.S4.Substring(0, one3.S4.LastIndexOf('.') - 2) + one3.S4.Substring(one3.S4.LastIndexOf('.'));
+                            one3.S4 = "Logo0.png";
                         }
+                        else
+                        {
+                            if (one3.S4.Substring(0, 4) != "http")
+                            {
+                                one3.S4 = "https://news.example/melretro" + one3.S4.Substring(0, one3.S4.LastIndexOf('.') - 2) + one3.S4.Substring(one3.S4.LastIndexOf('.'));
+                            }
 
+                        }
+                        one3.S10 = one3.I6.ToString();
+                        TopImgNews.Add(one3);
                     }
-                    one3.S10 = one3.I6.ToString();
-                    TopImgNews.Add(one3);
                 }
             }
             int loaded = 0;
@@ -172,7 +175,7 @@ namespace SelmeLio.Views
 
 
 
-        private void samp2_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private async void samp2_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == nameof(RefreshView.IsRefreshing))
             {
@@ -182,8 +185,8 @@ namespace SelmeLio.Views
                 {
                     IsLVRefrashing = true;
 
-                    ReNewNewsAsync(true);
-                    Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
+                    await ReNewNewsAsync(true);
+                    await Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
                     IsLVRefrashing = false;
                 }
 

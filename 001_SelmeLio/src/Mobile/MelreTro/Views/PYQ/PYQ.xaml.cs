@@ -45,7 +45,7 @@ namespace SelmeLio.Views
 
         private async Task RunMNAsync(bool chk)
         {
-            if (Dis == depnums) return;
+            if (Dis != -1) return;
             Dis = depnums;
 
             if (chk)
@@ -221,7 +221,7 @@ namespace SelmeLio.Views
             if (answer)
             {
                 var v1 = TopNews.Single(o => o.Id == Id);
-                var v2 = App.PYQ.Single(o => o.Id == Id);
+                var v2 = App.PYQ.SingleOrDefault(o => o.Id == Id);
                 TopNews.Remove(v1);
                 App.PYQ.Remove(v2);
             }

@@ -23,7 +23,7 @@ namespace SelmeLio.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BPNewsPage : ContentPage
     {
-        OutJson newsOne;
+        OutJson newsOne = new OutJson();
         public ObservableCollection<OutJson> TopTJNewss { get; private set; }
         public ObservableCollection<OutJson> Top3 { get; private set; }
         int _id { get; set; }
@@ -62,7 +62,7 @@ namespace SelmeLio.Views
                     newsOne = newsList[0];
                     try
                     {
-                        if (newsOne.S10.IndexOf(".mp3") != -1)
+                        if (newsOne.S10 != null && newsOne.S10.IndexOf(".mp3") != -1)
                         {
                             this.mediaElementSound.Source = "https://www.newsportal.example/portal" + newsOne.S10;
                         }
@@ -112,7 +112,7 @@ namespace SelmeLio.Views
             }
             catch
             {
-
+                await DisplayAlert("", "加载失败！", "确定");
             }
             a1.Opacity = 0;
             backbtn.IsVisible = true;
@@ -276,7 +276,7 @@ namespace SelmeLio.Views
                 }
                 catch
                 {
-
+                    await DisplayAlert("", "操作失败！", "确定");
                 }
             }
             a1.Opacity = 0;
@@ -398,7 +398,7 @@ namespace SelmeLio.Views
             var url = "https://www.newsportal.example/portal/Sys/First/ZBNewsPages?Id=" + _id + "&UserId=0&cn=" + (int)_d5;
             var strp = "https://www.newsportal.example" + str3;
 
-            var str = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + title + "&url=" + url + "&pics=" + strp;
+            var str = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + Uri.EscapeDataString(title ?? "") + "&url=" + Uri.EscapeDataString(url) + "&pics=" + Uri.EscapeDataString(strp);
             Navigation.PushAsync(new PageShare(str));
         }
 
@@ -408,7 +408,7 @@ namespace SelmeLio.Views
             var title = newsOne.S1;
             var url = "https://www.newsportal.example/portal/Sys/First/ZBNewsPages?Id=" + _id + "&UserId=0&cn=" + (int)_d5;
             var strp = "https://www.newsportal.example" + str3;
-            var str = "https://service.weibo.com/share/share.php?title=" + title + "&url=" + url + "&content=utf-8&sourceUrl=" + url + "&pic=" + strp;
+            var str = "https://service.weibo.com/share/share.php?title=" + Uri.EscapeDataString(title ?? "") + "&url=" + Uri.EscapeDataString(url) + "&content=utf-8&sourceUrl=" + Uri.EscapeDataString(url) + "&pic=" + Uri.EscapeDataString(strp);
             Navigation.PushAsync(new PageShare(str));
 
         }
