@@ -1,3 +1,6 @@
+using System;
+using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
@@ -13,6 +16,26 @@ namespace SelmeLio.Tests
         {
             string json = new HttpClient().GetStringAsync("https://www.newsportal.example/news/Sys/First/GetVideoResult?Oid=" + userId + "&NewsId=" + channelId + "&Func=0&StartDate=2000-1-1&EndDate=2000-1-1").Result;
             return (double)JArray.Parse(json)[0]["D4"];
+        }
+
+        // Changes the server's data until disposed, as an edit of its file by hand.
+        sealed class ServerEdit : IDisposable
+        {
+            readonly string file = Path.Combine(ServerFixture.ServerDir, "data.json");
+            readonly string saved;
+
+            public ServerEdit(Action<JObject> edit)
+            {
+                saved = File.ReadAllText(file);
+                JObject data = JObject.Parse(saved);
+                edit(data);
+                File.WriteAllText(file, data.ToString());
+            }
+
+            public void Dispose()
+            {
+                File.WriteAllText(file, saved);
+            }
         }
 
         [Fact]
@@ -46,6 +69,8 @@ namespace SelmeLio.Tests
         [Fact]
         public void TvChannelsAreTheChannelsAndStationsGroupedByKindAndOpenTheirPlayer()
         {
+            // A station without a cover gets the app's own.
+            using var edit = new ServerEdit(d => ((JArray)d["tv"]).Add(new JObject { ["Id"] = 13, ["I1"] = 1, ["I4"] = 8, ["S1"] = "营口音乐广播", ["S4"] = "", ["S7"] = "广播频率" }));
             using var phone = ArticleTests.Started();
             string screen = phone.Do("open DSViews");
             string[] covers = { "tv1", "tv2", "tv3", "fm1", "fm2" };
@@ -57,6 +82,7 @@ namespace SelmeLio.Tests
             Assert.True(screen.IndexOf("/tv3.jpg") < screen.IndexOf("/fm1.jpg"));
             Assert.DoesNotContain("live1", screen);
             Assert.DoesNotContain("_s.jpg", screen);
+            Assert.Contains("BRATEVEX.png", screen);
 
             screen = phone.Do("item samp 3");
             Assert.Contains("page: AppShell > DSOnline", screen);
@@ -145,10 +171,11 @@ namespace SelmeLio.Tests
         [Fact]
         public void TheLocalServicesTabGroupsItsEntriesAndOpensOne()
         {
+            using var edit = new ServerEdit(d => d["bdb"].First(o => (int)o["Id"] == 6)["S2"] = "");
             using var phone = ArticleTests.Started();
             string screen = phone.Do("tab 本地宝");
             Assert.Contains("page: AppShell > BDB1", screen);
-            string[] order = { "便民服务", "市民卡", "社保查询", "交通出行", "公交查询", "火车时刻", "生活缴费", "电费缴纳" };
+            string[] order = { "便民服务", "市民卡", "社保查询", "交通出行", "公交查询", "火车时刻", "生活缴费", "水费缴纳", "电费缴纳" };
             for (int i = 1; i < order.Length; i++)
             {
                 Assert.True(screen.IndexOf(order[i - 1]) < screen.IndexOf(order[i]), order[i]);

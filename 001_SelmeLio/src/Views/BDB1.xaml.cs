@@ -72,7 +72,7 @@ namespace SelmeLio.Views
                                 {
                                     outJson.S2 = "BRATEVEX.png";
                                 }
-                                else if (outJson.S2.Substring(0, 4) != "http")
+                                else if (!outJson.S2.StartsWith("http"))
                                 {
                                     outJson.S2 = "https://www.newsportal.example/portal/"+outJson.S2;
                                 }
@@ -109,7 +109,7 @@ namespace SelmeLio.Views
                             {
                                 outJson.S2 = "BRATEVEX.png";
                             }
-                            else if (outJson.S2.Substring(0, 4) != "http")
+                            else if (!outJson.S2.StartsWith("http"))
                             {
                                 outJson.S2 = "https://www.newsportal.example/portal/" + outJson.S2;
                             }
@@ -123,7 +123,10 @@ namespace SelmeLio.Views
                     OutJsongs = new ObservableCollection<FuncGroup>(groupedData);
                 }
             }
-            catch { }
+            catch
+            {
+                await DisplayAlert("", "加载失败！", "确定");
+            }
 
             
         }
@@ -154,7 +157,7 @@ namespace SelmeLio.Views
         private void ImageButton_Clicked(object sender, EventArgs e)
         {
             int Id = int.Parse((sender as ImageButton).ClassId);
-            OutJson outJson = outJsons.Single(o => o.Id == Id);
+            OutJson outJson = OutJsongs.SelectMany(g => g).Single(o => o.Id == Id);
 
             
             Navigation.PushAsync(new BDBDetail(outJson.S1,outJson.S3));

@@ -58,12 +58,12 @@ namespace SelmeLio.Views
                     OutJson o3 = new OutJson();
                     Tools.PCopy(o2, o3);
 
-                    if (o3.S4 == null)
+                    if (o3.S4 == null || o3.S4 == "")
                     {
                         o3.S4 = "BRATEVEX.png";
                     }
                     else
-                        if (o3.S4.Substring(0, 4) != "http")
+                        if (!o3.S4.StartsWith("http"))
                     {
                         o3.S4 = "https://www.newsportal.example/newsapp" + o3.S4.Substring(0, o3.S4.LastIndexOf('.') - 2) + o3.S4.Substring(o3.S4.LastIndexOf('.'));
                     }
@@ -92,12 +92,19 @@ namespace SelmeLio.Views
         {
         }
 
-        private void ImageButton_Clicked(object sender, EventArgs e)
+        private async void ImageButton_Clicked(object sender, EventArgs e)
         {
             int Id = int.Parse((sender as ImageButton).ClassId);
             OutJson outJson1 = outJsons.Single(o => o.Id == Id);
 
-            sendvisitAsync(outJson1);
+            try
+            {
+                await sendvisitAsync(outJson1);
+            }
+            catch
+            {
+                await Application.Current.MainPage.DisplayAlert("", "操作失败！", "确定");
+            }
         }
 
         private async Task sendvisitAsync(OutJson outJson1)

@@ -142,6 +142,7 @@ namespace SelmeLio.Views
                 }
                 catch
                 {
+                    await DisplayAlert("", "操作失败！", "确定");
                 }
             }
         }
@@ -211,7 +212,7 @@ namespace SelmeLio.Views
             string titleStr = _outJson.S1;
             string uriStr = "https://www.newsportal.example/news/sys/first/DSOnline?Id=" + _id.ToString();
             string imgUriStr = "https://www.newsportal.example/news/images/logo31.png";
-            string mystr = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + titleStr + "&url=" + uriStr + "&pics=" + imgUriStr;
+            string mystr = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + Uri.EscapeDataString(titleStr) + "&url=" + Uri.EscapeDataString(uriStr) + "&pics=" + Uri.EscapeDataString(imgUriStr);
             Navigation.PushAsync(new PageShare(mystr));
         }
 
@@ -220,7 +221,7 @@ namespace SelmeLio.Views
             string titleStr = _outJson.S1;
             string uriStr = "https://www.newsportal.example/news/Sys/First/DSOnline?Id="+_id.ToString();
             string imgUriStr = "https://www.newsportal.example/news/images/logo31.png";
-            string mystr = "https://service.weibo.com/share/share.php?title=" + titleStr + "&url=" + uriStr + "&content=utf-8&sourceUrl=" + uriStr + "&pic=" + imgUriStr;
+            string mystr = "https://service.weibo.com/share/share.php?title=" + Uri.EscapeDataString(titleStr) + "&url=" + Uri.EscapeDataString(uriStr) + "&content=utf-8&sourceUrl=" + Uri.EscapeDataString(uriStr) + "&pic=" + Uri.EscapeDataString(imgUriStr);
             Navigation.PushAsync(new PageShare(mystr));
         }
 

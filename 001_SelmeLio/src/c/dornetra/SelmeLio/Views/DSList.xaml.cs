@@ -55,8 +55,8 @@ namespace SelmeLio.Views
                 {
                     OutJson outJson3 = new OutJson();
                     Tools.PCopy(outJson, outJson3);
-                    if(outJson3.S4 == null) { outJson3.S4 = "YKXWCM.png"; }
-                    else if (outJson3.S4.Substring(0, 4) != "http")
+                    if(outJson3.S4 == null || outJson3.S4 == "") { outJson3.S4 = "YKXWCM.png"; }
+                    else if (!outJson3.S4.StartsWith("http"))
                     {
                         outJson3.S4 = "https://www.newsmedia.example/melretro" + outJson3.S4.Substring(0, outJson3.S4.LastIndexOf('.') - 2) + outJson3.S4.Substring(outJson3.S4.LastIndexOf('.'));
                     }
@@ -85,11 +85,18 @@ namespace SelmeLio.Views
         {
 
         }
-        private void ImageButton_Clicked(object sender, EventArgs e)
+        private async void ImageButton_Clicked(object sender, EventArgs e)
         {
             var id = int.Parse(((sender as ImageButton).ClassId));
             var outJson = outJsons.Single(o => o.Id == id);
-            sendvisitAsync(outJson);
+            try
+            {
+                await sendvisitAsync(outJson);
+            }
+            catch
+            {
+                await DisplayAlert("", "操作失败！", "确定");
+            }
         }
         private async Task sendvisitAsync(OutJson outJson1)
         {
