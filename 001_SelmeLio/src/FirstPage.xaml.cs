@@ -76,6 +76,8 @@ namespace SelmeLio
             }
             catch
             {
+                await DisplayAlert("", "加载失败！", "确定");
+                PopBackAsync();
             }
 
             samp.ItemsSource = firstPageDataCs;
@@ -157,13 +159,13 @@ namespace SelmeLio
         {
             Device.BeginInvokeOnMainThread(() =>
             {
+                countSecond--;
                 bt.Text = "跳过 " + countSecond.ToString() + " 秒";
+                if (countSecond <= 1)
+                {
+                    timer.Dispose();
+                }
             });
-            countSecond--;
-            if (countSecond <= 1)
-            {
-                timer.Dispose();
-            }
         }
     }
 }

@@ -171,5 +171,17 @@ namespace SelmeLio.Tests
             Assert.Contains("FirstPage", screen);
             Assert.Contains("newsapp/Upload/guide1.jpg", screen);
         }
+
+        [Fact]
+        public void WithoutNetworkTheGuideAndTheLaunchAdSaySoAndGoOn()
+        {
+            using var phone = new Phone(ServerFixture.NewFolder());
+            phone.Start();
+            phone.Do("network off");
+            Assert.Contains("加载失败！", phone.Do("open FirstPage"));
+            Assert.Contains("AlertNotice", phone.Do("answer 确定"));
+            Assert.Contains("加载失败！", phone.Do("open FirstPage1"));
+            AssertTabBar(phone.Do("answer 确定"));
+        }
     }
 }

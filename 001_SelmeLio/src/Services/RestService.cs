@@ -231,7 +231,7 @@ namespace SelmeLio.Services
                 }
                 string newFile = Path.Combine(FileSystem.AppDataDirectory, photo.FileName);
                 using (Stream stream = await photo.OpenReadAsync())
-                using (FileStream newStream = File.OpenWrite(newFile))
+                using (FileStream newStream = File.Create(newFile))
                 {
                     await stream.CopyToAsync(newStream);
                 }

@@ -167,7 +167,10 @@ namespace SelmeLio.Views
                     }
                 }
             }
-            catch { }
+            catch
+            {
+                await DisplayAlert("", "操作失败！", "确定");
+            }
         }
         private void TapGestureRecognizerSC_Tapped(object sender, EventArgs e)
         {

@@ -47,14 +47,14 @@ namespace SelmeLio.Views
             }
         }
 
-        private void ScrollView_Scrolled(object sender, ScrolledEventArgs e)
+        private async void ScrollView_Scrolled(object sender, ScrolledEventArgs e)
         {
             sv1.Scrolled -= ScrollView_Scrolled;
             
             if (sv1.ContentSize.Height - sv1.Height - sv1.ScrollY < 20)
             {
                 GetDataAsync(true);
-                Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
+                await Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
                 
             }
 
@@ -63,10 +63,9 @@ namespace SelmeLio.Views
 
         private async Task GetDataAsync(bool sta)
         {
-            if (sta) outJsons.Clear();
-            
             var outJsonsa = await restService.GetOutJsonAsync("https://www.newsportal.example/app/Sys/First/OuterRequest?Nums=15&Dep=0&AppId="+App.Func.ToString()+"" +
                 "&Act=0&Func=0&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1");
+            if (sta) outJsons.Clear();
             foreach (OutJson ss in outJsonsa)
             {
                 OutJson o = new OutJson();

@@ -92,7 +92,7 @@ namespace SelmeLio.Droid
                 if (Build.VERSION.SdkInt >= BuildVersionCodes.N)
                 {
                     //这部分需要特殊处理，因为从Android 24开始，不能直接通过它提供apk文件的实际路径，而是使用FileProvider机制。
-                    install.SetFlags(ActivityFlags.GrantReadUriPermission);
+                    install.SetFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
                     Android.Net.Uri photoURI = FileProvider.GetUriForFile(this, this.PackageName + ".fileprovider", file);
                      install.SetDataAndType(photoURI, "application/vnd.android.package-archive");
                    

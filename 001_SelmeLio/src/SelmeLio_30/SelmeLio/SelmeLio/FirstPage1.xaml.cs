@@ -85,7 +85,11 @@ namespace SelmeLio
             }
 
              
-            catch { }
+            catch
+            {
+                await DisplayAlert("", "加载失败！", "确定");
+                popBackAsync();
+            }
 
             samp.ItemsSource = firstPageDataCs;
         }
@@ -172,14 +176,13 @@ namespace SelmeLio
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-
+                countSecond--;
                 bt.Text = "跳过 " + countSecond.ToString() + " 秒";
+                if (countSecond <= 1)
+                {
+                    timer.Dispose();
+                }
             });
-            countSecond--;
-            if (countSecond <= 1)
-            {
-                timer.Dispose();
-            }
 
         }
     }
