@@ -85,6 +85,10 @@ namespace SelmeLio.Tests
             Assert.Contains("登录失败！", LogIn(phone, "13812345678", "654321"));
             phone.Do("answer 确定");
             phone.Do("type pwdEntry 123456");
+            phone.Do("network off");
+            Assert.Contains("登录失败！", phone.Do("tap dlb"));
+            phone.Do("answer 确定");
+            phone.Do("network on");
             string screen = phone.Do("tap dlb");
             Assert.Contains("page: AppShell > PrivateArea", screen);
             Assert.Contains("海边的小王 #UseName", screen);
@@ -180,6 +184,10 @@ namespace SelmeLio.Tests
             string screen = phone.Do("tap tx");
             Assert.Contains("page: AppShell > AppUserInfo", screen);
             Assert.Contains(number, screen);
+            phone.Do("network off");
+            Assert.Contains("更新失败！", phone.Do("tap 更新"));
+            phone.Do("answer 确定");
+            phone.Do("network on");
 
             phone.Do("type 请输入昵称 渤海湾的风");
             phone.Do("tap 头像");
@@ -195,6 +203,9 @@ namespace SelmeLio.Tests
             Assert.StartsWith("Upload/user/" + id + "_", (string)user["S10"]);
             Assert.True(File.Exists(Path.Combine(ServerFixture.ServerDir, (string)user["S10"])));
             Assert.Equal("渤海湾的风", (string)ServerFixture.ReadSettings(phone.DataDir)["SysSetting"]["S1"]);
+
+            phone.Do("network off");
+            Assert.Contains("加载失败！", phone.Do("tap tx"));
         }
 
         [Fact]
@@ -325,6 +336,11 @@ namespace SelmeLio.Tests
             Assert.Contains("[转到短信登录注册] #ti", phone.Do("tap ti"));
             Assert.Contains("请填写密码", phone.Do("tap bt"));
             phone.Do("answer 确定");
+            phone.Do("tap ti");
+            phone.Do("type pwd");
+            Assert.Contains("验证码错误！", phone.Do("tap bt"));
+            phone.Do("answer 确定");
+            phone.Do("tap ti");
             phone.Do("type pwd 123456");
             Assert.DoesNotContain("page: AppShell > Regist", phone.Do("tap bt"));
             Assert.Equal(1, (int)ServerFixture.ReadSettings(phone.DataDir)["SysSetting"]["Id"]);

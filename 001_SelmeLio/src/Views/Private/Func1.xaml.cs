@@ -109,7 +109,7 @@ namespace SelmeLio.Views
             }
             catch
             {
-
+                await DisplayAlert("", "加载失败！", "确定");
             }
         }
         void OnListViewItemSelected(object sender, SelectedItemChangedEventArgs e)

@@ -66,7 +66,7 @@ namespace SelmeLio.Views
 
         private async Task USDDDAsync(string pht, string tg)
         {
-            string url = "https://www.portal.example/app/Sys/First/YZMRequest?Phone=" + phoneEntry.Text.Trim() + "&tg=" + tg+"&Classic=1";
+            string url = "https://www.portal.example/app/Sys/First/YZMRequest?Phone=" + Uri.EscapeDataString(phoneEntry.Text.Trim()) + "&tg=" + Uri.EscapeDataString(tg)+"&Classic=1";
             var item = await restService.GetYZMAsync(url);
 
             if (item.Id == 0)

@@ -75,11 +75,12 @@ namespace SelmeLio.Views
                         await Navigation.PopAsync();
                         return;
                     }
-                    await DisplayAlert("", "登录失败！", "确定");
                 }
+                await DisplayAlert("", "登录失败！", "确定");
             }
             catch
             {
+                await DisplayAlert("", "登录失败！", "确定");
             }
         }
 

@@ -160,7 +160,7 @@ namespace SelmeLio.Views
 
             var genderLabel = new Label
             {
-                Text = "",
+                Text = "女",
                 HorizontalOptions = LayoutOptions.Center,
                 Margin = PlatformThickness(new Thickness(0, 5, 0, 0), new Thickness(0, -8, 0, 0))
             };
@@ -170,7 +170,6 @@ namespace SelmeLio.Views
                 Binding = new Binding("IsToggled", source: styleSwitch1),
                 Value = "true"
             };
-            genderTrigger.Setters.Add(new Setter { Property = Label.TextProperty, Value = "女" });
             genderTrigger.Setters.Add(new Setter { Property = Label.TextProperty, Value = "男" });
             genderLabel.Triggers.Add(genderTrigger);
             genderPanel.Children.Add(genderLabel);

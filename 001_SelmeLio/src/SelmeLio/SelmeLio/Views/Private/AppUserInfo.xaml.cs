@@ -37,9 +37,16 @@ namespace SelmeLio.Views
         {
             Navigation.PopAsync();
         }
-        private void Button_Clicked(object sender, EventArgs e)
+        private async void Button_Clicked(object sender, EventArgs e)
         {
-            SubmitDataAsync();
+            try
+            {
+                await SubmitDataAsync();
+            }
+            catch
+            {
+                await DisplayAlert("", "更新失败！", "确定");
+            }
         }
 
         async Task SubmitDataAsync()
@@ -57,7 +64,7 @@ namespace SelmeLio.Views
             if (p2!=p3) { await DisplayAlert("", "密码不匹配！", "确定"); return; }
 
             string p4 = styleSwitch1.IsToggled ? "男" : "女";
-            string p5 = tg.Text;
+            string p5 = tg.Text == null ? "" : tg.Text;
             string p6 = jj.Text == null ? "" : jj.Text;
 
             string serviceUrl = "https://www.news-portal.example/newsapp/Sys/First/RenewUserTXInfo";
@@ -93,6 +100,11 @@ namespace SelmeLio.Views
                 App.Func.ToString() + "&Act=" + App.SysSetting.Id.ToString() + "&Func=0&StartDate=" +
                 DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1";
             IList<OutJson> hh = await restService.GetOutJsonAsync(myurl);
+            if (hh.Count == 0)
+            {
+                await DisplayAlert("", "加载失败！", "确定");
+                return;
+            }
             nc.Text= hh[0].S1;
             mm.Text = hh[0].S3;
             qrmm.Text = hh[0].S3;
@@ -111,9 +123,16 @@ namespace SelmeLio.Views
             restService.SetSysTxt();
         }
 
-        private void OnItemClicked(object sender, EventArgs e)
+        private async void OnItemClicked(object sender, EventArgs e)
         {
-            SubmitDataAsync();
+            try
+            {
+                await SubmitDataAsync();
+            }
+            catch
+            {
+                await DisplayAlert("", "更新失败！", "确定");
+            }
         }
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
@@ -168,7 +187,7 @@ namespace SelmeLio.Views
                 pjres = res.Content.ReadAsStringAsync().Result;
             }
 
-            return JsonConvert.DeserializeObject<InnerJson>(pjres);
+            return JsonConvert.DeserializeObject<InnerJson>(pjres) ?? new InnerJson();
         }
 
 

@@ -95,7 +95,7 @@ namespace SelmeLio.Views
                 RunLoginAsync();
                 return;
             }
-            if (pwd.Text.Trim()==pwdstr)
+            if (pwdstr != "" && pwd.Text.Trim()==pwdstr)
             {
                 restService.SetSysTxt();
                 DisplayAlert("提示", "验证成功！", "确定");
@@ -123,7 +123,7 @@ namespace SelmeLio.Views
 
         private async Task USDDDAsync()
         {
-            string sql = "https://www.newsportal.example/app/Sys/First/YZMRequest?Phone=" + usn.Text.Trim();
+            string sql = "https://www.newsportal.example/app/Sys/First/YZMRequest?Phone=" + Uri.EscapeDataString(usn.Text.Trim());
             InnerJson iJson = await restService.GetYZMAsync(sql);
             if(iJson.Id==0)
             {
@@ -142,7 +142,7 @@ namespace SelmeLio.Views
             if (tg.Text == null)
                 tg.Text = "0";
             string sql = "https://www.newsportal.example/app/Sys/First/OuterRequest?Nums=12&Dep=" + (loginb?"1":"0") + "&AppId=" + App.Func.ToString()+"&Act=" + _id.ToString()
-                + "&Func=" + tg.Text+"&StartDate=2000-1-1&EndDate=2000-1-1";
+                + "&Func=" + Uri.EscapeDataString(tg.Text)+"&StartDate=2000-1-1&EndDate=2000-1-1";
             List<OutJson> o1s = await restService.GetOutJsonAsync(sql);
             if (o1s[0].Id != 0)
             {

@@ -34,11 +34,18 @@ namespace SelmeLio.Private
             Navigation.PopAsync();
         }
 
-        private void ImageButton_Clicked(object sender, EventArgs e)
+        private async void ImageButton_Clicked(object sender, EventArgs e)
         {
             if (TopNM.Count <= 4)
             {
-                selectWayAsync();
+                try
+                {
+                    await selectWayAsync();
+                }
+                catch
+                {
+                    await DisplayAlert("", "操作失败！", "确定");
+                }
             }
             else
             {
@@ -142,7 +149,7 @@ namespace SelmeLio.Private
             }
 
            
-            InnerJson p = JsonConvert.DeserializeObject<InnerJson>(res);
+            InnerJson p = JsonConvert.DeserializeObject<InnerJson>(res) ?? new InnerJson { Appendix = "操作失败！" };
 
 
 
@@ -151,9 +158,16 @@ namespace SelmeLio.Private
 
         }
 
-        private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
-            PublishNewsAsync();
+            try
+            {
+                await PublishNewsAsync();
+            }
+            catch
+            {
+                await DisplayAlert("", "操作失败！", "确定");
+            }
         }
 
         private async Task PublishNewsAsync()
