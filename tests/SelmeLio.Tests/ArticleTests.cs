@@ -106,6 +106,13 @@ namespace SelmeLio.Tests
             string screen = phone.Do("tap qqkj");
             Assert.Contains("PageShare", screen);
             Assert.Contains("NewsPages?Id=1", screen);
+
+            // An article whose details did not load: sharing it does not fail.
+            phone.Do("back");
+            phone.Do("network off");
+            phone.Do("open NewsDetail 2 要闻");
+            phone.Do("tap icon:f1e0");
+            Assert.DoesNotContain("! error", phone.Do("tap wx"));
         }
 
         [Fact]

@@ -102,7 +102,7 @@ namespace SelmeLio.Views
             string pic = newsOne.S4;
 
             string recommendString = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary={0}&url={1}&pics={2}";
-            string url1 = string.Format(recommendString, title, url, pic);
+            string url1 = string.Format(recommendString, Uri.EscapeDataString(title ?? ""), Uri.EscapeDataString(url), Uri.EscapeDataString(pic));
             Navigation.PushAsync(new PageShare(url1));
 
         }
@@ -114,7 +114,7 @@ namespace SelmeLio.Views
             string pic = newsOne.S4;
             string recommendString =
                 "https://service.weibo.com/share/share.php?title={0}&url={1}&content=utf-8&sourceUrl={2}&pic={3}";
-            string url2 = string.Format(recommendString, title, url, url, pic);
+            string url2 = string.Format(recommendString, Uri.EscapeDataString(title ?? ""), Uri.EscapeDataString(url), Uri.EscapeDataString(url), Uri.EscapeDataString(pic));
             Navigation.PushAsync(new PageShare(url2));
         }
 

@@ -390,8 +390,10 @@ namespace SelmeLio.Views
         }
         void wx_Clicked(object sender, EventArgs e)
         {
-        
-            
+            if (newsOne == null)
+            {
+                return;
+            }
             InnerJsonShare ms = new InnerJsonShare();
             string aaa = RestService.DesEncrypt("CHANGEME", _id.ToString());
             ms.Url = "https://portal.example/newsapp/Sys/First/NewsPages?Id=" + _id.ToString();
@@ -412,6 +414,10 @@ namespace SelmeLio.Views
         }
         void pyq_Clicked(object sender, EventArgs e)
         {
+            if (newsOne == null)
+            {
+                return;
+            }
             InnerJsonShare ms = new InnerJsonShare();
             string aaa = RestService.DesEncrypt("CHANGEME", _id.ToString());
             ms.Url = "https://portal.example/newsapp/Sys/First/NewsPages?Id=" + _id.ToString();
@@ -434,6 +440,10 @@ namespace SelmeLio.Views
         }
         void qqkj_Clicked(object sender, EventArgs e)
         {
+            if (newsOne == null)
+            {
+                return;
+            }
             string title = newsOne.S1;
             string url = "https://portal.example/newsapp/Sys/First/NewsPages?Id=" + _id.ToString()+ "&UserId=0";
             string imageUrl = "https://portal.example/newsapp/" + newsOne.S4;
@@ -442,6 +452,10 @@ namespace SelmeLio.Views
         }
         void wb_Clicked(object sender, EventArgs e)
         {
+                if (newsOne == null)
+                {
+                    return;
+                }
                 string title = newsOne.S1;
                 string url = "https://portal.example/newsapp/Sys/First/NewsPages?Id=" + _id.ToString() + "&UserId=0";
                 string imageUrl = "https://portal.example/newsapp/" + newsOne.S4;

@@ -136,7 +136,7 @@ namespace SelmeLio.Views
                                             if (s != "" && s.Contains("src"))
                                             {
                                                 int i1 = s.IndexOf("src") + 5;//起始点
-                                                int i2 = s.Substring(i1, s.Length - i1).IndexOf("\"");//长度
+                                                int i2 = s.Substring(i1, s.Length - i1).IndexOf(s[i1 - 1]);//长度
                                                 string imgurl = s.Substring(i1, i2);
 
                                                 imgurl = imgurl.Substring(0, 4) == "http" ? imgurl : "https://www.news-portal.example" + imgurl;
@@ -208,7 +208,7 @@ namespace SelmeLio.Views
                                                 try
                                                 {
                                                     int i1 = s.IndexOf("src") + 5;//起始点
-                                                    int i2 = s.Substring(i1, s.Length - i1).IndexOf("\"");//长度
+                                                    int i2 = s.Substring(i1, s.Length - i1).IndexOf(s[i1 - 1]);//长度
                                                     string imgurl = "https://www.news-portal.example" + s.Substring(i1, i2);
 
 
@@ -240,8 +240,9 @@ namespace SelmeLio.Views
                                                     tg.Tapped += (s, e) =>
                                                     {
                                                         Navigation.PushAsync(new NewsPage1(imgurl, "视频"));
-                                                        if (mediaElement.CurrentState == Xamarin.CommunityToolkit.UI.Views.MediaElementState.Playing)
+                                                        if (mediaElementSound.CurrentState == Xamarin.CommunityToolkit.UI.Views.MediaElementState.Playing)
                                                         {
+                                                            topLab2.Source = "PlaySound.svg";
                                                             mediaElementSound.Pause();//停止本页音乐播放
                                                         }
                                                     };
@@ -328,7 +329,9 @@ namespace SelmeLio.Views
                         }
                     }
                     catch
-                    { }
+                    {
+                        await DisplayAlert("", "加载失败！", "确定");
+                    }
             
             a1.Opacity = 0;
             backbtn.IsVisible = true;
