@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Android.App;
@@ -179,7 +180,15 @@ namespace SelmeLio.Tests
 
             Assert.Contains("list: 2 items #samp2", phone.Do("menu samp2 0 清除"));
             Assert.Contains("list: 2 items #samp2", phone.Do("scroll samp2"));
+            // The list fills while the refresh spinner still turns.
+            var spinning = new List<bool>();
+            phone.Run(() =>
+            {
+                var view = (BranchViews)Home(phone).FindByName<Frame>("MainViewF").Content;
+                view.TopTJNewss.CollectionChanged += (s, e) => spinning.Add(view.FindByName<RefreshView>("sampRF").IsRefreshing);
+            });
             Assert.Contains("list: 3 items #samp2", phone.Do("refresh sampRF"));
+            Assert.DoesNotContain(false, spinning);
 
             screen = phone.Do("item samp2 1");
             Assert.Contains("page: AppShell > NewsDetail", screen);
@@ -191,10 +200,17 @@ namespace SelmeLio.Tests
         {
             using var phone = ArticleTests.Started();
             phone.Do("tab 首页");
+            // Every article has a full stop: more than a page of results, and the last one shown loads the next page.
+            phone.Do("type nc 。");
+            string screen = phone.Do("enter nc");
+            Assert.Contains("list: 10 items #samp2", screen);
+            Assert.DoesNotContain("营口市区新增200个公共充电桩", screen);
+            Assert.Contains("营口市区新增200个公共充电桩", phone.Do("scroll samp2"));
+
             phone.Do("tap 要闻");
             phone.Do("swipe left");
             phone.Do("type nc 冰雪");
-            string screen = phone.Do("enter nc");
+            screen = phone.Do("enter nc");
             Assert.Equal("SeearxchNews", Shown(phone));
             Assert.Contains("list: 1 items #samp2", screen);
             Assert.Contains("辽河老街冰雪嘉年华本周六开幕", screen);

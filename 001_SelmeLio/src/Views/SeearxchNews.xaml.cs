@@ -23,6 +23,7 @@ namespace SelmeLio.Views
 
         string _wordss = "";
         int SubNums = 20;
+        int depnums = 0;
         int DisplayTopImgNums = 5;
         public SeearxchNews(int Id, string wordss)
         {
@@ -48,7 +49,8 @@ namespace SelmeLio.Views
         private async Task ReNewNewsAsync(bool state)
         {
             a1.Opacity = 1;//启动立即显示。
-            string _url = "https://news.example/portal/Sys/First/RunDateResult?Nums=1&Dep=0&AppId=" + App.Func.ToString() +
+            depnums = state ? 0 : depnums + 1;
+            string _url = "https://news.example/portal/Sys/First/RunDateResult?Nums=1&Dep=" + depnums + "&AppId=" + App.Func.ToString() +
                          "&Act=0&Func=" + _id.ToString() + "&w1=" + Uri.EscapeDataString(_wordss ?? "") + "&w2=&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1";
             var TopNewss = await restService.GetOutJsonAsync(_url);
 
@@ -117,7 +119,7 @@ namespace SelmeLio.Views
             Navigation.PushAsync(new NewsDetail(newsItem.Id, newsItem.S7));
         }
 
-        private void samp2_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private async void samp2_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "IsRefreshing")
             {
@@ -125,7 +127,7 @@ namespace SelmeLio.Views
                 if (samp2.IsRefreshing)
                 {
                     IsLVRefrashing = true;
-                    ReNewNewsAsync(true);
+                    await ReNewNewsAsync(true);
                     IsLVRefrashing = false;
                 }
                 samp2.IsRefreshing = false;

@@ -62,7 +62,7 @@ namespace SelmeLio.Views
                     {
                         y.LabNew4 = "Logo0.png";
                     }
-                    else if (y.LabNew4.Substring(0, 4) != "http")
+                    else if (!y.LabNew4.StartsWith("http"))
                     {
                         y.LabNew4 = "https://www.news.example/media/" + y.LabNew4;
                     }
@@ -70,7 +70,10 @@ namespace SelmeLio.Views
                 }
                 a1.IsVisible = false;
             }
-            catch { }
+            catch
+            {
+                Application.Current.MainPage.DisplayAlert("", "加载失败！", "确定");
+            }
             
         }
     }

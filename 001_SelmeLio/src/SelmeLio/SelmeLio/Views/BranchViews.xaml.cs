@@ -45,7 +45,7 @@ namespace SelmeLio.Views
         private async Task ReNewNewsAsync(bool state)
         {
             a1.Opacity = 1;
-            if (this.Dis == this.depnums)
+            if (this.Dis != -1)
                 return;
             this.Dis = this.depnums;
 
@@ -118,7 +118,7 @@ namespace SelmeLio.Views
         }
 
 
-        void samp2_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        async void samp2_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "IsRefreshing")
             {
@@ -127,8 +127,8 @@ namespace SelmeLio.Views
                 if (sampRF.IsRefreshing)
                 {
                     this.IsLVRefrashing = true;
-                    ReNewNewsAsync(true);
-                    Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
+                    await ReNewNewsAsync(true);
+                    await Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
                     this.IsLVRefrashing = false;
                 }
                 sampRF.IsRefreshing = false;

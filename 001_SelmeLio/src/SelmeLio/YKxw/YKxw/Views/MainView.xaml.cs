@@ -212,7 +212,7 @@ namespace SelmeLio.Views
         {
 
             a1.Opacity = 1;
-            if (Dis == depnums)
+            if (Dis != -1)
             {
                 return;
             }
@@ -236,7 +236,7 @@ namespace SelmeLio.Views
                             OutJson outJson1 = new OutJson();
                             Tools.PCopy(App.AdList[adnums], outJson1);
                             outJson1.S1 = outJson1.S1.Length > 32 ? outJson1.S1.Substring(0, 32) + "..." : outJson1.S1;
-                            if (outJson1.S4 == null)
+                            if (outJson1.S4 == null || outJson1.S4 == "")
                             {
                                 outJson1.S4 = "Logo0.png";
                             }
@@ -253,7 +253,7 @@ namespace SelmeLio.Views
                     OutJson outJson2 = new OutJson();
                     Tools.PCopy(one, outJson2);
                     outJson2.S1 = outJson2.S1.Length > 32 ? outJson2.S1.Substring(0, 32) + "..." : outJson2.S1;
-                    if (outJson2.S4 == null)
+                    if (outJson2.S4 == null || outJson2.S4 == "")
                     {
                         outJson2.S4 = "Logo0.png";
                     }
@@ -376,7 +376,7 @@ namespace SelmeLio.Views
                         OutJson outJson1 = new OutJson();
                         Tools.PCopy(App.AdList[adnums], outJson1);
                         outJson1.S1 = outJson1.S1.Length > 32 ? outJson1.S1.Substring(0, 32) + "..." : outJson1.S1;
-                        if (outJson1.S4 == null)
+                        if (outJson1.S4 == null || outJson1.S4 == "")
                         {
                             outJson1.S4 = "Logo0.png";
                         }
@@ -501,7 +501,7 @@ namespace SelmeLio.Views
             var next = ((curr != this.TopImgNews.Count - 1)? (curr + 1): 0);
             Device.BeginInvokeOnMainThread(() => this.samp1.ScrollTo(next, position: ScrollToPosition.MakeVisible, animate: true));
             }
-            else
+            else if (Dis == -1)
             {
                 timer.Dispose();
             }
@@ -529,13 +529,13 @@ namespace SelmeLio.Views
         }
         
 
-        private void ScrollView_Scrolled(object sender, ScrolledEventArgs e)
+        private async void ScrollView_Scrolled(object sender, ScrolledEventArgs e)
         {
             sv1.Scrolled -= ScrollView_Scrolled;
             if ((sv1.ContentSize.Height - sv1.Height - sv1.ScrollY) < 20)
             {
                 Renews();
-                Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
+                await Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
             }
             sv1.Scrolled += ScrollView_Scrolled;
         }
