@@ -1,5 +1,7 @@
+using System;
 using System.Net.Http;
 using System.Text.RegularExpressions;
+using System.Web;
 using Device;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;
@@ -105,7 +107,8 @@ namespace SelmeLio.Tests
             phone.Do("tap icon:f1e0");
             string screen = phone.Do("tap qqkj");
             Assert.Contains("PageShare", screen);
-            Assert.Contains("NewsPages?Id=1", screen);
+            var qzone = HttpUtility.ParseQueryString(new Uri(Regex.Match(screen, @"web: (\S+)").Groups[1].Value).Query);
+            Assert.EndsWith("NewsPages?Id=1&UserId=0", qzone["url"]);
 
             // An article whose details did not load: sharing it does not fail.
             phone.Do("back");

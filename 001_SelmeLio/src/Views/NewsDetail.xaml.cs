@@ -447,7 +447,7 @@ namespace SelmeLio.Views
             string title = newsOne.S1;
             string url = "https://portal.example/newsapp/Sys/First/NewsPages?Id=" + _id.ToString()+ "&UserId=0";
             string imageUrl = "https://portal.example/newsapp/" + newsOne.S4;
-            string shareUrl = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + title + "&url=" + url + "&pics=" + imageUrl;
+            string shareUrl = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + Uri.EscapeDataString(title) + "&url=" + Uri.EscapeDataString(url) + "&pics=" + Uri.EscapeDataString(imageUrl);
             Navigation.PushAsync(new PageShare(shareUrl));
         }
         void wb_Clicked(object sender, EventArgs e)
@@ -459,7 +459,7 @@ namespace SelmeLio.Views
                 string title = newsOne.S1;
                 string url = "https://portal.example/newsapp/Sys/First/NewsPages?Id=" + _id.ToString() + "&UserId=0";
                 string imageUrl = "https://portal.example/newsapp/" + newsOne.S4;
-                string shareUrl = "https://service.weibo.com/share/share.php?title=" + title + "&url=" + url + "&content=utf-8&sourceUrl=" + url + "&pic=" + imageUrl;
+                string shareUrl = "https://service.weibo.com/share/share.php?title=" + Uri.EscapeDataString(title) + "&url=" + Uri.EscapeDataString(url) + "&content=utf-8&sourceUrl=" + Uri.EscapeDataString(url) + "&pic=" + Uri.EscapeDataString(imageUrl);
                 Navigation.PushAsync(new PageShare(shareUrl));
         }
 

@@ -224,7 +224,10 @@ namespace SelmeLio.Views
 
         private void wx_Clicked(object sender, EventArgs e)
         {
-
+            if (newsOne == null)
+            {
+                return;
+            }
             InnerJsonShare share = new InnerJsonShare();
             share.Url = "https://www.newsportal.example/app/Sys/First/NewsPages?Id=" + _id.ToString() + "&UserId=0";
             share.Title = newsOne.S1;
@@ -246,6 +249,10 @@ namespace SelmeLio.Views
 
         private void pyq_Clicked(object sender, EventArgs e)
         {
+            if (newsOne == null)
+            {
+                return;
+            }
             InnerJsonShare share = new InnerJsonShare();
             share.Url = "https://www.newsportal.example/app/Sys/First/NewsPages?Id=" + _id.ToString() + "&UserId=0";
             share.Title = newsOne.S1;
@@ -269,19 +276,27 @@ namespace SelmeLio.Views
 
         private void qqkj_Clicked(object sender, EventArgs e)
         {//https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey
+            if (newsOne == null)
+            {
+                return;
+            }
             string title = newsOne.S1;
             string url = "https://www.newsportal.example/app/Sys/First/NewsPages?Id=" + _id.ToString() + "&UserId=0";
             string pics = "https://www.newsportal.example/app/" + newsOne.S4;
-            var ur1 = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + title + "&url=" + url + "&pics=" + pics;
+            var ur1 = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + Uri.EscapeDataString(title) + "&url=" + Uri.EscapeDataString(url) + "&pics=" + Uri.EscapeDataString(pics);
             Navigation.PushAsync(new PageShare(ur1));
         }
 
         private void wb_Clicked(object sender, EventArgs e)
         {
+            if (newsOne == null)
+            {
+                return;
+            }
             string title = newsOne.S1;
             string url = "https://www.newsportal.example/app/Sys/First/NewsPages?Id=" + _id.ToString() + "&UserId=0";
             string pics = "https://www.newsportal.example/app/" + newsOne.S4;
-            var ur1 = "https://service.weibo.com/share/share.php?title=" + title + "&url=" + url + "&content=utf-8&sourceUrl=" + url + "&pic=" + pics;
+            var ur1 = "https://service.weibo.com/share/share.php?title=" + Uri.EscapeDataString(title) + "&url=" + Uri.EscapeDataString(url) + "&content=utf-8&sourceUrl=" + Uri.EscapeDataString(url) + "&pic=" + Uri.EscapeDataString(pics);
             Navigation.PushAsync(new PageShare(ur1));
         }
 

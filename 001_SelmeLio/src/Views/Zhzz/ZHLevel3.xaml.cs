@@ -40,7 +40,7 @@ namespace SelmeLio.Views
                 {
                     dshow.S4 = "BRATEVEX.png";
                 }
-                else if (dshow.S4.Substring(0, 4) != "http")
+                else if (!dshow.S4.StartsWith("http"))
                 {
                     dshow.S4 = "https://www.newsportal.example/news/" + dshow.S4;
                 }

@@ -43,7 +43,7 @@ namespace SelmeLio.Views
                 {
                     outJson.S4 = "BRATEVEX.png";
                 }
-                else if (outJson.S4.Substring(0, 4) != "http")
+                else if (!outJson.S4.StartsWith("http"))
                 {
                     outJson.S4 = "https://www.newsportal.example/app/" + outJson.S4;
                 }

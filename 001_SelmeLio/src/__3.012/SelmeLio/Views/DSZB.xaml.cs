@@ -49,11 +49,11 @@ namespace SelmeLio.Views
                 {
                     OutJson outJson = new OutJson();
                     Tools.PCopy(item, outJson);
-                    if (outJson.S4 == null)
+                    if (outJson.S4 == null || outJson.S4 == "")
                     {
                         outJson.S4 = "YKXWCM.png";
                     }
-                    else if (outJson.S4.Substring(0, 4) != "http")
+                    else if (!outJson.S4.StartsWith("http"))
                     {
                         outJson.S4 = @"https://news.example/app" + outJson.S4.Substring(0, outJson.S4.LastIndexOf('.') - 2) + outJson.S4.Substring(outJson.S4.LastIndexOf('.'));
                     }
