@@ -24,6 +24,10 @@ namespace Device
         static readonly TimeSpan Poll = TimeSpan.FromMilliseconds(50);
         // A command's loop gives up waiting for idle after this long (a timer that never stops).
         public static TimeSpan MaxRun = TimeSpan.FromSeconds(20);
+        // An answer that came after the last callback ran is still on its way to the main thread (its body loading, a busy thread pool): the loop waits this long for it.
+        static readonly TimeSpan Delivery = TimeSpan.FromSeconds(3);
+        // The launch runs at least this long, so the app's first requests are out before idle is judged.
+        static readonly TimeSpan LaunchTime = TimeSpan.FromSeconds(2);
 
         readonly Looper looper;
         // Lines printed under the next screen: errors, toasts, intents.
@@ -107,7 +111,7 @@ namespace Device
                     launcherAssembly = launcher.Assembly;
                     Activity.Launch(launcher);
                 });
-                Loop(TimeSpan.Zero);
+                Loop(LaunchTime);
                 return Screen = Render();
             });
         }
@@ -161,7 +165,7 @@ namespace Device
             looper.Stop();
         }
 
-        // Processes posted callbacks for at least the given time and then until idle: nothing ran and no HTTP answer came for IdleTime, and no request is open.
+        // Processes posted callbacks for at least the given time and then until idle: nothing ran and no HTTP answer came for IdleTime, no request is open, and no answer waits for its callback.
         void Loop(TimeSpan atLeast)
         {
             var clock = System.Diagnostics.Stopwatch.StartNew();
@@ -170,12 +174,14 @@ namespace Device
             {
                 var now = clock.Elapsed;
                 var quiet = now - last;
+                bool undelivered = false;
                 if (HttpWatch.Instance.SinceAnswer < quiet)
                 {
                     quiet = HttpWatch.Instance.SinceAnswer;
+                    undelivered = quiet < Delivery;
                 }
                 var wait = atLeast - now;
-                if (HttpWatch.Instance.Open > 0)
+                if (HttpWatch.Instance.Open > 0 || undelivered)
                 {
                     wait = wait > Poll ? wait : Poll;
                 }
