@@ -152,6 +152,7 @@ namespace SelmeLio
         private void OnButtonClicked(object sender, EventArgs e)
         {
             timer.Stop();
+            timer.Elapsed -= Timer_Tick;
             PopBackAsync();
         }
 

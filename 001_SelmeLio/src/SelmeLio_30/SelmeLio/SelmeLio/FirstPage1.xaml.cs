@@ -169,6 +169,7 @@ namespace SelmeLio
         void OnButtonClicked(object sender, EventArgs e)
         {
             timer.Stop();
+            timer.Elapsed -= Timer_Tick;
             popBackAsync();
         }
 
