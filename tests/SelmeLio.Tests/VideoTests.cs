@@ -69,8 +69,12 @@ namespace SelmeLio.Tests
         [Fact]
         public void TvChannelsAreTheChannelsAndStationsGroupedByKindAndOpenTheirPlayer()
         {
-            // A station without a cover gets the app's own.
-            using var edit = new ServerEdit(d => ((JArray)d["tv"]).Add(new JObject { ["Id"] = 13, ["I1"] = 1, ["I4"] = 8, ["S1"] = "营口音乐广播", ["S4"] = "", ["S7"] = "广播频率" }));
+            // A station without a cover gets the app's own; a cover path without a dot is kept whole.
+            using var edit = new ServerEdit(d =>
+            {
+                ((JArray)d["tv"]).Add(new JObject { ["Id"] = 13, ["I1"] = 1, ["I4"] = 8, ["S1"] = "营口音乐广播", ["S4"] = "", ["S7"] = "广播频率" });
+                ((JArray)d["tv"]).Add(new JObject { ["Id"] = 14, ["I1"] = 1, ["I4"] = 9, ["S1"] = "营口交通广播", ["S4"] = "/Upload/tv/fm3", ["S7"] = "广播频率" });
+            });
             using var phone = ArticleTests.Started();
             string screen = phone.Do("open DSViews");
             string[] covers = { "tv1", "tv2", "tv3", "fm1", "fm2" };
@@ -83,6 +87,7 @@ namespace SelmeLio.Tests
             Assert.DoesNotContain("live1", screen);
             Assert.DoesNotContain("_s.jpg", screen);
             Assert.Contains("BRATEVEX.png", screen);
+            Assert.Contains("https://www.newsportal.example/newsapp/Upload/tv/fm3", screen);
 
             screen = phone.Do("item samp 3");
             Assert.Contains("page: AppShell > DSOnline", screen);

@@ -65,7 +65,7 @@ namespace SelmeLio.Views
                     else
                         if (!o3.S4.StartsWith("http"))
                     {
-                        o3.S4 = "https://www.newsportal.example/newsapp" + o3.S4.Substring(0, o3.S4.LastIndexOf('.') - 2) + o3.S4.Substring(o3.S4.LastIndexOf('.'));
+                        o3.S4 = "https://www.newsportal.example/newsapp" + (o3.S4.LastIndexOf('.') < 2 ? o3.S4 : o3.S4.Substring(0, o3.S4.LastIndexOf('.') - 2) + o3.S4.Substring(o3.S4.LastIndexOf('.')));
                     }
 
                     outJsonsInnner.Add(o3);

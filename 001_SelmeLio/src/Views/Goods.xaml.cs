@@ -23,9 +23,9 @@ namespace SelmeLio.Views
             {
                 outJson.S4 = "YKXWCM.png";
             }
-            else if (outJson.S4.Substring(0, 4) == "http")
+            else if (outJson.S4.StartsWith("http"))
             {
-                outJson.S4 = outJson.S4.Substring(0, outJson.S4.LastIndexOf('.') - 2) + outJson.S4.Substring(outJson.S4.LastIndexOf('.'));
+                outJson.S4 = outJson.S4.LastIndexOf('.') < 2 ? outJson.S4 : outJson.S4.Substring(0, outJson.S4.LastIndexOf('.') - 2) + outJson.S4.Substring(outJson.S4.LastIndexOf('.'));
             }
             img4.Source = outJson.S4;
             l14.Text = outJson.S14;

@@ -72,7 +72,7 @@ namespace SelmeLio.Views
                 Tools.PCopy(ss, o);
                 o.S1 = o.S1.Length>32? o.S1.Substring(0, 32)+"...": o.S1;
                 if (o.S4 == null || o.S4 == "") o.S4 = "BRATEVEX.png";
-                else if(o.S4.Substring(0,4)!="http") o.S4 = "https://www.newsportal.example/app/" + o.S4;
+                else if(!o.S4.StartsWith("http")) o.S4 = "https://www.newsportal.example/app/" + o.S4;
                 o.S14 = ((int)o.D1).ToString();
                 o.S15 = "剩余：" + o.I2.ToString();
                 outJsons.Add(o);

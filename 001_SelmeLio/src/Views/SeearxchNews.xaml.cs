@@ -75,9 +75,9 @@ namespace SelmeLio.Views
                     }
                     else
                     {
-                        if (item1.S4.Substring(0, 4) != "http")
+                        if (!item1.S4.StartsWith("http"))
                         {
-                            item1.S4 = $"https://news.example/portal" + item1.S4.Substring(0, item1.S4.LastIndexOf('.') - 2) + item1.S4.Substring(item1.S4.LastIndexOf('.'));
+                            item1.S4 = $"https://news.example/portal" + (item1.S4.LastIndexOf('.') < 2 ? item1.S4 : item1.S4.Substring(0, item1.S4.LastIndexOf('.') - 2) + item1.S4.Substring(item1.S4.LastIndexOf('.')));
                         }
                     }
                     item1.S10 = item1.I6.ToString();
@@ -100,7 +100,7 @@ namespace SelmeLio.Views
                     }
                     else
                     {
-                        if (item1.S4.Substring(0, 4) != "http")
+                        if (!item1.S4.StartsWith("http"))
                         {
                             item1.S4 = $"https://news.example/portal/" + item1.S4;
                         }

@@ -57,7 +57,7 @@ namespace SelmeLio.Views
                 {
                     var y = new InnerJson2();
                     Tools.PCopy(o, y);
-                    y.LabNew1 = y.LabNew1.Length > 32 ? y.LabNew1.Substring(0, 32) + "..." : y.LabNew1;
+                    y.LabNew1 = y.LabNew1?.Length > 32 ? y.LabNew1.Substring(0, 32) + "..." : y.LabNew1;
                     if (y.LabNew4 == null || y.LabNew4 == "")
                     {
                         y.LabNew4 = "Logo0.png";

@@ -75,7 +75,7 @@ namespace SelmeLio.Views
                 {
                     item.S15 = "user3.png";
                 }
-                else if (item.S15.Substring(0, 4) != "http")
+                else if (!item.S15.StartsWith("http"))
                 {
                     item.S15 = "https://news.example/portal/" + item.S15;
                 }

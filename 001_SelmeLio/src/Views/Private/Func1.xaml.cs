@@ -93,7 +93,7 @@ namespace SelmeLio.Views
                             newOne.S4 = "Logo0.png";
                         }
 
-                        else if (newOne.S4.Substring(0, 4) != "http")
+                        else if (!newOne.S4.StartsWith("http"))
                         {
                             newOne.S4 = "https://www.news-portal.example/newsapp/" + newOne.S4;
                         }

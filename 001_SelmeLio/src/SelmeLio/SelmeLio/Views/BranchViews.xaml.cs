@@ -71,8 +71,8 @@ namespace SelmeLio.Views
                     data.S1 = data.S1.Length > 20 ? data.S1.Substring(0, 20) + "..." : data.S1;
                     if (data.S4 == null || data.S4 == "")
                         data.S4 = "Logo0.png";
-                    else if (data.S4.Substring(0, 4) != "http")
-                        data.S4 = "https://portal.example/site" + data.S4.Substring(0, data.S4.LastIndexOf('.')-2) + data.S4.Substring(data.S4.LastIndexOf('.'));
+                    else if (!data.S4.StartsWith("http"))
+                        data.S4 = "https://portal.example/site" + (data.S4.LastIndexOf('.') < 2 ? data.S4 : data.S4.Substring(0, data.S4.LastIndexOf('.')-2) + data.S4.Substring(data.S4.LastIndexOf('.')));
                     data.S10 = data.I6.ToString();
                     TopImgNews.Add(data);
                 }
@@ -89,7 +89,7 @@ namespace SelmeLio.Views
                     data.S1 = data.S1.Length > 32 ? data.S1.Substring(0, 32) + "..." : data.S1;      
                     if (data.S4 == null || data.S4 == "")
                         data.S4 = "Logo0.png";
-                    else if (data.S4.Substring(0, 4) != "http")
+                    else if (!data.S4.StartsWith("http"))
                         data.S4 = "https://portal.example/site/" + data.S4;
                     data.S10 = data.I6.ToString();
                     TopTJNewss.Add(data);

@@ -299,7 +299,7 @@ namespace SelmeLio.Views
                                     }
                                     else
                                     {
-                                        cplx.S4 = cplx.S4.Substring(0, 4) != "http" ? "https://www.news-portal.example/newsapp" + cplx.S4.Substring(0, cplx.S4.LastIndexOf('.') - 2) + cplx.S4.Substring(cplx.S4.LastIndexOf('.')) : cplx.S4;
+                                        cplx.S4 = !cplx.S4.StartsWith("http") ? "https://www.news-portal.example/newsapp" + (cplx.S4.LastIndexOf('.') < 2 ? cplx.S4 : cplx.S4.Substring(0, cplx.S4.LastIndexOf('.') - 2) + cplx.S4.Substring(cplx.S4.LastIndexOf('.'))) : cplx.S4;
                                     }
                                     TopTJNewss.Add(cplx);
                                 }

@@ -103,7 +103,7 @@ namespace SelmeLio.Views
                             }
                             otj.S1 = otj.S1.Length > 32 ? otj.S1.Substring(0, 32) + "..." : otj.S1; ;
                             if (otj.S4 == null || otj.S4 == "") {otj.S4 = "user1.png"; }
-                            else if (otj.S4.Substring(0,4)!="http")
+                            else if (!otj.S4.StartsWith("http"))
                             {
                                 otj.S4 = "https://www.news-portal.example/newsapp/" + otj.S4;
                             }

@@ -99,9 +99,9 @@ namespace SelmeLio.Views
                         }
                         else
                         {
-                            if (one3.S4.Substring(0, 4) != "http")
+                            if (!one3.S4.StartsWith("http"))
                             {
-                                one3.S4 = "https://news.example/melretro" + one3.S4.Substring(0, one3.S4.LastIndexOf('.') - 2) + one3.S4.Substring(one3.S4.LastIndexOf('.'));
+                                one3.S4 = "https://news.example/melretro" + (one3.S4.LastIndexOf('.') < 2 ? one3.S4 : one3.S4.Substring(0, one3.S4.LastIndexOf('.') - 2) + one3.S4.Substring(one3.S4.LastIndexOf('.')));
                             }
 
                         }
@@ -125,7 +125,7 @@ namespace SelmeLio.Views
                     }
                     else
                     {
-                        if (one2.S4.Substring(0, 4) != "http")
+                        if (!one2.S4.StartsWith("http"))
                         {
                             one2.S4 = "https://news.example/melretro/" + one2.S4;
                         }

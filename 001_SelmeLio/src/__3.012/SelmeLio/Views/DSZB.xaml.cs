@@ -55,7 +55,7 @@ namespace SelmeLio.Views
                     }
                     else if (!outJson.S4.StartsWith("http"))
                     {
-                        outJson.S4 = @"https://news.example/app" + outJson.S4.Substring(0, outJson.S4.LastIndexOf('.') - 2) + outJson.S4.Substring(outJson.S4.LastIndexOf('.'));
+                        outJson.S4 = @"https://news.example/app" + (outJson.S4.LastIndexOf('.') < 2 ? outJson.S4 : outJson.S4.Substring(0, outJson.S4.LastIndexOf('.') - 2) + outJson.S4.Substring(outJson.S4.LastIndexOf('.')));
                     }
                     listRes.Add(outJson);
                 }

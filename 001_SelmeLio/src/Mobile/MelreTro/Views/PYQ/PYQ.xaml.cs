@@ -91,7 +91,7 @@ namespace SelmeLio.Views
                             {
                                 o1.S3 = "user3.png";
                             }
-                            else if (o1.S3.Substring(0, 4) != "http")
+                            else if (!o1.S3.StartsWith("http"))
                                 o1.S3 = "https://news.example/app/" + o1.S3;
                             TopZB.Add(o1);
                         }
@@ -113,7 +113,7 @@ namespace SelmeLio.Views
                             {
                                 o1.S4 = "user1.png";
                             }
-                            else if (o1.S4.Substring(0, 4) != "http")
+                            else if (!o1.S4.StartsWith("http"))
                                 o1.S4 = "https://news.example/app/" + o1.S4;
                             TopNews.Add(o1);
                         }

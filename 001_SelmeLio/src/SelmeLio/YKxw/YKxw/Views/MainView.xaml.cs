@@ -240,9 +240,9 @@ namespace SelmeLio.Views
                             {
                                 outJson1.S4 = "Logo0.png";
                             }
-                            else if (outJson1.S4.Substring(0, 4) != "http")
+                            else if (!outJson1.S4.StartsWith("http"))
                             {
-                                outJson1.S4 = "https://www.newsportal.example/melretro" + outJson1.S4.Substring(0, outJson1.S4.LastIndexOf('.') - 2) + outJson1.S4.Substring(outJson1.S4.LastIndexOf('.'));
+                                outJson1.S4 = "https://www.newsportal.example/melretro" + (outJson1.S4.LastIndexOf('.') < 2 ? outJson1.S4 : outJson1.S4.Substring(0, outJson1.S4.LastIndexOf('.') - 2) + outJson1.S4.Substring(outJson1.S4.LastIndexOf('.')));
                             }
                             
                             TopTJNewss.Add(outJson1);
@@ -257,7 +257,7 @@ namespace SelmeLio.Views
                     {
                         outJson2.S4 = "Logo0.png";
                     }
-                    else if (outJson2.S4.Substring(0, 4) != "http")
+                    else if (!outJson2.S4.StartsWith("http"))
                     {
                         outJson2.S4 = "https://www.newsportal.example/melretro/" + outJson2.S4;
                     }
@@ -338,9 +338,9 @@ namespace SelmeLio.Views
                 }
                 else
                 {
-                    if (outJson1.S4.Substring(0,4)!="http")
+                    if (!outJson1.S4.StartsWith("http"))
                     {
-                        outJson1.S4 = "https://www.newsportal.example/melretro" + outJson1.S4.Substring(0, outJson1.S4.LastIndexOf('.') - 2) + outJson1.S4.Substring(outJson1.S4.LastIndexOf('.'));
+                        outJson1.S4 = "https://www.newsportal.example/melretro" + (outJson1.S4.LastIndexOf('.') < 2 ? outJson1.S4 : outJson1.S4.Substring(0, outJson1.S4.LastIndexOf('.') - 2) + outJson1.S4.Substring(outJson1.S4.LastIndexOf('.')));
                     }
                 }
                 outJson1.S10 = outJson1.I6.ToString()+"评";
@@ -380,9 +380,9 @@ namespace SelmeLio.Views
                         {
                             outJson1.S4 = "Logo0.png";
                         }
-                        else if (outJson1.S4.Substring(0, 4) != "http")
+                        else if (!outJson1.S4.StartsWith("http"))
                         {
-                            outJson1.S4 = "https://www.newsportal.example/melretro" + outJson1.S4.Substring(0, outJson1.S4.LastIndexOf('.') - 2) + outJson1.S4.Substring(outJson1.S4.LastIndexOf('.'));
+                            outJson1.S4 = "https://www.newsportal.example/melretro" + (outJson1.S4.LastIndexOf('.') < 2 ? outJson1.S4 : outJson1.S4.Substring(0, outJson1.S4.LastIndexOf('.') - 2) + outJson1.S4.Substring(outJson1.S4.LastIndexOf('.')));
                         }
                         
                         TopTJNewss.Add(outJson1);
@@ -397,7 +397,7 @@ namespace SelmeLio.Views
                 {
                     outJson2.S4 = "Logo0.png";
                 }
-                else if (outJson2.S4.Substring(0, 4) != "http")
+                else if (!outJson2.S4.StartsWith("http"))
                 {
                     outJson2.S4 = "https://www.newsportal.example/melretro/" + outJson2.S4;
                 }

@@ -58,7 +58,7 @@ namespace SelmeLio.Views
                     if(outJson3.S4 == null || outJson3.S4 == "") { outJson3.S4 = "YKXWCM.png"; }
                     else if (!outJson3.S4.StartsWith("http"))
                     {
-                        outJson3.S4 = "https://www.newsmedia.example/melretro" + outJson3.S4.Substring(0, outJson3.S4.LastIndexOf('.') - 2) + outJson3.S4.Substring(outJson3.S4.LastIndexOf('.'));
+                        outJson3.S4 = "https://www.newsmedia.example/melretro" + (outJson3.S4.LastIndexOf('.') < 2 ? outJson3.S4 : outJson3.S4.Substring(0, outJson3.S4.LastIndexOf('.') - 2) + outJson3.S4.Substring(outJson3.S4.LastIndexOf('.')));
                     }
                     outJsons2.Add(outJson3);
                 }
