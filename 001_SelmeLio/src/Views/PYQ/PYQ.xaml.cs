@@ -1,283 +1,266 @@
-using FFImageLoading.Forms;
-using FFImageLoading.Transformations;
-using Newtonsoft.Json;
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Xamarin.Essentials;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Newtonsoft.Json;
 using Xamarin.Forms;
-using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using SelmeLio.Models;
 using SelmeLio.Services;
+using FFImageLoading.Svg.Forms;
+using Xamarin.Essentials;
+using FFImageLoading.Forms;
 
 namespace SelmeLio.Views
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PYQ : ContentPage
     {
-        Grid Gtop;
-        CollectionView sampUn;
-        CollectionView sampUn1;
-        CollectionView MenuSc;
-        ListView samp2;
-        Frame ShareF;
-        ActivityIndicator a1;
+        public ObservableCollection<OutJson> TopNM { get; private set; }
+        public ObservableCollection<OutJson> TopNM1 { get; private set; }
+        public ObservableCollection<OutJson> TopZB { get; private set; }
+        public ObservableCollection<OutJson> TopNews { get; private set; }
+        private int depnums;
+        RestService restService = new RestService();
+        bool isRefreshing = false;
+        public bool IsRefreshing { get { return isRefreshing; } set { isRefreshing = value; } }
 
-        static Thickness OnPlatformThickness(Thickness iOS, Thickness android)
+        bool isLVRefrashing = false;
+        public bool IsLVRefrashing { get { return isLVRefrashing; } set { isLVRefrashing = value; } }
+
+        private int Dis = -1;
+
+        public PYQ()
         {
-            if (Device.RuntimePlatform == Device.iOS)
-                return iOS;
-            if (Device.RuntimePlatform == Device.Android)
-                return android;
-            return new Thickness(0);
+            InitializeComponent();
+            TopNM = new ObservableCollection<OutJson>();
+            TopNM1 = new ObservableCollection<OutJson>();
+            TopZB = new ObservableCollection<OutJson>();
+            TopNews = new ObservableCollection<OutJson>();
+
+            RunMNAsync(true);
         }
 
-        private void InitializeComponent()
+        private async Task RunMNAsync(bool chk)
         {
-            Shell.SetNavBarIsVisible(this, false);
-            Shell.SetNavBarHasShadow(this, false);
+            if (Dis != -1) return;
+            Dis = depnums;
 
-            var page = new AbsoluteLayout
+            if (chk)
             {
-                BackgroundColor = Color.FromHex("#33E5E5E5"),
-                Margin = OnPlatformThickness(new Thickness(0, 40, 0, 0), new Thickness(0))
-            };
+                TopNM.Clear();
+                TopNM1.Clear();
+                TopZB.Clear();
+                TopNews.Clear();
+                depnums = 0;
+            }
+            else depnums++;
 
-            // Header bar
-            var header = new Grid { RowSpacing = 0, ColumnSpacing = 0, Margin = new Thickness(0) };
-            Grid.SetRow(header, 0);
-            header.SetDynamicResource(VisualElement.BackgroundColorProperty, "TabBarBackgroundColor");
-            AbsoluteLayout.SetLayoutFlags(header, AbsoluteLayoutFlags.PositionProportional | AbsoluteLayoutFlags.WidthProportional);
-            AbsoluteLayout.SetLayoutBounds(header, new Rectangle(0.5, 0, 1, 55));
-            header.ColumnDefinitions.Add(new ColumnDefinition { Width = 80 });
-            header.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
-            header.ColumnDefinitions.Add(new ColumnDefinition { Width = 80 });
-
-            var headerTitle = new Label
+            var url = "https://news.example/app/Sys/First/OuterRequest?Nums=22&Dep=" + depnums.ToString() + "&AppId=" + App.Func.ToString() + "&Act=" + App.SysSetting.Id.ToString() + "&Func=58&StartDate=2000-1-1&EndDate=2000-1-1";
+            try
             {
-                Text = "活动秀",
-                VerticalOptions = LayoutOptions.Center,
-                FontAttributes = FontAttributes.Bold,
-                HeightRequest = 40,
-                HorizontalOptions = LayoutOptions.CenterAndExpand,
-                Margin = OnPlatformThickness(new Thickness(0, 20, 0, 0), new Thickness(0, 20, 0, 0))
-            };
-            headerTitle.SetDynamicResource(Label.TextColorProperty, "TabBarTitleColor");
-            headerTitle.SetDynamicResource(VisualElement.StyleProperty, "MediumLabelStyle");
-            Grid.SetColumn(headerTitle, 1);
-            header.Children.Add(headerTitle);
-            page.Children.Add(header);
+                HttpClient httpClient = new HttpClient();
+                var httpResponseMessage = await httpClient.GetAsync(url);
+                if (httpResponseMessage.IsSuccessStatusCode)
+                {
+                    var content = await httpResponseMessage.Content.ReadAsStringAsync();
+                    App.PYQ = JsonConvert.DeserializeObject<List<OutJson>>(content).OrderByDescending(o => o.S2).ToList();
+                    if (chk)
+                    {
+                        foreach (var one in App.PYQ.Where(o => o.D6 == 2).ToList())
+                        {
+                            var o1 = new OutJson();
+                            Tools.PCopy(one, o1);
 
-            // Main content
-            Gtop = new Grid { Margin = new Thickness(0), RowSpacing = 0, ColumnSpacing = 0 };
-            AbsoluteLayout.SetLayoutFlags(Gtop, AbsoluteLayoutFlags.XProportional | AbsoluteLayoutFlags.WidthProportional | AbsoluteLayoutFlags.HeightProportional);
-            AbsoluteLayout.SetLayoutBounds(Gtop, new Rectangle(0.5, 55, 1, 1));
-            Gtop.RowDefinitions.Add(new RowDefinition { Height = 0 });
-            Gtop.RowDefinitions.Add(new RowDefinition { Height = 0 });
-            Gtop.RowDefinitions.Add(new RowDefinition { Height = 3 });
-            Gtop.RowDefinitions.Add(new RowDefinition { Height = 110 });
-            Gtop.RowDefinitions.Add(new RowDefinition { Height = 3 });
-            Gtop.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+                            TopNM.Add(o1);
+                        }
+                        foreach (var one in App.PYQ.Where(o => o.D6 == 3).ToList())
+                        {
+                            var o1 = new OutJson();
+                            Tools.PCopy(one, o1);
+                            TopNM1.Add(o1);
+                        }
+                        foreach (var one in App.PYQ.Where(o => o.D6 == 1).OrderBy(o => o.I4).ToList())
+                        {
+                            var o1 = new OutJson();
+                            Tools.PCopy(one, o1);
 
-            // Popular circles
-            var hotGrid = new Grid { Margin = new Thickness(0), RowSpacing = 0, ColumnSpacing = 0, BackgroundColor = Color.White };
-            Grid.SetRow(hotGrid, 1);
-            hotGrid.RowDefinitions.Add(new RowDefinition { Height = 40 });
-            hotGrid.RowDefinitions.Add(new RowDefinition { Height = 40 });
-            hotGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+                            if (o1.S3 == null || o1.S3 == "")
+                            {
+                                o1.S3 = "user3.png";
+                            }
+                            else if (!o1.S3.StartsWith("http"))
+                                o1.S3 = "https://news.example/app/" + o1.S3;
+                            TopZB.Add(o1);
+                        }
+                    }
+                    foreach (var one in App.PYQ.Where(o => o.D6 == 0).OrderBy(o => o.I4).ThenByDescending(o => o.S2).ToList())
+                    {
+                        if (TopNews.Count(o => o.Id == one.Id) <= 0)
+                        {
+                            var o1 = new OutJson();
+                            Tools.PCopy(one, o1);
+                            long num = 0;
 
-            var hotIcon = new Label
+                            if (long.TryParse(o1.S9, out num))
+                            {
+                                if (o1.S9.Length == 11)
+                                    o1.S9 = o1.S9.Substring(0, 3) + "****" + o1.S9.Substring(7, 4);
+                            }
+                            if (o1.S4 == null || o1.S4 == "")
+                            {
+                                o1.S4 = "user1.png";
+                            }
+                            else if (!o1.S4.StartsWith("http"))
+                                o1.S4 = "https://news.example/app/" + o1.S4;
+                            TopNews.Add(o1);
+                        }
+                    }
+                    Gtop.RowDefinitions[1].Height = 0;
+                }
+            }
+            catch (Exception e)
             {
-                Text = "\uf005",
-                FontFamily = "FA",
-                FontSize = 20,
-                TextColor = Color.FromHex("#FCB820"),
-                VerticalOptions = LayoutOptions.Center,
-                Margin = new Thickness(10, -5, 0, 0),
-                HorizontalOptions = LayoutOptions.Start
-            };
-            Grid.SetRow(hotIcon, 0);
-            hotGrid.Children.Add(hotIcon);
-
-            var hotTitle = new Label
-            {
-                Text = "热门圈子",
-                TextColor = Color.FromHex("#333333"),
-                VerticalOptions = LayoutOptions.Center,
-                FontAttributes = FontAttributes.Bold,
-                HeightRequest = 40,
-                HorizontalOptions = LayoutOptions.StartAndExpand,
-                Margin = OnPlatformThickness(new Thickness(34, 10, 0, 0), new Thickness(34, -5, 0, 0))
-            };
-            hotTitle.SetDynamicResource(VisualElement.StyleProperty, "StandardLabelStyle");
-            Grid.SetRow(hotTitle, 0);
-            hotGrid.Children.Add(hotTitle);
-
-            sampUn = new CollectionView
-            {
-                SelectionMode = SelectionMode.Single,
-                Margin = new Thickness(10, -5, 10, 0),
-                ItemsLayout = new GridItemsLayout(ItemsLayoutOrientation.Vertical) { Span = 4, VerticalItemSpacing = 5, HorizontalItemSpacing = 3 }
-            };
-            sampUn.SetBinding(ItemsView.ItemsSourceProperty, "TopNM");
-            Grid.SetRow(sampUn, 1);
-            var hotTopicsLoader = new gd { root = this };
-            var hotTopicsTemplate = new DataTemplate(hotTopicsLoader.LoadDataTemplate);
-            hotTopicsLoader.parentValues = new object[] { hotTopicsTemplate, sampUn, hotGrid, Gtop, page, this };
-            sampUn.ItemTemplate = hotTopicsTemplate;
-            hotGrid.Children.Add(sampUn);
-
-            sampUn1 = new CollectionView
-            {
-                SelectionMode = SelectionMode.Single,
-                Margin = new Thickness(10, -5, 10, 0),
-                ItemsLayout = new GridItemsLayout(ItemsLayoutOrientation.Vertical) { Span = 4, VerticalItemSpacing = 5, HorizontalItemSpacing = 3 }
-            };
-            sampUn1.SetBinding(ItemsView.ItemsSourceProperty, "TopNM1");
-            Grid.SetRow(sampUn1, 2);
-            var moreTopicsLoader = new ge { root = this };
-            var moreTopicsTemplate = new DataTemplate(moreTopicsLoader.LoadDataTemplate);
-            moreTopicsLoader.parentValues = new object[] { moreTopicsTemplate, sampUn1, hotGrid, Gtop, page, this };
-            sampUn1.ItemTemplate = moreTopicsTemplate;
-            hotGrid.Children.Add(sampUn1);
-
-            Gtop.Children.Add(hotGrid);
-
-            // Activity channels
-            var activityGrid = new Grid { Margin = new Thickness(0), RowSpacing = 0, ColumnSpacing = 0, BackgroundColor = Color.White };
-            Grid.SetRow(activityGrid, 3);
-            activityGrid.RowDefinitions.Add(new RowDefinition { Height = 40 });
-            activityGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
-
-            var activityIcon = new Label
-            {
-                Text = "\uf130",
-                FontFamily = "FA",
-                FontSize = 20,
-                TextColor = Color.Red,
-                VerticalOptions = LayoutOptions.Center,
-                Margin = new Thickness(10, 6, 0, 0),
-                HorizontalOptions = LayoutOptions.Start
-            };
-            Grid.SetRow(activityIcon, 0);
-            activityGrid.Children.Add(activityIcon);
-
-            var activityTitle = new Label
-            {
-                Text = "活动圈 +",
-                TextColor = Color.FromHex("#333333"),
-                VerticalOptions = LayoutOptions.Center,
-                FontAttributes = FontAttributes.Bold,
-                HeightRequest = 40,
-                HorizontalOptions = LayoutOptions.StartAndExpand,
-                Margin = OnPlatformThickness(new Thickness(30, 15, 0, 0), new Thickness(30, 13, 0, 0))
-            };
-            activityTitle.SetDynamicResource(VisualElement.StyleProperty, "StandardLabelStyle");
-            Grid.SetRow(activityTitle, 0);
-            activityGrid.Children.Add(activityTitle);
-
-            MenuSc = new CollectionView
-            {
-                VerticalOptions = LayoutOptions.Start,
-                HeightRequest = 72,
-                Margin = new Thickness(10, -3, 0, 0),
-                ItemsLayout = new LinearItemsLayout(ItemsLayoutOrientation.Horizontal) { ItemSpacing = 20 }
-            };
-            MenuSc.SetBinding(ItemsView.ItemsSourceProperty, "TopZB");
-            Grid.SetRow(MenuSc, 1);
-            var channelLoader = new gf { root = this };
-            var channelTemplate = new DataTemplate(channelLoader.LoadDataTemplate);
-            channelLoader.parentValues = new object[] { channelTemplate, MenuSc, activityGrid, Gtop, page, this };
-            MenuSc.ItemTemplate = channelTemplate;
-            activityGrid.Children.Add(MenuSc);
-
-            Gtop.Children.Add(activityGrid);
-
-            // News list
-            samp2 = new ListView
-            {
-                BackgroundColor = Color.White,
-                RowHeight = 110,
-                VerticalScrollBarVisibility = ScrollBarVisibility.Never,
-                SeparatorVisibility = SeparatorVisibility.Default,
-                SelectionMode = ListViewSelectionMode.None,
-                Margin = new Thickness(0, 0, 0, 30)
-            };
-            samp2.SetBinding(ListView.ItemsSourceProperty, "TopNews");
-            samp2.SetBinding(ListView.IsRefreshingProperty, "IsLVRefrashing");
-            samp2.ItemTapped += samp2_ItemTapped;
-            samp2.ItemAppearing += samp2_ItemAppearing;
-            Grid.SetRow(samp2, 5);
-            var newsLoader = new gg { root = this };
-            var newsTemplate = new DataTemplate(newsLoader.LoadDataTemplate);
-            newsLoader.parentValues = new object[] { newsTemplate, samp2, Gtop, page, this };
-            samp2.ItemTemplate = newsTemplate;
-
-            var footer = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.CenterAndExpand };
-            footer.Children.Add(new Label
-            {
-                Text = "到底了",
-                Margin = new Thickness(0, 20, 0, 20),
-                TextColor = Color.Gray,
-                FontSize = 16,
-                FontAttributes = FontAttributes.Bold | FontAttributes.Italic,
-                HorizontalOptions = LayoutOptions.CenterAndExpand
-            });
-            samp2.Footer = footer;
-            Gtop.Children.Add(samp2);
-
-            page.Children.Add(Gtop);
-
-            // Floating back button
-            ShareF = new Frame
-            {
-                BackgroundColor = Color.FromHex("#4E80CF"),
-                HeightRequest = 50,
-                HorizontalOptions = LayoutOptions.End,
-                WidthRequest = 50,
-                VerticalOptions = LayoutOptions.EndAndExpand,
-                Padding = new Thickness(0),
-                CornerRadius = 25,
-                Margin = OnPlatformThickness(new Thickness(0, 0, 5, 100), new Thickness(0, 0, 5, 20))
-            };
-            AbsoluteLayout.SetLayoutFlags(ShareF, AbsoluteLayoutFlags.All);
-            AbsoluteLayout.SetLayoutBounds(ShareF, new Rectangle(1, 1, 1, 1));
-
-            var backIcon = new Label
-            {
-                Text = "\uf040",
-                FontFamily = "FA",
-                FontSize = 26,
-                TextColor = Color.White,
-                VerticalOptions = LayoutOptions.Center,
-                Margin = new Thickness(15, 0, 0, 0),
-                HorizontalOptions = LayoutOptions.Start
-            };
-            Grid.SetRow(backIcon, 0);
-            var backTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            backTap.Tapped += TapGestureRecogniP_Tapped;
-            backIcon.GestureRecognizers.Add(backTap);
-            ShareF.Content = backIcon;
-            page.Children.Add(ShareF);
-
-            a1 = new ActivityIndicator { IsRunning = true, VerticalOptions = LayoutOptions.CenterAndExpand };
-            AbsoluteLayout.SetLayoutBounds(a1, new Rectangle(0.5, 0.5, 50, 50));
-            AbsoluteLayout.SetLayoutFlags(a1, AbsoluteLayoutFlags.PositionProportional);
-            page.Children.Add(a1);
-
-            var nameScope = new NameScope();
-            NameScope.SetNameScope(this, nameScope);
-            RegisterCellName(nameScope, "Gtop", Gtop);
-            RegisterCellName(nameScope, "sampUn", sampUn);
-            RegisterCellName(nameScope, "sampUn1", sampUn1);
-            RegisterCellName(nameScope, "MenuSc", MenuSc);
-            RegisterCellName(nameScope, "samp2", samp2);
-            RegisterCellName(nameScope, "ShareF", ShareF);
-            RegisterCellName(nameScope, "a1", a1);
-
-            Content = page;
+            }
+            Dis = -1;
         }
+        private void TapGestureRecognizerComm_Tapped(object sender, EventArgs e)
+        {
+        }
+
+        private void TapGestureRecognizerSC_Tapped(object sender, EventArgs e)
+        {
+        }
+
+        private void TapGestureRecognizerDZ_Tapped(object sender, EventArgs e)
+        {
+        }
+
+        private void Button_Clicked(object sender, EventArgs e)
+        {
+            var obj = sender as Button;
+            var v = TopNM.SingleOrDefault(o => o.Id.ToString() == obj.ClassId);
+            Navigation.PushAsync(new BranchPage(v.Id, v.S1));
+        }
+
+        private void Button_Clicked1(object sender, EventArgs e)
+        {
+            var obj = sender as Button;
+            var v = TopNM1.SingleOrDefault(o => o.Id.ToString() == obj.ClassId);
+            Navigation.PushAsync(new BranchPage(v.Id, v.S1));
+        }
+
+        private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        {
+            var obj = sender as StackLayout;
+            var v = TopZB.SingleOrDefault(o => o.Id.ToString() == obj.ClassId);
+            Navigation.PushAsync(new BranchPage(v.Id, v.S1));
+        }
+
+        private void samp2_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            var data = e.Item as OutJson;
+            Navigation.PushAsync(new BPNewsPage(data.Id, data.S7, data.D5, data.B6));
+        }
+
+        private void ImageButton_Clicked(object sender, EventArgs e)
+        {
+        }
+
+        protected override void OnAppearing()
+        {
+            a1.IsVisible = false;
+
+            sampUn.ItemsSource = TopNM;
+            sampUn1.ItemsSource = TopNM1;
+            MenuSc.ItemsSource = TopZB;
+            samp2.ItemsSource = TopNews;
+            if (App.SysSetting.Id == 0)
+                ShareF.IsVisible = false;
+            else ShareF.IsVisible = true;
+        }
+
+        private void samp2_ItemAppearing(object sender, ItemVisibilityEventArgs e)
+        {
+            if (e.Item == TopNews[TopNews.Count - 1])
+            {
+                RunMNAsync(false);
+            }
+        }
+
+        private void TapGestureRecogniP_Tapped(object sender, EventArgs e)
+        {
+            Navigation.PushAsync(new CommPage("活动秀", 58));
+        }
+
+
+        private void ImageButton_Clicked_1(object sender, EventArgs e)
+        {
+            var obj = sender as ImageButton;
+            var v = TopZB.SingleOrDefault(o => o.Id.ToString() == obj.ClassId);
+            Navigation.PushAsync(new BranchPage(v.Id, v.S1));
+        }
+
+        private void TapGestureRecognizer_Tapped_1(object sender, EventArgs e)
+        {
+            var obj = sender as Label;
+            var v = TopZB.SingleOrDefault(o => o.Id.ToString() == obj.ClassId);
+            Navigation.PushAsync(new BranchPage(v.Id, v.S1));
+        }
+
+        public void OnMore(object sender, EventArgs e)
+        {
+            var mi = (MenuItem)sender; var v = (int)((MenuItem)sender).CommandParameter; getLHAsync(v);
+        }
+
+        private async Task getLHAsync(int Id)
+        {
+            var answer = await DisplayAlert("", "确定要拉黑这个话题么？", "确定", "取消");
+            if (answer)
+            {
+                var v1 = TopNews.Single(o => o.Id == Id);
+                var v2 = App.PYQ.SingleOrDefault(o => o.Id == Id);
+                TopNews.Remove(v1);
+                App.PYQ.Remove(v2);
+            }
+        }
+
+        public void OnDelete(object sender, EventArgs e)
+        {
+            var mi = (MenuItem)sender; var v = (int)((MenuItem)sender).CommandParameter; RunningAsync(v);
+        }
+
+        private async Task RunningAsync(int Id)
+        {
+            var url = "https://news.example/app/Sys/First/OuterRequest?Nums=27&Dep=0&AppId=" + App.Func.ToString() + "&Act=" + Id.ToString() + "&Func=58&StartDate=2000-1-1&EndDate=2000-1-1";
+
+            try
+            {
+                HttpClient httpClient = new HttpClient();
+                var httpResponseMessage = await httpClient.GetAsync(url);
+                if (httpResponseMessage.IsSuccessStatusCode)
+                {
+                    var content = await httpResponseMessage.Content.ReadAsStringAsync();
+                    List<OutJson> qss = new List<OutJson>();
+                    qss = JsonConvert.DeserializeObject<List<OutJson>>(content);
+                    if (qss != null && qss.Count() > 0 && qss[0].Id == 1)
+                    {
+                        await DisplayAlert("", "您的举报提交成功，请等待处理结果！", "OK");
+
+                    }
+
+                }
+            }
+            catch
+            {
+            }
+        }
+
+
+        List<int> NoticesInt = new List<int>();
+        List<int> vss = new List<int>();
     }
+
 }
