@@ -18,7 +18,7 @@ namespace SelmeLio
     {
         public static int Func = 1;
         public static string AppDisName = "掌上新营口";
-        public static string VodeoUrl = "";
+        public static string VideoUrl = "";
         public static string CoverUrl = "";
         public static string Appendix = "";
         public static List<InnerJson2> FuncList = new List<InnerJson2>();
@@ -107,7 +107,7 @@ namespace SelmeLio
 
             if (Xamarin.Essentials.Connectivity.NetworkAccess != NetworkAccess.Internet)
             {
-                MainPage = new NoIntenet(this);
+                MainPage = new NoInternet(this);
             }
             else if (SysSetting.I8 != 1)
             {
@@ -243,7 +243,7 @@ namespace SelmeLio
 
                 var itemAppInfo = NList.SingleOrDefault(o => o.Id == 0);
                 AppDisName = itemAppInfo == null ? "" : itemAppInfo.Name;
-                VodeoUrl = itemAppInfo == null ? "" : itemAppInfo.LabNew1;
+                VideoUrl = itemAppInfo == null ? "" : itemAppInfo.LabNew1;
                 CoverUrl = itemAppInfo == null ? "" : itemAppInfo.LabNew2;
                 Appendix = itemAppInfo == null ? "" : itemAppInfo.LabNew3;
             }

@@ -197,7 +197,7 @@ namespace Xamarin.Forms.PlatformConfiguration
 
 namespace Xamarin.Forms.StyleSheets
 {
-    // Imported by Poliotical, which calls nothing in it: an internal type keeps the namespace in being.
+    // Imported by Political, which calls nothing in it: an internal type keeps the namespace in being.
     internal static class Unused
     {
     }

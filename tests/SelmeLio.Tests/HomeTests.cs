@@ -63,7 +63,7 @@ namespace SelmeLio.Tests
             Assert.Equal("DBView", Shown(phone));
 
             screen = phone.Do("tap 本地");
-            Assert.Equal("Poliotical", Shown(phone));
+            Assert.Equal("Political", Shown(phone));
             Assert.Contains("鲅鱼圈区新建三处口袋公园投入使用", screen);
             Assert.Equal(FontAttributes.Bold, phone.Run(() => LabelOf(PageTree.VisiblePage(), "鲅鱼圈").FontAttributes));
             Assert.Equal(FontAttributes.None, phone.Run(() => LabelOf(PageTree.VisiblePage(), "站前区").FontAttributes));
@@ -211,7 +211,7 @@ namespace SelmeLio.Tests
             phone.Do("swipe left");
             phone.Do("type nc 冰雪");
             screen = phone.Do("enter nc");
-            Assert.Equal("SeearxchNews", Shown(phone));
+            Assert.Equal("SearchNews", Shown(phone));
             Assert.Contains("list: 1 items #samp2", screen);
             Assert.Contains("辽河老街冰雪嘉年华本周六开幕", screen);
             Assert.Contains("list: 1 items #samp2", phone.Do("scroll samp2"));

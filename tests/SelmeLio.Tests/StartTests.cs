@@ -163,8 +163,8 @@ namespace SelmeLio.Tests
         {
             using var phone = new Phone(ServerFixture.NewFolder(), offline: true);
             string screen = phone.Start();
-            Assert.Contains("NoIntenet", screen);
-            Assert.Contains("NoIntenet", phone.Do("tap retry"));
+            Assert.Contains("NoInternet", screen);
+            Assert.Contains("NoInternet", phone.Do("tap retry"));
 
             phone.Do("network on");
             screen = phone.Do("tap retry");

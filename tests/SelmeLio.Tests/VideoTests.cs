@@ -231,8 +231,8 @@ namespace SelmeLio.Tests
         public void TheBroadcastPagePlaysItsVideoUnderTheGivenTitle()
         {
             using var phone = ArticleTests.Started();
-            string screen = phone.Do("open Broadcaast 3 新闻直播");
-            Assert.Contains("Broadcaast \"新闻直播\"", screen);
+            string screen = phone.Do("open Broadcast 3 新闻直播");
+            Assert.Contains("Broadcast \"新闻直播\"", screen);
             Assert.Contains("cf82983783a0addf942bb3e109c0054c.mp4 (Playing)", screen);
         }
     }

@@ -24,9 +24,9 @@ namespace SelmeLio.Views
         const int RefreshDuration = 2;
         private int depnums = 0;
         bool isRefreshing = false;
-        bool isLVRefrashing = false;
+        bool isLVRefreshing = false;
         public bool IsRefreshing { get { return isRefreshing; } set { isRefreshing = value; } }
-        public bool IsLVRefrashing { get { return isLVRefrashing; } set { isLVRefrashing = value; } }
+        public bool IsLVRefreshing { get { return isLVRefreshing; } set { isLVRefreshing = value; } }
         RestService restService = new RestService();
         int SubNums = 20, DisplayTopImgNums=5;
         int Dis = -1;
@@ -126,10 +126,10 @@ namespace SelmeLio.Views
                 sampRF.PropertyChanged -= samp2_PropertyChanged;
                 if (sampRF.IsRefreshing)
                 {
-                    this.IsLVRefrashing = true;
+                    this.IsLVRefreshing = true;
                     await ReNewNewsAsync(true);
                     await Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
-                    this.IsLVRefrashing = false;
+                    this.IsLVRefreshing = false;
                 }
                 sampRF.IsRefreshing = false;
                 sampRF.PropertyChanged += samp2_PropertyChanged;

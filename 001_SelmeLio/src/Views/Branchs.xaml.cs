@@ -38,11 +38,11 @@ namespace SelmeLio.Views
             get { return isRefreshing; }
             set { isRefreshing = value; }
         }
-        bool isLVRefrashing;
-        public bool IsLVRefrashing
+        bool isLVRefreshing;
+        public bool IsLVRefreshing
         {
-            get { return isLVRefrashing; }
-            set { isLVRefrashing = value; }
+            get { return isLVRefreshing; }
+            set { isLVRefreshing = value; }
         }
         bool nnn = true;
         public Branchs(int Id, string name)
@@ -183,11 +183,11 @@ namespace SelmeLio.Views
                 sampRF.PropertyChanged -= samp2_PropertyChanged;
                 if (sampRF.IsRefreshing)
                 {
-                    IsLVRefrashing = true;
+                    IsLVRefreshing = true;
 
                     await ReNewNewsAsync(true);
                     await Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
-                    IsLVRefrashing = false;
+                    IsLVRefreshing = false;
                 }
 
                 sampRF.IsRefreshing = false;

@@ -78,10 +78,10 @@ namespace SelmeLio.Views
 
         void TapGestureRecognizerDZ_Tapped(object sender, EventArgs e)
         {
-            perfirmAsync("", 21);
+            performAsync("", 21);
         }
         //点赞或取消点赞
-        async Task perfirmAsync(string txt, int func)
+        async Task performAsync(string txt, int func)
         {
             bool rtvalue = true;
             int Ot = 0;
@@ -164,7 +164,7 @@ namespace SelmeLio.Views
         {
             Entry entry = (Entry)sender;
             string value = entry.Text;
-            perfirmAsync(value, 18);
+            performAsync(value, 18);
         }
 
         void TapGestureRecognizerQX_Tapped(object sender, EventArgs e)

@@ -106,7 +106,7 @@ namespace SelmeLio.Views
                             else
                             {
 
-                                this.MainViewF.Content = new Poliotical(Id);
+                                this.MainViewF.Content = new Political(Id);
                             }
                         }
                     }
@@ -182,7 +182,7 @@ namespace SelmeLio.Views
             if (keword != "")
             {
 
-                this.MainViewF.Content = new SeearxchNews(raId, keword);
+                this.MainViewF.Content = new SearchNews(raId, keword);
             }
         }
 
@@ -210,7 +210,7 @@ namespace SelmeLio.Views
         public void Running1(int Id)
         {
 
-            this.MainViewF.Content = new Poliotical(Id);
+            this.MainViewF.Content = new Political(Id);
         }
 
 

@@ -30,15 +30,15 @@ namespace SelmeLio.Views
         }
 
         bool isRefreshing = false;
-        public bool IsLVRefrashing
+        public bool IsLVRefreshing
         {
-            get { return isLVRefrashing; }
-            set { isLVRefrashing = value; }
+            get { return isLVRefreshing; }
+            set { isLVRefreshing = value; }
         }
         private int adnums = 0;
         private int depnums = 0;
         private int turn = 0;
-        private bool isLVRefrashing = false;
+        private bool isLVRefreshing = false;
         RestService restService = new RestService();
         List<OutJson> NewsList = new List<OutJson>();
         List<OutJson> outJsons = new List<OutJson>();
@@ -199,9 +199,9 @@ namespace SelmeLio.Views
                 sampRF.PropertyChanged -= samp2_PropertyChanged;
                 if (sampRF.IsRefreshing)
                 { // Refresh items only when refreshing flag is set.
-                    IsLVRefrashing = true;
+                    IsLVRefreshing = true;
                     ReNewNewsAsync(true,1);
-                    IsLVRefrashing = false;
+                    IsLVRefreshing = false;
                 }
                 sampRF.IsRefreshing = false;
                 sampRF.PropertyChanged += samp2_PropertyChanged;

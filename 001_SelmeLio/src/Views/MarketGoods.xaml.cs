@@ -18,10 +18,10 @@ namespace SelmeLio.Views
         public ObservableCollection<OutJson> outJsons { get; private set; }
         private const int RefreshDuration = 2;
         private bool isRefreshing = false;
-        private bool isLVRefrashing = false;
+        private bool isLVRefreshing = false;
         public bool IsRefreshing { get => isRefreshing; set { isRefreshing = value; }}
 
-        public bool IsLVRefrashing { get => isLVRefrashing; set { isLVRefrashing = value; } }
+        public bool IsLVRefreshing { get => isLVRefreshing; set { isLVRefreshing = value; } }
         RestService restService = new RestService();
         public MarketGoods()
         {
@@ -37,9 +37,9 @@ namespace SelmeLio.Views
                 sampRF.PropertyChanged -= samp2_PropertyChanged;
                 if (sampRF.IsRefreshing)
                 {
-                    IsLVRefrashing = true;
+                    IsLVRefreshing = true;
                     GetDataAsync(true);
-                    IsLVRefrashing = false;
+                    IsLVRefreshing = false;
                 }
                 sampRF.IsRefreshing = false;
 

@@ -212,13 +212,13 @@ namespace SelmeLio.Views
         {
             var entry = sender as Entry;
             string txt = entry.Text;
-            perfirmAsync(txt, 5);
+            performAsync(txt, 5);
         }
         void TapGestureRecognizerComm_Tapped(object sender, EventArgs e)
         {
             Navigation.PushAsync(new NewsPageComm(_id));
         }
-        async Task perfirmAsync(string txt, int func)
+        async Task performAsync(string txt, int func)
         {
             a1.Opacity = 1;
             int bt = 1;
@@ -310,12 +310,12 @@ namespace SelmeLio.Views
         }
         void TapGestureRecognizerSC_Tapped(object sender, EventArgs e)
         {
-            perfirmAsync("", 2);
+            performAsync("", 2);
         }
 
         void TapGestureRecognizerDZ_Tapped(object sender, EventArgs e)
         {
-            perfirmAsync("", 4);
+            performAsync("", 4);
         }
 
 

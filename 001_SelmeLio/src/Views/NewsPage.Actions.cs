@@ -16,7 +16,7 @@ namespace SelmeLio.Views
 {
     public partial class NewsPage : ContentPage
     {
-        private async Task perfirmAsync(String txt, int func)
+        private async Task performAsync(String txt, int func)
         {
             a1.Opacity = 1;
             int ll = 1;
@@ -117,12 +117,12 @@ namespace SelmeLio.Views
 
         private void TapGestureRecognizerSC_Tapped(object sender, EventArgs e)
         {
-            perfirmAsync("", 2);
+            performAsync("", 2);
         }
 
         private void TapGestureRecognizerDZ_Tapped(object sender, EventArgs e)
         {
-            perfirmAsync("", 4);
+            performAsync("", 4);
         }
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {

@@ -417,7 +417,7 @@ namespace SelmeLio.Views
         private void Entry_Completed(object sender, EventArgs e)
         {
             string zt = ((Entry)sender).Text;
-            perfirmAsync(zt, 5);
+            performAsync(zt, 5);
 
         }
         private void TapGestureRecognizerComm_Tapped(object sender, EventArgs e)

@@ -15,7 +15,7 @@ namespace SelmeLio.Views
         public Page1()
         {
             InitializeComponent();
-            webView.Source = App.VodeoUrl;
+            webView.Source = App.VideoUrl;
         }
 
         protected override void OnAppearing()
@@ -31,7 +31,7 @@ namespace SelmeLio.Views
         private void wx_Clicked(object sender, EventArgs e)
         {
             InnerJsonShare innerJsonShare = new InnerJsonShare();
-            innerJsonShare.Url = App.VodeoUrl;
+            innerJsonShare.Url = App.VideoUrl;
             innerJsonShare.Title = App.AppDisName + "直播";
             innerJsonShare.Description = App.Appendix;
             innerJsonShare.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example/news" + App.CoverUrl).ToList();
@@ -42,7 +42,7 @@ namespace SelmeLio.Views
         private void pyq_Clicked(object sender, EventArgs e)
         {
             InnerJsonShare innerJsonShare = new InnerJsonShare();
-            innerJsonShare.Url = App.VodeoUrl;
+            innerJsonShare.Url = App.VideoUrl;
             innerJsonShare.Title = App.AppDisName + "直播";
             innerJsonShare.Description = App.Appendix;
             innerJsonShare.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example/news" + App.CoverUrl).ToList();
@@ -58,7 +58,7 @@ namespace SelmeLio.Views
         private void qqkj_Clicked(object sender, EventArgs e)
         {
             string njume = App.AppDisName + "直播";//标题
-            string URL = App.VodeoUrl;//文章链接
+            string URL = App.VideoUrl;//文章链接
             string PICURL = "https://www.newsportal.example/news" + App.CoverUrl;//图片路径
             string A = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?" + "summary=" + njume + "&url=" + URL + "&pics=" + PICURL;
             Navigation.PushAsync(new PageShare(A));
@@ -66,7 +66,7 @@ namespace SelmeLio.Views
         private void wb_Clicked(object sender, EventArgs e)
         {
             string njume = App.AppDisName + "直播";//标题
-            string URL = App.VodeoUrl;//文章链接
+            string URL = App.VideoUrl;//文章链接
 
             string PICURL = "https://www.newsportal.example/news" + App.CoverUrl;//图片路径
 
@@ -77,7 +77,7 @@ namespace SelmeLio.Views
         private void sharenews()
         {
             RestService rst = new RestService();
-            string newsID = App.VodeoUrl;
+            string newsID = App.VideoUrl;
             rst.ShareUri(newsID);
         }
 

@@ -187,7 +187,7 @@ namespace SelmeLio.Views
         private void Entry_Completed(object sender, EventArgs e)
         {
             string texts = (sender as Entry).Text;
-            perfirmAsync(texts, 11);
+            performAsync(texts, 11);
         }
 
         private void TapGestureRecognizerComm_Tapped(object sender, EventArgs e)
@@ -196,7 +196,7 @@ namespace SelmeLio.Views
             Navigation.PushAsync(new CommNewsPage(_id, strCn, (int)_d5));
         }
 
-        private async Task perfirmAsync(string txt, int func)
+        private async Task performAsync(string txt, int func)
         {
             a1.Opacity = 1;
             int bt = 1;
@@ -284,12 +284,12 @@ namespace SelmeLio.Views
 
         private void TapGestureRecognizerSC_Tapped(object sender, EventArgs e)
         {
-            perfirmAsync("", 23);
+            performAsync("", 23);
         }
 
         private void TapGestureRecognizerDZ_Tapped(object sender, EventArgs e)
         {
-            perfirmAsync("", 24);
+            performAsync("", 24);
         }
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)

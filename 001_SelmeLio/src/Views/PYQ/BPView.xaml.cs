@@ -23,7 +23,7 @@ namespace SelmeLio.Views
         const int RefreshDuration = 2;
         private int depnums = 0;
         private bool isRefreshing = false;
-        private bool isLVRefrashing = false;
+        private bool isLVRefreshing = false;
         //定义一个可监测data变动的变量data
         public ObservableCollection<OutJson> TopTJNewss { get; private set; }
         public bool IsRefreshing
@@ -31,10 +31,10 @@ namespace SelmeLio.Views
             get => isRefreshing;
             set { isRefreshing = value; }
         }
-        public bool IsLVRefrashing
+        public bool IsLVRefreshing
         {
-            get => isLVRefrashing;
-            set { isLVRefrashing = value; }
+            get => isLVRefreshing;
+            set { isLVRefreshing = value; }
         }
         public BPView(int Id, string titl)
         {
@@ -155,10 +155,10 @@ namespace SelmeLio.Views
                 sampRF.PropertyChanged -= samp2_PropertyChanged;
                 if (sampRF.IsRefreshing)
                 {
-                    IsLVRefrashing = true;
+                    IsLVRefreshing = true;
                     await ReNewNewsAsync(true);
                     await Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
-                    IsLVRefrashing = false;
+                    IsLVRefreshing = false;
                 }
 
                 sampRF.IsRefreshing = false;

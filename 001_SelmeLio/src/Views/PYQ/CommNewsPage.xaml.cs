@@ -100,7 +100,7 @@ namespace SelmeLio.Views
         private void nc_Completed(object sender, EventArgs e)
         {
             string text = ((Entry)sender).Text;
-            perfirmAsync(text, 11);
+            performAsync(text, 11);
         }
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
@@ -119,7 +119,7 @@ namespace SelmeLio.Views
             }
         }
 
-        private async Task perfirmAsync(string txt, int func)
+        private async Task performAsync(string txt, int func)
         {
             a1.Opacity = 1;
             string url = "https://news.example/portal/NewsPolitics/NewsMsgs/FuncApp?Id=" + _id.ToString()

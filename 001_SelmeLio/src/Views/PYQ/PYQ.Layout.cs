@@ -206,7 +206,7 @@ namespace SelmeLio.Views
                 Margin = new Thickness(0, 0, 0, 30)
             };
             samp2.SetBinding(ListView.ItemsSourceProperty, "TopNews");
-            samp2.SetBinding(ListView.IsRefreshingProperty, "IsLVRefrashing");
+            samp2.SetBinding(ListView.IsRefreshingProperty, "IsLVRefreshing");
             samp2.ItemTapped += samp2_ItemTapped;
             samp2.ItemAppearing += samp2_ItemAppearing;
             Grid.SetRow(samp2, 5);

@@ -27,8 +27,8 @@ namespace SelmeLio.Views
         bool isRefreshing = false;
         public bool IsRefreshing { get { return isRefreshing; } set { isRefreshing = value; } }
 
-        bool isLVRefrashing = false;
-        public bool IsLVRefrashing { get { return isLVRefrashing; } set { isLVRefrashing = value; } }
+        bool isLVRefreshing = false;
+        public bool IsLVRefreshing { get { return isLVRefreshing; } set { isLVRefreshing = value; } }
 
         private int Dis = -1;
 

@@ -19,11 +19,11 @@ namespace SelmeLio.Views
         public ObservableCollection<OutJson> TopTJNewss { get; private set; }
         private int _func;
 
-        private bool isLVRefrashing;
-        public bool IsLVRefrashing
+        private bool isLVRefreshing;
+        public bool IsLVRefreshing
         {
-            get { return isLVRefrashing; }
-            set { isLVRefrashing = value; }
+            get { return isLVRefreshing; }
+            set { isLVRefreshing = value; }
         }
 
         private int SubNums = 20;
@@ -128,9 +128,9 @@ namespace SelmeLio.Views
             if (e.Item == TopTJNewss[TopTJNewss.Count - 1])
             {
                 a1.IsVisible = true;
-                IsLVRefrashing = true;
+                IsLVRefreshing = true;
                 Renews(false);
-                IsLVRefrashing = false;
+                IsLVRefreshing = false;
             }
         }
 
@@ -141,9 +141,9 @@ namespace SelmeLio.Views
                 samp2.PropertyChanged -= samp2_PropertyChanged;
                 if (samp2.IsRefreshing)
                 {
-                    IsLVRefrashing = true;
+                    IsLVRefreshing = true;
                     Renews(true);
-                    IsLVRefrashing = false;
+                    IsLVRefreshing = false;
                 }
                 samp2.IsRefreshing = false;
                 samp2.PropertyChanged += samp2_PropertyChanged;

@@ -9,12 +9,12 @@ using SelmeLio.Services;
 
 namespace SelmeLio.Views
 {
-    public partial class Poliotical : ContentView
+    public partial class Political : ContentView
     {
         public ObservableCollection<InnerJson2> Titles { get; private set; }
         private int _id = 0;
         List<InnerJson2> temm = new List<InnerJson2>();
-        public Poliotical(int Id)
+        public Political(int Id)
         {
             _id = Id;
             InitializeComponent();

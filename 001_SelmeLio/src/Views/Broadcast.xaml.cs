@@ -7,10 +7,10 @@ using Xamarin.Forms.Xaml;
 namespace SelmeLio.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class Broadcaast : ContentPage
+    public partial class Broadcast : ContentPage
     {
         int _id;
-        public Broadcaast(int Id, string name)
+        public Broadcast(int Id, string name)
         {
             InitializeComponent();
             _id = Id;

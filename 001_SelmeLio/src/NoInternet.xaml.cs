@@ -7,11 +7,11 @@ namespace SelmeLio
 {
     //无网络；网络恢复后重试，继续启动
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class NoIntenet : ContentPage
+    public partial class NoInternet : ContentPage
     {
         readonly App _app;
 
-        public NoIntenet(App app)
+        public NoInternet(App app)
         {
             InitializeComponent();
             _app = app;

@@ -12,11 +12,11 @@ using SelmeLio.Services;
 namespace SelmeLio.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SeearxchNews : ContentView
+    public partial class SearchNews : ContentView
     {
         private int _id = 0;
         private const int RefreshDuration = 2;
-        bool isLVRefrashing = false;
+        bool isLVRefreshing = false;
         RestService restService = new RestService();
         public ObservableCollection<OutJson> TopImgNews { get; private set; }
         public ObservableCollection<OutJson> TopTJNewss { get; private set; }
@@ -25,7 +25,7 @@ namespace SelmeLio.Views
         int SubNums = 20;
         int depnums = 0;
         int DisplayTopImgNums = 5;
-        public SeearxchNews(int Id, string wordss)
+        public SearchNews(int Id, string wordss)
         {
             TopImgNews = new ObservableCollection<OutJson>();
             TopTJNewss = new ObservableCollection<OutJson>();
@@ -126,19 +126,19 @@ namespace SelmeLio.Views
                 samp2.PropertyChanged -= samp2_PropertyChanged;
                 if (samp2.IsRefreshing)
                 {
-                    IsLVRefrashing = true;
+                    IsLVRefreshing = true;
                     await ReNewNewsAsync(true);
-                    IsLVRefrashing = false;
+                    IsLVRefreshing = false;
                 }
                 samp2.IsRefreshing = false;
                 samp2.PropertyChanged += samp2_PropertyChanged;
             }
         }
 
-        public bool IsLVRefrashing
+        public bool IsLVRefreshing
         {
-            get { return isLVRefrashing; }
-            set { isLVRefrashing = value; }
+            get { return isLVRefreshing; }
+            set { isLVRefreshing = value; }
         }
 
         private void LoadMoreListView_ItemAppearing(object sender, ItemVisibilityEventArgs e)
@@ -146,9 +146,9 @@ namespace SelmeLio.Views
             if (e.Item == TopTJNewss[TopTJNewss.Count - 1])
             {
                 a1.IsVisible = true;
-                IsLVRefrashing = true;
+                IsLVRefreshing = true;
                 ReNewNewsAsync(false);
-                IsLVRefrashing = false;
+                IsLVRefreshing = false;
             }
         }
 

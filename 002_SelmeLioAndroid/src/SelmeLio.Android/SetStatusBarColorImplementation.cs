@@ -7,11 +7,11 @@ using Plugin.CurrentActivity;
 using System;
 using Xamarin.Forms;
 
-[assembly: Dependency(typeof(SelmeLio.Droid.SetStatusBarColorImplemention))]
+[assembly: Dependency(typeof(SelmeLio.Droid.SetStatusBarColorImplementation))]
 
 namespace SelmeLio.Droid
 {
-    class SetStatusBarColorImplemention : IStatusBarColor
+    class SetStatusBarColorImplementation : IStatusBarColor
     {
 
         [System.Obsolete]
