@@ -15,24 +15,24 @@ namespace SelmeLio.Droid
     {
 
         [System.Obsolete]
-        public void SetColoredStatusBar(string color1, bool DW)
+        public void SetColoredStatusBar(string color, bool dark)
         {
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
-                    Window window = GetCurrentWindow(DW);
-                    window.SetStatusBarColor(Android.Graphics.Color.ParseColor(color1));
+                    Window window = GetCurrentWindow(dark);
+                    window.SetStatusBarColor(Android.Graphics.Color.ParseColor(color));
                 });
             }
         }
         [System.Obsolete]
-        private Window GetCurrentWindow(bool DW)
+        private Window GetCurrentWindow(bool dark)
         {
             Window window = CrossCurrentActivity.Current.Activity.Window;
 
             window.ClearFlags(WindowManagerFlags.TranslucentStatus | WindowManagerFlags.TranslucentNavigation);
-            if (DW)//深色就 DW = true
+            if (dark)//深色就 dark = true
             {
                 window.DecorView.SystemUiVisibility = (StatusBarVisibility)0x00000100;
             }

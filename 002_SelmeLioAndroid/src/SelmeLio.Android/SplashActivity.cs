@@ -30,18 +30,17 @@ namespace SelmeLio.Droid
             base.OnCreate(savedInstanceState);
             StartActivity(typeof(MainActivity));
         }
-        public void getFilesPath()
+        public void DownloadApk()
         {
             string downloadFileName = "selmelio.apk";
-            string folder = "";
-            folder = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), downloadFileName);
+            string apkPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), downloadFileName);
             string downloadUrl = "https://updates.example/selmelio2.1.26.apk";
-            if (!(System.IO.File.Exists(folder)))
+            if (!(System.IO.File.Exists(apkPath)))
             {
                 var request = WebRequest.Create(downloadUrl);
                 var response = (HttpWebResponse)request.GetResponse();
                 var responseStream = response.GetResponseStream();
-                using (var fileStream = File.Create(folder))
+                using (var fileStream = File.Create(apkPath))
                 {
                     responseStream.CopyTo(fileStream);
                 }
@@ -99,7 +98,7 @@ namespace SelmeLio.Droid
                 }
                 else
                 {
-                     install.SetDataAndType(Android.Net.Uri.FromFile(new Java.IO.File(f)), "application/vnd.android.package-archive");
+                     install.SetDataAndType(Android.Net.Uri.FromFile(file), "application/vnd.android.package-archive");
                 }
                  this.StartActivity(install);
             }
