@@ -165,7 +165,7 @@ namespace SelmeLio
 
 
             string APINews = "https://www.newsportal.example/newsapp/Sys/First/OuterRequest?Nums=30&Dep=0&AppId=" + Func.ToString() + "&Act=0&Func=58&StartDate=2000-1-1&EndDate=2000-1-1";
-            List<OutJson> McList = new List<OutJson>();
+            List<OutJson> newspaperUrls = new List<OutJson>();
             try
             {
                 HttpClient httpClientNews = new HttpClient();
@@ -173,10 +173,10 @@ namespace SelmeLio
                 if (responseNews.IsSuccessStatusCode)
                 {
                     var contentNews = await responseNews.Content.ReadAsStringAsync();
-                    McList = JsonConvert.DeserializeObject<List<OutJson>>(contentNews);
-                    if (McList.Count != 0)
+                    newspaperUrls = JsonConvert.DeserializeObject<List<OutJson>>(contentNews);
+                    if (newspaperUrls.Count != 0)
                     {
-                        NewspaperURL = McList[0];
+                        NewspaperURL = newspaperUrls[0];
                     }
                     else
                     {
@@ -192,19 +192,19 @@ namespace SelmeLio
             {
                 var dFuncList = NList.Where(o => o.Id != 0).ToList();
                 bool md = false;
-                bool b = true;
+                bool isNew = true;
                 foreach (var item in dFuncList)
                 {
-                    b = true;
+                    isNew = true;
                     foreach (var itemC in FuncList)
                     {
                         if (item.Id == itemC.Id && item.Name == itemC.Name)
                         {
-                            b = false;
+                            isNew = false;
                             break;
                         }
                     }
-                    if (b)
+                    if (isNew)
                     {
                         md = true;
                         break;
@@ -251,7 +251,6 @@ namespace SelmeLio
 
 
             string API1 = "https://www.newsportal.example/newsapp/Sys/First/OuterRequest?Nums=22&Dep=0&AppId=" + Func.ToString() + "&Act=" + SysSetting.Id.ToString() + "&Func=58&StartDate=2000-1-1&EndDate=2000-1-1";
-            List<OutJson> OutJsonList = new List<OutJson>();
             try
             {
                 HttpClient httpClient = new HttpClient();
@@ -265,7 +264,7 @@ namespace SelmeLio
             }
             catch { }
 
-            //新附加，兼容、口播
+            //兼容、口播
             string API2 = "https://www.newsportal.example/newsapp/Sys/First/OuterRequest?Nums=14&Dep=0&AppId=" + Func.ToString() + "&Act=0&Func=0&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1";
             try
             {
@@ -278,15 +277,15 @@ namespace SelmeLio
                 }
             }
             catch { }
-            //新附加，滚动新闻
+            //滚动新闻
             string API3 = "https://www.newsportal.example/newsapp/Sys/First/OuterRequest?Nums=3&Dep=0&AppId=" + Func.ToString() + "&Act=0&Func=0&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1";
 
             NewsList = await rs.GetOutJsonAsync(API3);
-            //新附加，图标新闻
+            //图标新闻
             string API4 = "https://www.newsportal.example/newsapp/Sys/First/OuterRequest?Nums=18&Dep=0&AppId=" + Func.ToString() + "&Act=0&Func=0&StartDate=2000-1-1&EndDate=2000-1-1";
 
             PicNewsList = await rs.GetOutJsonAsync(API4);
-            //新附加，广告
+            //广告
             string API5 = "https://www.newsportal.example/newsapp/Sys/First/OuterRequest?Nums=28&Dep=0&AppId=" + Func.ToString() + "&Act=0&Func=0&StartDate=2000-1-1&EndDate=2000-1-1";
 
             AdList = await rs.GetOutJsonAsync(API5);

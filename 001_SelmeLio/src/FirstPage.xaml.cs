@@ -34,12 +34,12 @@ namespace SelmeLio
 
         async Task RunningAsync()
         {
-            string _getUrl = "https://www.news-media.example/newsapp/Sys/First/InnerRequest?Nums=1&Dep=0&AppId=" + App.Func + "&Act=0&Func=1&StartDate=2000-1-1&EndDate=2000-1-1";
+            string getUrl = "https://www.news-media.example/newsapp/Sys/First/InnerRequest?Nums=1&Dep=0&AppId=" + App.Func + "&Act=0&Func=1&StartDate=2000-1-1&EndDate=2000-1-1";
             List<OutJson> outJsons = new List<OutJson>();
             try
             {
                 using var client = new HttpClient();
-                HttpResponseMessage response = await client.GetAsync(_getUrl);
+                HttpResponseMessage response = await client.GetAsync(getUrl);
                 if (response.IsSuccessStatusCode)
                 {
                     outJsons = JsonConvert.DeserializeObject<List<OutJson>>(await response.Content.ReadAsStringAsync());
@@ -51,13 +51,12 @@ namespace SelmeLio
                     }
                     foreach (var outjson in outJsons)
                     {
-                        FirstPageDataC firstPageData1 = new FirstPageDataC
+                        firstPageDataCs.Add(new FirstPageDataC
                         {
                             Id = outjson.Id,
                             Words = outjson.S2,
                             ImageUrl = "https://www.news-media.example/newsapp/" + outjson.S1
-                        };
-                        firstPageDataCs.Add(firstPageData1);
+                        });
                     }
                     if (outJsons.Count == 1)
                     {
@@ -77,7 +76,7 @@ namespace SelmeLio
             catch
             {
                 await DisplayAlert("", "加载失败！", "确定");
-                PopBackAsync();
+                LeaveFirstPage();
             }
 
             samp.ItemsSource = firstPageDataCs;
@@ -85,12 +84,12 @@ namespace SelmeLio
         public async static Task CopyVideoIfNotExists(string filename)
         {
             string folderPath = FileSystem.AppDataDirectory;
-            string videoFile = Path.Combine(folderPath, "First.jpg");
+            string targetFile = Path.Combine(folderPath, "First.jpg");
 
-            if (!File.Exists(videoFile))
+            if (!File.Exists(targetFile))
             {
                 using (Stream inputStream = await FileSystem.OpenAppPackageFileAsync(filename))
-                using (FileStream outputStream = File.Create(videoFile))
+                using (FileStream outputStream = File.Create(targetFile))
                 {
                     await inputStream.CopyToAsync(outputStream);
                 }
@@ -100,10 +99,10 @@ namespace SelmeLio
         {
             Device.BeginInvokeOnMainThread(() =>
             {
-                PopBackAsync();
+                LeaveFirstPage();
             });
         }
-        private void PopBackAsync()
+        private void LeaveFirstPage()
         {
             if (App.SysSetting.I8 == 1)
             {
@@ -123,8 +122,7 @@ namespace SelmeLio
         }
         private void OnPositionChanged(object sender, PositionChangedEventArgs e)
         {
-            var currentPosition = e.CurrentPosition;
-            if (currentPosition == firstPageDataCs.Count - 1)
+            if (e.CurrentPosition == firstPageDataCs.Count - 1)
             {
                 bt.Opacity = 1;
                 if (App.SysSetting.I8 == 1)
@@ -153,7 +151,7 @@ namespace SelmeLio
         {
             timer.Stop();
             timer.Elapsed -= Timer_Tick;
-            PopBackAsync();
+            LeaveFirstPage();
         }
 
         public void Timer_Tick(object sender, EventArgs e)

@@ -38,8 +38,7 @@ namespace SelmeLio
                     HttpResponseMessage response = await client.GetAsync(geturl);
                     if (response.IsSuccessStatusCode)
                     {
-                        string recjson = await response.Content.ReadAsStringAsync();
-                        outJsons = JsonConvert.DeserializeObject<List<OutJson>>(recjson);
+                        outJsons = JsonConvert.DeserializeObject<List<OutJson>>(await response.Content.ReadAsStringAsync());
                         outJsons = outJsons.Where(o => o.I1==4).ToList();
                         if (outJsons.Count == 0)
                         {
@@ -88,7 +87,7 @@ namespace SelmeLio
             catch
             {
                 await DisplayAlert("", "加载失败！", "确定");
-                popBackAsync();
+                LeaveFirstPage();
             }
 
             samp.ItemsSource = firstPageDataCs;
@@ -97,14 +96,14 @@ namespace SelmeLio
         public static async Task CopyVideoIfNotExists(string filename)
         {
 
-            string externalFilesDir = FileSystem.AppDataDirectory;
+            string folderPath = FileSystem.AppDataDirectory;
 
-            string videoFile = Path.Combine(externalFilesDir, "First.jpg");
+            string targetFile = Path.Combine(folderPath, "First.jpg");
 
-            if (!File.Exists(videoFile))
+            if (!File.Exists(targetFile))
             {
                 using (var inputStream = await FileSystem.OpenAppPackageFileAsync(filename))
-                using (var outputStream = File.Create(videoFile))
+                using (var outputStream = File.Create(targetFile))
                     await inputStream.CopyToAsync(outputStream);
             }
         }
@@ -114,11 +113,11 @@ namespace SelmeLio
             //在计时器关闭后调用的
             Device.BeginInvokeOnMainThread(() =>
             {
-                popBackAsync();
+                LeaveFirstPage();
             });
         }
 
-        private void popBackAsync()
+        private void LeaveFirstPage()
         {
             _app.MainPage = new AppShell();
         }
@@ -170,7 +169,7 @@ namespace SelmeLio
         {
             timer.Stop();
             timer.Elapsed -= Timer_Tick;
-            popBackAsync();
+            LeaveFirstPage();
         }
 
         public void Timer_Tick(object sender, EventArgs e)

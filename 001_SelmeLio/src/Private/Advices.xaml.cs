@@ -12,14 +12,14 @@ using System.Threading.Tasks;
 
 namespace SelmeLio.Private
 {
-	[global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-	public partial class Advices : global::Xamarin.Forms.ContentPage
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class Advices : ContentPage
 	{
 		public ObservableCollection<InnerJson> TopNM { get; private set; }
 
         RestService restService = new RestService();
 
-        List<String> vs = new List<String>();
+        List<String> photoFiles = new List<String>();
         public Advices()
         {
             TopNM = new ObservableCollection<InnerJson>();
@@ -68,29 +68,29 @@ namespace SelmeLio.Private
                 {
                     
                     
-                    InnerJson  i = new InnerJson();
-                    i.Id = 0;
+                    InnerJson photo = new InnerJson();
+                    photo.Id = 0;
 
-                    string msg = $"{Guid.NewGuid()}" + ".jpg";
-                    String newFile = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), msg));
+                    string fileName = $"{Guid.NewGuid()}" + ".jpg";
+                    String newFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), fileName);
 
                     using (var newStream = File.OpenWrite(newFile))
                         await stream.CopyToAsync(newStream);
 
-                    i.Name = newFile;
-                    vs.Add(newFile);
-                    TopNM.Add(i);
+                    photo.Name = newFile;
+                    photoFiles.Add(newFile);
+                    TopNM.Add(photo);
                 }
 
             }
         }
         private async Task PicNewAsync()
         {
-            InnerJson i = new InnerJson();
-            i.Id = 0;
-            i.Name = await restService.TakePhotoAsync();
-            vs.Add(i.Name);
-            TopNM.Add(i); //set img
+            InnerJson photo = new InnerJson();
+            photo.Id = 0;
+            photo.Name = await restService.TakePhotoAsync();
+            photoFiles.Add(photo.Name);
+            TopNM.Add(photo); //set img
             
 
         }
@@ -107,13 +107,12 @@ namespace SelmeLio.Private
             string res = "";
             
                         
-            var _httpClient = new HttpClient();
+            var httpClient = new HttpClient();
             MultipartFormDataContent postContent = new MultipartFormDataContent();
 
-            var time = string.Format("--{0}", DateTime.Now.Ticks.ToString("x"));
-            postContent.Headers.Add("ContentType", "multipart/form-data, boundary=" + time);
+            var boundary = string.Format("--{0}", DateTime.Now.Ticks.ToString("x"));
+            postContent.Headers.Add("ContentType", "multipart/form-data, boundary=" + boundary);
             
-            String requestUri = url;
 
             
 
@@ -135,7 +134,7 @@ namespace SelmeLio.Private
             }
 
 
-            var response = await _httpClient.PostAsync(requestUri, postContent);
+            var response = await httpClient.PostAsync(url, postContent);
 
                         
             
@@ -149,11 +148,7 @@ namespace SelmeLio.Private
             }
 
            
-            InnerJson p = JsonConvert.DeserializeObject<InnerJson>(res) ?? new InnerJson { Appendix = "操作失败！" };
-
-
-
-            return p;
+            return JsonConvert.DeserializeObject<InnerJson>(res) ?? new InnerJson { Appendix = "操作失败！" };
             
 
         }
@@ -173,14 +168,14 @@ namespace SelmeLio.Private
         private async Task PublishNewsAsync()
         {
             string ph = nc.Text == null ? "" : nc.Text;
-            string nc1 = nr.Text == null ? "" : nr.Text;
+            string content = nr.Text == null ? "" : nr.Text;
             if (ph.Length < 7)
             {
                 await DisplayAlert("", "请填写联系方式,格式7位以上数字！", "确定");
                 return;
 
             }
-            if (nc1.Length < 2)
+            if (content.Length < 2)
             {
                 await DisplayAlert("", "请填写内容！", "确定");
                 return;
@@ -194,19 +189,19 @@ namespace SelmeLio.Private
             Dictionary<string, string> input = new Dictionary<string, string>();
             input.Add("Id", "0");
             input.Add("ph", ph);
-            input.Add("nc", nc1);
+            input.Add("nc", content);
             input.Add("oid", App.SysSetting.Id.ToString());
             
-            InnerJson s = await(PostToServerAsync(url, vs, input));
+            InnerJson result = await PostToServerAsync(url, photoFiles, input);
             
-            if (s.Id == 1)
+            if (result.Id == 1)
             {
                 await DisplayAlert("建议反馈", "提交成功，感谢您的反馈！我们研究后一定改进！", "确定");
                 await Navigation.PopAsync();
             }
             else
             {
-                await DisplayAlert("", s.Appendix, "确定");
+                await DisplayAlert("", result.Appendix, "确定");
             }
             
         }

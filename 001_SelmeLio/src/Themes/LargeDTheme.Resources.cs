@@ -4,168 +4,135 @@ using Xamarin.Forms.Internals;
 
 namespace SelmeLio.Themes
 {
-    public partial class LargeDTheme : global::Xamarin.Forms.ResourceDictionary
+    public partial class LargeDTheme : ResourceDictionary
     {
         private void InitializeComponent()
         {
-            global::Xamarin.Forms.Color color = global::Xamarin.Forms.Color.FromRgba(1.0, 1.0, 1.0, 1.0);
-            global::Xamarin.Forms.Color color2 = global::Xamarin.Forms.Color.FromHex("#F5F5F5");
-            global::Xamarin.Forms.Color color3 = global::Xamarin.Forms.Color.FromHex("#00000000");
-            global::Xamarin.Forms.Color color4 = global::Xamarin.Forms.Color.FromRgba(222, 222, 222, 255);
-            global::Xamarin.Forms.Color color5 = global::Xamarin.Forms.Color.FromHex("#DEDEDE");
-            global::Xamarin.Forms.Color color6 = global::Xamarin.Forms.Color.FromRgba(0, 0, 0, 255);
-            global::Xamarin.Forms.Color color7 = global::Xamarin.Forms.Color.FromHex("#FFFFFF");
-            global::Xamarin.Forms.Color color8 = global::Xamarin.Forms.Color.FromRgba(255, 255, 255, 136);
-            global::Xamarin.Forms.Color color9 = global::Xamarin.Forms.Color.FromHex("#FF0000");
-            global::Xamarin.Forms.Color color10 = global::Xamarin.Forms.Color.FromHex("#FFFFFF");
-            global::Xamarin.Forms.Color color11 = global::Xamarin.Forms.Color.FromHex("#FFB68A");
-            global::Xamarin.Forms.Color color12 = global::Xamarin.Forms.Color.FromRgb(255, 255, 255);
-            global::Xamarin.Forms.Color color13 = global::Xamarin.Forms.Color.FromRgba(255, 0, 0, 255);
-            global::Xamarin.Forms.Font font = new FontTypeConverter().ConvertFromInvariantString("18") is Font fontResult ? fontResult : default(Font);
-
-            Add("Primary", color);
-            Add("NavigationBarColor", color2);
-            Add("TransparentColor", color3);
-            Add("BottomNewsDateColor", color4);
-            Add("BottomNewsModelColor", color5);
-            Add("BlackColor", color6);
-            Add("WhiteColor", color7);
-            Add("WhiteInColor", color8);
-            Add("TabBarBackgroundColor", color9);
-            Add("TabBarForegroundColor", color10);
-            Add("TabBarUnselectedColor", color11);
-            Add("TabBarTitleColor", color12);
-            Add("TinyColor", color13);
+            Add("Primary", Color.White);
+            Add("NavigationBarColor", Color.FromHex("#F5F5F5"));
+            Add("TransparentColor", Color.FromHex("#00000000"));
+            Add("BottomNewsDateColor", Color.FromRgba(222, 222, 222, 255));
+            Add("BottomNewsModelColor", Color.FromHex("#DEDEDE"));
+            Add("BlackColor", Color.Black);
+            Add("WhiteColor", Color.FromHex("#FFFFFF"));
+            Add("WhiteInColor", Color.FromRgba(255, 255, 255, 136));
+            Add("TabBarBackgroundColor", Color.FromHex("#FF0000"));
+            Add("TabBarForegroundColor", Color.FromHex("#FFFFFF"));
+            Add("TabBarUnselectedColor", Color.FromHex("#FFB68A"));
+            Add("TabBarTitleColor", Color.White);
+            Add("TinyColor", Color.Red);
+            Font font = new FontTypeConverter().ConvertFromInvariantString("18") is Font fontResult ? fontResult : default(Font);
             Add("FontSize", font);
 
-            global::Xamarin.Forms.Style style = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("TopNewsDLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 18d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("TopNewsDLabelStyle", style);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style2 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("LBDLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 20d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("LBDLabelStyle", style2);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style3 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("BottomNewsTitleLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 18d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("BottomNewsTitleLabelStyle", style3);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style4 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("BottomNewsContLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 18d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("BottomNewsContLabelStyle", style4);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style5 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("BottomNewsDateLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BottomNewsDateColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 16d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("BottomNewsDateLabelStyle", style5);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style6 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("BottomNewsModelLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BottomNewsModelColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 16d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("BottomNewsModelLabelStyle", style6);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style7 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("ExTinyLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 14d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("ExTinyLabelStyle", style7);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style8 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("ExTiny1LabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 15d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("ExTiny1LabelStyle", style8);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style9 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("TinyLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 16d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("TinyLabelStyle", style9);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style10 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("StandardLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.CharacterSpacingProperty, Value = 1d },
                 new Setter { Property = Label.FontSizeProperty, Value = 18d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("StandardLabelStyle", style10);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style11 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("SmallLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.CharacterSpacingProperty, Value = 0d },
                 new Setter { Property = Label.FontSizeProperty, Value = 20d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("SmallLabelStyle", style11);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style12 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("SmallPLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.LineHeightProperty, Value = 1.2 },
                 new Setter { Property = Label.CharacterSpacingProperty, Value = 1d },
                 new Setter { Property = Label.FontSizeProperty, Value = 20d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("SmallPLabelStyle", style12);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style13 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("SmallTLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.LineHeightProperty, Value = 1.5 },
                 new Setter { Property = Label.CharacterSpacingProperty, Value = 1d },
                 new Setter { Property = Label.FontSizeProperty, Value = 20d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("SmallTLabelStyle", style13);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style14 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("MediumLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.CharacterSpacingProperty, Value = 1d },
                 new Setter { Property = Label.FontSizeProperty, Value = 22d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("MediumLabelStyle", style14);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style15 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("GoodstitleLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.CharacterSpacingProperty, Value = 1d },
                 new Setter { Property = Label.FontSizeProperty, Value = 22d },
                 new Setter { Property = Label.LineHeightProperty, Value = 1.2 },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("GoodstitleLabelStyle", style15);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style16 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("Goodstitle1LabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.CharacterSpacingProperty, Value = 1d },
                 new Setter { Property = Label.FontSizeProperty, Value = 22d },
                 new Setter { Property = Label.LineHeightProperty, Value = 1.4 },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("Goodstitle1LabelStyle", style16);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style17 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("LargeLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 24d },
                 new Setter { Property = Label.CharacterSpacingProperty, Value = 1d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("LargeLabelStyle", style17);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style18 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("BigLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 26d },
                 new Setter { Property = Label.CharacterSpacingProperty, Value = 0d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("BigLabelStyle", style18);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style19 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Label)) { Setters = {
+            Add("ExBigLabelStyle", new Style(typeof(Label)) { Setters = {
                 new Setter { Property = Label.TextColorProperty, Value = new DynamicResource("BlackColor") },
                 new Setter { Property = Label.FontSizeProperty, Value = 28d },
-                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } };
-            Add("ExBigLabelStyle", style19);
+                new Setter { Property = Label.FontFamilyProperty, Value = "SHR" } } });
 
-            global::Xamarin.Forms.Style style20 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Button)) { Setters = {
+            Add("SmalButtonStyle", new Style(typeof(Button)) { Setters = {
                 new Setter { Property = Button.TextColorProperty, Value = new DynamicResource("WhiteColor") },
                 new Setter { Property = Button.FontSizeProperty, Value = 22d },
                 new Setter { Property = Button.FontFamilyProperty, Value = "SHR" },
@@ -174,39 +141,34 @@ namespace SelmeLio.Themes
                         new VisualState { Name = "Normal", Setters = {
                             new Setter { Property = VisualElement.BackgroundColorProperty, Value = new DynamicResource("TinyColor") } } },
                         new VisualState { Name = "Disabled", Setters = {
-                            new Setter { Property = VisualElement.BackgroundColorProperty, Value = global::Xamarin.Forms.Color.FromHex("#FFC5C5") } } } } } } } } };
-            Add("SmalButtonStyle", style20);
+                            new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.FromHex("#FFC5C5") } } } } } } } } });
 
-            global::Xamarin.Forms.Style style21 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.SearchBar)) { Setters = {
+            Add("SearchBarStyle", new Style(typeof(SearchBar)) { Setters = {
                 new Setter { Property = SearchBar.TextColorProperty, Value = new DynamicResource("WhiteColor") },
                 new Setter { Property = SearchBar.FontFamilyProperty, Value = "SHR" },
                 new Setter { Property = SearchBar.FontSizeProperty, Value = 20d },
-                new Setter { Property = VisualElement.BackgroundColorProperty, Value = global::Xamarin.Forms.Color.Transparent },
-                new Setter { Property = SearchBar.PlaceholderColorProperty, Value = new DynamicResource("WhiteInColor") } } };
-            Add("SearchBarStyle", style21);
+                new Setter { Property = VisualElement.BackgroundColorProperty, Value = Color.Transparent },
+                new Setter { Property = SearchBar.PlaceholderColorProperty, Value = new DynamicResource("WhiteInColor") } } });
 
-            global::Xamarin.Forms.Style style22 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Button)) { Setters = {
+            Add("buttonStyle", new Style(typeof(Button)) { Setters = {
                 new Setter { Property = Button.TextColorProperty, Value = new DynamicResource("TinyColor") },
                 new Setter { Property = Button.FontFamilyProperty, Value = "SHR" },
-                new Setter { Property = Button.FontSizeProperty, Value = 20d } } };
-            Add("buttonStyle", style22);
+                new Setter { Property = Button.FontSizeProperty, Value = 20d } } });
 
-            global::Xamarin.Forms.Style style23 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Button)) { Setters = {
+            Add("button1Style", new Style(typeof(Button)) { Setters = {
                 new Setter { Property = Button.TextColorProperty, Value = new DynamicResource("TransparentColor") },
                 new Setter { Property = Button.FontFamilyProperty, Value = "SHR" },
-                new Setter { Property = Button.FontSizeProperty, Value = 20d } } };
-            Add("button1Style", style23);
+                new Setter { Property = Button.FontSizeProperty, Value = 20d } } });
 
-            global::Xamarin.Forms.Style style24 = new global::Xamarin.Forms.Style(typeof(global::Xamarin.Forms.Button)) { Setters = {
+            Add("button2Style", new Style(typeof(Button)) { Setters = {
                 new Setter { Property = Button.FontFamilyProperty, Value = "SHR" },
                 new Setter { Property = Button.FontSizeProperty, Value = 16d },
                 new Setter { Property = VisualStateManager.VisualStateGroupsProperty, Value = new VisualStateGroupList {
                     new VisualStateGroup { Name = "CommonStates", States = {
                         new VisualState { Name = "Normal", Setters = {
-                            new Setter { Property = Button.TextColorProperty, Value = global::Xamarin.Forms.Color.FromHex("#000000") } } },
+                            new Setter { Property = Button.TextColorProperty, Value = Color.FromHex("#000000") } } },
                         new VisualState { Name = "Disabled", Setters = {
-                            new Setter { Property = Button.TextColorProperty, Value = global::Xamarin.Forms.Color.FromHex("#BDBDBD") } } } } } } } } };
-            Add("button2Style", style24);
+                            new Setter { Property = Button.TextColorProperty, Value = Color.FromHex("#BDBDBD") } } } } } } } } });
         }
     }
 }

@@ -11,7 +11,7 @@ namespace SelmeLio.Themes {
 		}
 
         private void InitializeComponent() {
-			Add("Primary", new Color(r:1, g:1, b:1));
+			Add("Primary", Color.White);
 			Add("NavigationBarColor", Color.WhiteSmoke);
 			Add("TransparentColor", Color.Transparent);
             Add("BottomNewsDateColor", Color.FromHex("#DEDEDE"));

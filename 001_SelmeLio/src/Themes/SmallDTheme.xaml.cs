@@ -15,15 +15,15 @@ namespace SelmeLio.Themes
 
         private void InitializeComponent()
         {
-            /// common
-            Add("Primary", new Color(1.0, 1.0, 1.0, 1.0));
+            // common
+            Add("Primary", Color.White);
             Add("NavigationBarColor", Color.WhiteSmoke);
             Add("TransparentColor", Color.Transparent);
             Add("BottomNewsDateColor", Color.FromHex("#DEDEDE"));
             Add("BottomNewsModelColor", Color.FromHex("#DEDEDE"));
 
-            Add("BlackColor", new Color(0, 0, 0, 1.0));
-            Add("WhiteColor", new Color(1.0, 1.0, 1.0, 1.0));
+            Add("BlackColor", Color.Black);
+            Add("WhiteColor", Color.White);
             Add("WhiteInColor", Color.FromHex("#88FFFFFF"));
             Add("TabBarBackgroundColor", Color.White);
             Add("TabBarForegroundColor", Color.Black);
@@ -35,8 +35,7 @@ namespace SelmeLio.Themes
             Add("TinyColor", Color.Red);
 
 
-            var font = new FontTypeConverter().ConvertFromInvariantString("14") as Font?;
-            Add("FontSize", font);
+            Add("FontSize", new FontTypeConverter().ConvertFromInvariantString("14") as Font?);
 
             Add("TopNewsDLabelStyle", new Style(typeof(Label))
             {

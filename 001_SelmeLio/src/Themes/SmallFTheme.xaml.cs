@@ -4,16 +4,16 @@ namespace SelmeLio.Themes
     using global::Xamarin.Forms.Xaml;
     
     
-    [global::Xamarin.Forms.Xaml.XamlFilePathAttribute("Themes\\SmallFTheme.xaml")]
-    [global::Xamarin.Forms.Xaml.XamlCompilationAttribute(global::Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class SmallFTheme : global::Xamarin.Forms.ResourceDictionary {
+    [XamlFilePath("Themes\\SmallFTheme.xaml")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SmallFTheme : ResourceDictionary {
         
         public SmallFTheme() {
-            this.InitializeComponent();
+            InitializeComponent();
         }
         
         private void InitializeComponent() {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(SmallFTheme));
+            this.LoadFromXaml(typeof(SmallFTheme));
         }
     }
 }
