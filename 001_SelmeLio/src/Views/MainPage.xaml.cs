@@ -66,7 +66,7 @@ namespace SelmeLio.Views
 
                 foreach (var one in Items)
                 {
-                    var Func = App.FuncList.Count(o => o.LabNew3 == one.Id.ToString());
+                    var funcCount = App.FuncList.Count(o => o.LabNew3 == one.Id.ToString());
                     var one1 = new InnerJson2();
                     Services.Tools.PCopy(one, one1);
 
@@ -98,7 +98,7 @@ namespace SelmeLio.Views
 
                                 this.MainViewF.Content = new DBView();
                             }
-                            else if (Func == 0)
+                            else if (funcCount == 0)
                             {
 
                                 this.MainViewF.Content = new BranchViews(Id);
@@ -178,11 +178,11 @@ namespace SelmeLio.Views
         }
         public void OnSearchBarButtonPressed(object sender, System.EventArgs e)
         {
-            var keword = nc.Text == null ? "" : nc.Text;
-            if (keword != "")
+            var keyword = nc.Text == null ? "" : nc.Text;
+            if (keyword != "")
             {
 
-                this.MainViewF.Content = new SearchNews(raId, keword);
+                this.MainViewF.Content = new SearchNews(raId, keyword);
             }
         }
 

@@ -89,7 +89,7 @@ namespace SelmeLio.Views
                 {
                     return;
                 }
-                string[] s1 = (evtData.Id).Split(',');
+                string[] s1 = evtData.Id.Split(',');
                 if (s1[0]=="1")
                 {
                     Navigation.PushAsync(new NewsDetail(int.Parse(s1[1]), ""));
@@ -483,12 +483,11 @@ namespace SelmeLio.Views
             try
             {
                 var client = new HttpClient();
-                List<OutJson> outJsons0 = new List<OutJson>();
                 var response = await client.GetAsync(url);
                 if (response.IsSuccessStatusCode)
                 {
                     string responseString = await response.Content.ReadAsStringAsync();
-                    outJsons0 = JsonConvert.DeserializeObject<List<OutJson>>(responseString);
+                    List<OutJson> outJsons0 = JsonConvert.DeserializeObject<List<OutJson>>(responseString);
                 }
             }
             catch { }

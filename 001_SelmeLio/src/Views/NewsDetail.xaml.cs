@@ -31,10 +31,9 @@ namespace SelmeLio.Views
 			InitializeComponent();
             TopComments = new ObservableCollection<OutJson>();
             _id = Id;
-            string aaa = Id.ToString();
-            string ggg = RestService.DesEncrypt("CHANGEME",aaa);
+            string encryptedId = RestService.DesEncrypt("CHANGEME",Id.ToString());
             
-            webView.Source = "https://portal.example/newsapp/Sys/First/NewsPages1?pw="+ ggg + "&UserId="+App.SysSetting.Id.ToString();
+            webView.Source = "https://portal.example/newsapp/Sys/First/NewsPages1?pw="+ encryptedId + "&UserId="+App.SysSetting.Id.ToString();
             Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WebView.SetEnableZoomControls(webView, true);
             Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WebView.SetDisplayZoomControls(webView,true);
             if (App.SysSetting.Id == 0)
@@ -116,7 +115,7 @@ namespace SelmeLio.Views
                     }
                     else
                     {
-                        DZ.TextColor = Color.FromHex("#998282FF"); ;
+                        DZ.TextColor = Color.FromHex("#998282FF");
                         DZ.ClassId = "0";
                     }
                     if (sa[0].D5 > 0)
@@ -125,7 +124,7 @@ namespace SelmeLio.Views
                     }
                     else
                     {
-                        comm.TextColor = Color.FromHex("#998282FF"); ;
+                        comm.TextColor = Color.FromHex("#998282FF");
                     }
                 }
             }
@@ -211,8 +210,7 @@ namespace SelmeLio.Views
         void Entry_Completed(object sender, EventArgs e)
         {
             var entry = sender as Entry;
-            string txt = entry.Text;
-            performAsync(txt, 5);
+            performAsync(entry.Text, 5);
         }
         void TapGestureRecognizerComm_Tapped(object sender, EventArgs e)
         {
@@ -235,24 +233,23 @@ namespace SelmeLio.Views
             {
 
                 string url1 = "https://portal.example/newsapp/NewsPolitics/NewsMsgs/FuncApp?Id=" + _id.ToString() + "&UserId="+App.SysSetting.Id.ToString()+"&Txt=" + Uri.EscapeDataString(txt ?? "") + "&Func="+func.ToString()+"&Ot="+ot.ToString();
-                               InnerJson rs = new InnerJson();
                 try
                 {
-                    var client00 = new HttpClient();
+                    var client = new HttpClient();
 
-                    var response = await client00.GetAsync(url1);
+                    var response = await client.GetAsync(url1);
                     a1.Opacity = 0;
                     if (response.IsSuccessStatusCode)
                     {
                         
-                        rs = JsonConvert.DeserializeObject<InnerJson>(await response.Content.ReadAsStringAsync());
+                        InnerJson rs = JsonConvert.DeserializeObject<InnerJson>(await response.Content.ReadAsStringAsync());
                         if (rs.Id == 0)
                         {
                             if (func == 2)
                             {
                                 if (SC.ClassId == "1")
                                 {
-                                    SC.TextColor = Color.FromHex("#998282FF"); ;
+                                    SC.TextColor = Color.FromHex("#998282FF");
                                     SC.ClassId = "0";
                                     wordmsg.Text = "取消收藏";
                                 }
@@ -267,7 +264,7 @@ namespace SelmeLio.Views
                             {
                                 if (DZ.ClassId == "1")
                                 {
-                                    DZ.TextColor = Color.FromHex("#998282FF"); ;
+                                    DZ.TextColor = Color.FromHex("#998282FF");
                                     DZ.ClassId = "0";
                                     wordmsg.Text = "取消点赞";
                                 }

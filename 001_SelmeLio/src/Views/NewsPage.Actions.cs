@@ -41,17 +41,17 @@ namespace SelmeLio.Views
             if (ll == 1)
             {
 
-                String uss = "https://www.newsportal.example/app/NewsPolitics/NewsMsgs/FuncApp?Id=" + _id.ToString() + "&UserId=" + App.SysSetting.Id.ToString() + "&Txt=" + Uri.EscapeDataString(txt ?? "") + "&Func=" + func.ToString() + "&Ot=" + v.ToString();
+                String url = "https://www.newsportal.example/app/NewsPolitics/NewsMsgs/FuncApp?Id=" + _id.ToString() + "&UserId=" + App.SysSetting.Id.ToString() + "&Txt=" + Uri.EscapeDataString(txt ?? "") + "&Func=" + func.ToString() + "&Ot=" + v.ToString();
 
                 try
                 {
                     var client = new HttpClient();
-                    var response = await client.GetAsync(uss);
+                    var response = await client.GetAsync(url);
                     a1.Opacity = 0;
                     if (response.IsSuccessStatusCode)
                     {
-                        var Inn = JsonConvert.DeserializeObject<InnerJson>(await response.Content.ReadAsStringAsync());
-                        if (Inn.Id == 0)
+                        var result = JsonConvert.DeserializeObject<InnerJson>(await response.Content.ReadAsStringAsync());
+                        if (result.Id == 0)
                         {
                             if (func == 2)
                             {
@@ -166,9 +166,9 @@ namespace SelmeLio.Views
         }
         private void sharenews()
         {
-            String Ul = "https://www.newsportal.example/app/Sys/First/NewsPages?Id=" + _id.ToString() + "&UserId=" + App.SysSetting.Id.ToString();
+            String url = "https://www.newsportal.example/app/Sys/First/NewsPages?Id=" + _id.ToString() + "&UserId=" + App.SysSetting.Id.ToString();
 
-            restService.ShareUri(Ul);
+            restService.ShareUri(url);
         }
         private void runningAsync()
         {
@@ -234,7 +234,7 @@ namespace SelmeLio.Views
             share.Description = "兴趣转发";
             if (newsOne.S4.Length != 0)
             {
-                share.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example/app/" + newsOne.S4).ToList<byte>();
+                share.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example/app/" + newsOne.S4).ToList();
             }
 
 
@@ -259,7 +259,7 @@ namespace SelmeLio.Views
             share.Description = "兴趣转发";
             if (newsOne.S4.Length != 0)
             {
-                share.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example/app/" + newsOne.S4).ToList<byte>();
+                share.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example/app/" + newsOne.S4).ToList();
             }
 
 
@@ -283,8 +283,8 @@ namespace SelmeLio.Views
             string title = newsOne.S1;
             string url = "https://www.newsportal.example/app/Sys/First/NewsPages?Id=" + _id.ToString() + "&UserId=0";
             string pics = "https://www.newsportal.example/app/" + newsOne.S4;
-            var ur1 = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + Uri.EscapeDataString(title) + "&url=" + Uri.EscapeDataString(url) + "&pics=" + Uri.EscapeDataString(pics);
-            Navigation.PushAsync(new PageShare(ur1));
+            var shareUrl = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + Uri.EscapeDataString(title) + "&url=" + Uri.EscapeDataString(url) + "&pics=" + Uri.EscapeDataString(pics);
+            Navigation.PushAsync(new PageShare(shareUrl));
         }
 
         private void wb_Clicked(object sender, EventArgs e)
@@ -296,8 +296,8 @@ namespace SelmeLio.Views
             string title = newsOne.S1;
             string url = "https://www.newsportal.example/app/Sys/First/NewsPages?Id=" + _id.ToString() + "&UserId=0";
             string pics = "https://www.newsportal.example/app/" + newsOne.S4;
-            var ur1 = "https://service.weibo.com/share/share.php?title=" + Uri.EscapeDataString(title) + "&url=" + Uri.EscapeDataString(url) + "&content=utf-8&sourceUrl=" + Uri.EscapeDataString(url) + "&pic=" + Uri.EscapeDataString(pics);
-            Navigation.PushAsync(new PageShare(ur1));
+            var shareUrl = "https://service.weibo.com/share/share.php?title=" + Uri.EscapeDataString(title) + "&url=" + Uri.EscapeDataString(url) + "&content=utf-8&sourceUrl=" + Uri.EscapeDataString(url) + "&pic=" + Uri.EscapeDataString(pics);
+            Navigation.PushAsync(new PageShare(shareUrl));
         }
 
         private void samp2_ItemTapped(object sender, ItemTappedEventArgs e)

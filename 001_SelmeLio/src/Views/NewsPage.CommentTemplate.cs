@@ -4,58 +4,58 @@ using Xamarin.Forms.Xaml;
 namespace SelmeLio.Views {
     public partial class NewsPage : ContentPage {
 
-        private sealed partial class NewsItemTemplate {
+        private sealed partial class CommentTemplate {
             internal object LoadDataTemplate() {
-                var _PractViewCell = new global::Xamarin.Forms.ViewCell();
-                var _PractItemLayout = new global::Xamarin.Forms.StackLayout();
-                var __ParentDataTemplate = new global::Xamarin.Forms.StackLayout();
-                var _PractShiftLabel = new global::Xamarin.Forms.Label();
-                var _PractLabel = new global::Xamarin.Forms.Label();
-                var _PractTimeLabel = new global::Xamarin.Forms.Label();
-                var _PractDateLabel = new global::Xamarin.Forms.Label();
+                var viewCell = new ViewCell();
+                var itemLayout = new StackLayout();
+                var headerLayout = new StackLayout();
+                var userIconLabel = new Label();
+                var userNameLabel = new Label();
+                var timeLabel = new Label();
+                var commentLabel = new Label();
 
-                _PractItemLayout.SetValue(global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness(0));
-                __ParentDataTemplate.SetValue(global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness(0));
-                __ParentDataTemplate.SetValue(global::Xamarin.Forms.StackLayout.OrientationProperty, global::Xamarin.Forms.StackOrientation.Horizontal);
-                __ParentDataTemplate.SetValue(global::Xamarin.Forms.VisualElement.HeightRequestProperty, 30d);
+                itemLayout.SetValue(View.MarginProperty, new Thickness(0));
+                headerLayout.SetValue(View.MarginProperty, new Thickness(0));
+                headerLayout.SetValue(StackLayout.OrientationProperty, StackOrientation.Horizontal);
+                headerLayout.SetValue(VisualElement.HeightRequestProperty, 30d);
 
-                _PractShiftLabel.SetValue(global::Xamarin.Forms.Label.TextProperty, "\uf007");
-                _PractShiftLabel.SetValue(global::Xamarin.Forms.Label.FontFamilyProperty, "FA");
-                _PractShiftLabel.SetValue(global::Xamarin.Forms.Label.MaxLinesProperty, 2);
-                _PractShiftLabel.SetValue(global::Xamarin.Forms.View.HorizontalOptionsProperty, global::Xamarin.Forms.LayoutOptions.Start);
-                _PractShiftLabel.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, global::Xamarin.Forms.LayoutOptions.End);
-                _PractShiftLabel.SetValue(global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness(20, 0, 10, 0));
-                _PractShiftLabel.SetValue(global::Xamarin.Forms.Label.FontSizeProperty, 24d);
-                _PractShiftLabel.SetValue(global::Xamarin.Forms.Label.TextColorProperty, global::Xamarin.Forms.Color.Blue);
-                __ParentDataTemplate.Children.Add(_PractShiftLabel);
+                userIconLabel.SetValue(Label.TextProperty, "\uf007");
+                userIconLabel.SetValue(Label.FontFamilyProperty, "FA");
+                userIconLabel.SetValue(Label.MaxLinesProperty, 2);
+                userIconLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.Start);
+                userIconLabel.SetValue(View.VerticalOptionsProperty, LayoutOptions.End);
+                userIconLabel.SetValue(View.MarginProperty, new Thickness(20, 0, 10, 0));
+                userIconLabel.SetValue(Label.FontSizeProperty, 24d);
+                userIconLabel.SetValue(Label.TextColorProperty, Color.Blue);
+                headerLayout.Children.Add(userIconLabel);
 
-                _PractLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, "S1");
-                _PractLabel.SetDynamicResource(global::Xamarin.Forms.VisualElement.StyleProperty, "SmallPLabelStyle");
-                _PractLabel.SetValue(global::Xamarin.Forms.Label.MaxLinesProperty, 2);
-                _PractLabel.SetValue(global::Xamarin.Forms.View.HorizontalOptionsProperty, global::Xamarin.Forms.LayoutOptions.StartAndExpand);
-                _PractLabel.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, global::Xamarin.Forms.LayoutOptions.End);
-                _PractLabel.SetValue(global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness(0, -5, 10, 0));
-                __ParentDataTemplate.Children.Add(_PractLabel);
+                userNameLabel.SetBinding(Label.TextProperty, "S1");
+                userNameLabel.SetDynamicResource(VisualElement.StyleProperty, "SmallPLabelStyle");
+                userNameLabel.SetValue(Label.MaxLinesProperty, 2);
+                userNameLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.StartAndExpand);
+                userNameLabel.SetValue(View.VerticalOptionsProperty, LayoutOptions.End);
+                userNameLabel.SetValue(View.MarginProperty, new Thickness(0, -5, 10, 0));
+                headerLayout.Children.Add(userNameLabel);
 
-                _PractTimeLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, "S4");
-                _PractTimeLabel.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, global::Xamarin.Forms.LayoutOptions.Start);
-                _PractTimeLabel.SetDynamicResource(global::Xamarin.Forms.VisualElement.StyleProperty, "TinyLabelStyle");
-                _PractTimeLabel.SetValue(global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness(0, 0, 10, 0));
-                _PractTimeLabel.SetValue(global::Xamarin.Forms.Label.TextColorProperty, new global::Xamarin.Forms.Color(0.5098039507865906, 0.5098039507865906, 0.5098039507865906, 1D));
-                _PractTimeLabel.SetValue(global::Xamarin.Forms.View.HorizontalOptionsProperty, global::Xamarin.Forms.LayoutOptions.End);
-                __ParentDataTemplate.Children.Add(_PractTimeLabel);
+                timeLabel.SetBinding(Label.TextProperty, "S4");
+                timeLabel.SetValue(View.VerticalOptionsProperty, LayoutOptions.Start);
+                timeLabel.SetDynamicResource(VisualElement.StyleProperty, "TinyLabelStyle");
+                timeLabel.SetValue(View.MarginProperty, new Thickness(0, 0, 10, 0));
+                timeLabel.SetValue(Label.TextColorProperty, new Color(0.5098039507865906, 0.5098039507865906, 0.5098039507865906, 1D));
+                timeLabel.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
+                headerLayout.Children.Add(timeLabel);
 
-                _PractItemLayout.Children.Add(__ParentDataTemplate);
+                itemLayout.Children.Add(headerLayout);
 
-                _PractDateLabel.SetBinding(global::Xamarin.Forms.Label.TextProperty, "S2");
-                _PractDateLabel.SetValue(global::Xamarin.Forms.View.VerticalOptionsProperty, global::Xamarin.Forms.LayoutOptions.Start);
-                _PractDateLabel.SetDynamicResource(global::Xamarin.Forms.VisualElement.StyleProperty, "StandardLabelStyle");
-                _PractDateLabel.SetValue(global::Xamarin.Forms.View.MarginProperty, new global::Xamarin.Forms.Thickness(40, -5, 10, 0));
-                _PractDateLabel.SetValue(global::Xamarin.Forms.Label.TextColorProperty, new global::Xamarin.Forms.Color(0.5098039507865906, 0.5098039507865906, 0.5098039507865906, 1D));
-                _PractItemLayout.Children.Add(_PractDateLabel);
+                commentLabel.SetBinding(Label.TextProperty, "S2");
+                commentLabel.SetValue(View.VerticalOptionsProperty, LayoutOptions.Start);
+                commentLabel.SetDynamicResource(VisualElement.StyleProperty, "StandardLabelStyle");
+                commentLabel.SetValue(View.MarginProperty, new Thickness(40, -5, 10, 0));
+                commentLabel.SetValue(Label.TextColorProperty, new Color(0.5098039507865906, 0.5098039507865906, 0.5098039507865906, 1D));
+                itemLayout.Children.Add(commentLabel);
 
-                _PractViewCell.View = _PractItemLayout;
-                return _PractViewCell;
+                viewCell.View = itemLayout;
+                return viewCell;
             }
         }
     }

@@ -35,8 +35,8 @@ namespace SelmeLio.Views
         private CachedImage xy;
         private Label closelb;
 
-        //相关新闻（samp2）的模板：NewsPage.2 的 CreateNewsItemTemplate
-        private sealed class dy
+        //相关新闻（samp2）的模板：CreateNewsItemTemplate
+        private sealed class RelatedNewsTemplateLoader
         {
             internal NewsPage root;
             internal object[] parentValues;
@@ -47,15 +47,15 @@ namespace SelmeLio.Views
             }
         }
 
-        //评论（samp3）的模板：NewsItemTemplate
-        private sealed class dz
+        //评论（samp3）的模板：CommentTemplate
+        private sealed class CommentTemplateLoader
         {
             internal NewsPage root;
             internal object[] parentValues;
 
             internal object LoadDataTemplate()
             {
-                return new NewsItemTemplate().LoadDataTemplate();
+                return new CommentTemplate().LoadDataTemplate();
             }
         }
 
@@ -269,10 +269,10 @@ namespace SelmeLio.Views
             };
 
             // Item templates
-            var topCommentsLoader = new dy { root = this };
-            var topCommentsTemplate = new DataTemplate(topCommentsLoader.LoadDataTemplate);
-            topCommentsLoader.parentValues = new object[] { topCommentsTemplate, samp2, contentStack, scrollView, pageGrid, rootLayout, this };
-            samp2.ItemTemplate = topCommentsTemplate;
+            var relatedNewsLoader = new RelatedNewsTemplateLoader { root = this };
+            var relatedNewsTemplate = new DataTemplate(relatedNewsLoader.LoadDataTemplate);
+            relatedNewsLoader.parentValues = new object[] { relatedNewsTemplate, samp2, contentStack, scrollView, pageGrid, rootLayout, this };
+            samp2.ItemTemplate = relatedNewsTemplate;
             contentStack.Children.Add(samp2);
 
             var separator = contentStack.Children[2];
@@ -280,10 +280,10 @@ namespace SelmeLio.Views
             contentStack.Children.Add(separator);
             contentStack.Children.Add(qbpl);
 
-            var allCommentsLoader = new dz { root = this };
-            var allCommentsTemplate = new DataTemplate(allCommentsLoader.LoadDataTemplate);
-            allCommentsLoader.parentValues = new object[] { allCommentsTemplate, samp3, contentStack, scrollView, pageGrid, rootLayout, this };
-            samp3.ItemTemplate = allCommentsTemplate;
+            var commentsLoader = new CommentTemplateLoader { root = this };
+            var commentsTemplate = new DataTemplate(commentsLoader.LoadDataTemplate);
+            commentsLoader.parentValues = new object[] { commentsTemplate, samp3, contentStack, scrollView, pageGrid, rootLayout, this };
+            samp3.ItemTemplate = commentsTemplate;
             samp3.Footer = footerStack;
             contentStack.Children.Add(samp3);
             contentStack.Children.Add(bottomLine);

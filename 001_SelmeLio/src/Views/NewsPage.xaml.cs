@@ -93,7 +93,7 @@ namespace SelmeLio.Views
                             {
                                 comm.Source =  "AnswerNews.svg" ;
                             }
-                            Label userName = new Label
+                            Label titleLabel = new Label
                             {
                                 Text = RestService.NoHTML(items[0].S1),
                                 HorizontalOptions = LayoutOptions.StartAndExpand,
@@ -103,7 +103,7 @@ namespace SelmeLio.Views
                                 CharacterSpacing = 1,
                                 LineHeight = 1.2,
                             };
-                            SL.Children.Add(userName);
+                            SL.Children.Add(titleLabel);
                             StackLayout sl = new StackLayout { HeightRequest = 30, VerticalOptions = LayoutOptions.Center, Orientation = StackOrientation.Horizontal };
                             Label glyph1 = new Label
                             {
@@ -142,7 +142,7 @@ namespace SelmeLio.Views
                                                 imgurl = imgurl.Substring(0, 4) == "http" ? imgurl : "https://www.news-portal.example" + imgurl;
 
 
-                                                Grid anh = new Grid()
+                                                Grid grid = new Grid()
                                                 {
                                                     RowDefinitions =
                                                     {
@@ -159,7 +159,6 @@ namespace SelmeLio.Views
                                                         }
                                                     },
                                                 };
-                                                Grid grid = anh;
                                                 grid.Margin = 0;
 
                                                 FFImageLoading.Forms.CachedImage cachedImage = new FFImageLoading.Forms.CachedImage()
@@ -209,13 +208,13 @@ namespace SelmeLio.Views
                                                 {
                                                     int i1 = s.IndexOf("src") + 5;//起始点
                                                     int i2 = s.Substring(i1, s.Length - i1).IndexOf(s[i1 - 1]);//长度
-                                                    string imgurl = "https://www.news-portal.example" + s.Substring(i1, i2);
+                                                    string videoUrl = "https://www.news-portal.example" + s.Substring(i1, i2);
 
 
                                                     Xamarin.CommunityToolkit.UI.Views.MediaElement mediaElement = new Xamarin.CommunityToolkit.UI.Views.MediaElement
                                                     {
                                                         Margin = new Thickness(0, 0, 0, 0),
-                                                        Source = imgurl,
+                                                        Source = videoUrl,
                                                         ShowsPlaybackControls = true,
                                                         AutoPlay = false,
                                                         HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -239,7 +238,7 @@ namespace SelmeLio.Views
                                                     TapGestureRecognizer tg = new TapGestureRecognizer();
                                                     tg.Tapped += (s, e) =>
                                                     {
-                                                        Navigation.PushAsync(new NewsPage1(imgurl, "视频"));
+                                                        Navigation.PushAsync(new NewsPage1(videoUrl, "视频"));
                                                         if (mediaElementSound.CurrentState == Xamarin.CommunityToolkit.UI.Views.MediaElementState.Playing)
                                                         {
                                                             topLab2.Source = "PlaySound.svg";
@@ -416,8 +415,7 @@ namespace SelmeLio.Views
         }
         private void Entry_Completed(object sender, EventArgs e)
         {
-            string zt = ((Entry)sender).Text;
-            performAsync(zt, 5);
+            performAsync(((Entry)sender).Text, 5);
 
         }
         private void TapGestureRecognizerComm_Tapped(object sender, EventArgs e)

@@ -12,12 +12,12 @@ namespace SelmeLio.Views
     {
         readonly RestService restService = new RestService();
 
-        public NewsPage1(string url,string tal)
+        public NewsPage1(string url,string title)
         {
             InitializeComponent();
 
             xm.Source = url;
-            til.Text = tal;
+            til.Text = title;
         }
 
         void TapGestureRecognizer_Tapped(object sender, EventArgs e)

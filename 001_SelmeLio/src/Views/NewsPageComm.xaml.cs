@@ -31,20 +31,20 @@ namespace SelmeLio.Views
         async Task displayAllAsync()
         {
             var url = "https://news.example/melretro/Sys/First/GetNewsResult?Oid=" + App.SysSetting.Id + "&NewsId=" + _id + "&Func=0&StartDate=" + "2000-1-1" + "&EndDate=" + "2000-1-1";
-            var n = await restService.GetOutJsonAsync(url);
-            var nn = n.Where<OutJson>(o => o.I10 == 2).ToList<OutJson>();
-            foreach (var p in nn)
+            var results = await restService.GetOutJsonAsync(url);
+            var comments = results.Where(o => o.I10 == 2).ToList();
+            foreach (var p in comments)
             {
                 long k = 0;
                 if (long.TryParse(p.S1, out k) && p.S1.Length == 11)
                 {
                     p.S1 = p.S1.Substring(0, 3) + "****" + p.S1.Substring(7);
                 }
-                var sk = new OutJson();
-                Tools.PCopy<OutJson>(p, sk);
-                Top3.Add(sk);
+                var comment = new OutJson();
+                Tools.PCopy(p, comment);
+                Top3.Add(comment);
             }
-            samp2.HeightRequest = (double)(Top3.Count * samp2.RowHeight);
+            samp2.HeightRequest = Top3.Count * samp2.RowHeight;
         }
         protected override void OnAppearing()
         {

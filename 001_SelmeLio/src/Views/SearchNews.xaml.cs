@@ -21,11 +21,11 @@ namespace SelmeLio.Views
         public ObservableCollection<OutJson> TopImgNews { get; private set; }
         public ObservableCollection<OutJson> TopTJNewss { get; private set; }
 
-        string _wordss = "";
+        string _keyword = "";
         int SubNums = 20;
         int depnums = 0;
         int DisplayTopImgNums = 5;
-        public SearchNews(int Id, string wordss)
+        public SearchNews(int Id, string keyword)
         {
             TopImgNews = new ObservableCollection<OutJson>();
             TopTJNewss = new ObservableCollection<OutJson>();
@@ -33,7 +33,7 @@ namespace SelmeLio.Views
             InitializeComponent();
             a1.Opacity = 1;//启动立即显示。
             _id = Id;
-            _wordss = wordss;
+            _keyword = keyword;
             ReNewNewsAsync(true);
             samp2.ItemsSource = TopTJNewss;
         }
@@ -50,23 +50,23 @@ namespace SelmeLio.Views
         {
             a1.Opacity = 1;//启动立即显示。
             depnums = state ? 0 : depnums + 1;
-            string _url = "https://news.example/portal/Sys/First/RunDateResult?Nums=1&Dep=" + depnums + "&AppId=" + App.Func.ToString() +
-                         "&Act=0&Func=" + _id.ToString() + "&w1=" + Uri.EscapeDataString(_wordss ?? "") + "&w2=&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1";
-            var TopNewss = await restService.GetOutJsonAsync(_url);
+            string url = "https://news.example/portal/Sys/First/RunDateResult?Nums=1&Dep=" + depnums + "&AppId=" + App.Func.ToString() +
+                         "&Act=0&Func=" + _id.ToString() + "&w1=" + Uri.EscapeDataString(_keyword ?? "") + "&w2=&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1";
+            var results = await restService.GetOutJsonAsync(url);
 
-            var TopSwss = TopNewss.OrderBy(o => o.I4).ThenByDescending(p => p.S2).Take(DisplayTopImgNums).ToList();
-            List<int> TopSidd = TopSwss.Select(o => o.Id).ToList();
+            var topImgItems = results.OrderBy(o => o.I4).ThenByDescending(p => p.S2).Take(DisplayTopImgNums).ToList();
+            List<int> topImgIds = topImgItems.Select(o => o.Id).ToList();
 
-            var TopSws = TopNewss.OrderBy(o => o.I4).ThenByDescending(p => p.S2).ToList();
+            var sortedResults = results.OrderBy(o => o.I4).ThenByDescending(p => p.S2).ToList();
 
             TopImgNews.Clear();
-            if (TopSwss.Count != 0)
+            if (topImgItems.Count != 0)
             {
-                foreach (var One in TopSwss)
+                foreach (var one in topImgItems)
                 {
                     OutJson item1 = new OutJson();
-                    Tools.PCopy(One, item1);
-                    //修改标题太长的问题
+                    Tools.PCopy(one, item1);
+                    //标题太长时截断
                     item1.S1 = item1.S1.Length > 20 ? item1.S1.Substring(0, 20) + "..." : item1.S1;
                     //修改图片地址
                     if (item1.S4 == null || item1.S4 == "")
@@ -77,7 +77,7 @@ namespace SelmeLio.Views
                     {
                         if (!item1.S4.StartsWith("http"))
                         {
-                            item1.S4 = $"https://news.example/portal" + (item1.S4.LastIndexOf('.') < 2 ? item1.S4 : item1.S4.Substring(0, item1.S4.LastIndexOf('.') - 2) + item1.S4.Substring(item1.S4.LastIndexOf('.')));
+                            item1.S4 = "https://news.example/portal" + (item1.S4.LastIndexOf('.') < 2 ? item1.S4 : item1.S4.Substring(0, item1.S4.LastIndexOf('.') - 2) + item1.S4.Substring(item1.S4.LastIndexOf('.')));
                         }
                     }
                     item1.S10 = item1.I6.ToString();
@@ -87,7 +87,7 @@ namespace SelmeLio.Views
             if (state)
                 TopTJNewss.Clear();
             int addnums = 0;
-            foreach (OutJson one in TopSws)
+            foreach (OutJson one in sortedResults)
             {
                 if (TopTJNewss.Count(o => o.Id == one.Id) == 0 && addnums < SubNums)//去除重复数据
                 {
@@ -102,7 +102,7 @@ namespace SelmeLio.Views
                     {
                         if (!item1.S4.StartsWith("http"))
                         {
-                            item1.S4 = $"https://news.example/portal/" + item1.S4;
+                            item1.S4 = "https://news.example/portal/" + item1.S4;
                         }
                     }
                     item1.S10 = item1.I6.ToString();
@@ -110,7 +110,7 @@ namespace SelmeLio.Views
                     addnums = addnums + 1;
                 }
             }
-            List<int> X5 = TopTJNewss.Select(o => o.Id).ToList();
+            List<int> listedIds = TopTJNewss.Select(o => o.Id).ToList();
             a1.Opacity = 0;
         }
         private void OnListViewItemTapped(object sender, ItemTappedEventArgs e)
