@@ -51,7 +51,7 @@ namespace FFImageLoading.Svg.Forms
 
 namespace FFImageLoading.Transformations
 {
-    // Imported by the 活动秀 page (App/Views/PYQ, Views/PYQ), which calls nothing in it: an internal type keeps the namespace in being.
+    // Imported by the 活动秀 page (Views/PYQ), which calls nothing in it: an internal type keeps the namespace in being.
     static class Imported
     {
     }

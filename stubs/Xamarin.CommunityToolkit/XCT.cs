@@ -33,7 +33,7 @@ namespace Xamarin.CommunityToolkit.Extensions
 
 namespace Xamarin.CommunityToolkit.Effects
 {
-    // Imported by the 活动秀 page (Views/Main/PYQ), which calls nothing in it: an internal type keeps the namespace in being.
+    // Imported by the 活动秀 page (Views/PYQ), which calls nothing in it: an internal type keeps the namespace in being.
     static class Imported
     {
     }

@@ -206,7 +206,6 @@ namespace SelmeLio.Views
             if (bt != 0)
             {
                 var uri = $"https://www.newsportal.example/portal/NewsPolitics/NewsMsgs/FuncApp?Id={_id}&UserId={App.SysSetting.Id}&Txt={Uri.EscapeDataString(txt ?? "")}&Func={func}&Ot={o}";
-                InnerJson result = new InnerJson();
                 try
                 {
                     HttpClient httpClient = new HttpClient();
@@ -215,9 +214,8 @@ namespace SelmeLio.Views
                     if (response.IsSuccessStatusCode)
                     {
                         var json = await response.Content.ReadAsStringAsync();
-                        result = JsonConvert.DeserializeObject<InnerJson>(json);
-                        var re = result.Id;
-                        if (re == 0)
+                        InnerJson result = JsonConvert.DeserializeObject<InnerJson>(json);
+                        if (result.Id == 0)
                         {
                             if (func == 23)
                             {
@@ -365,11 +363,11 @@ namespace SelmeLio.Views
         {
             var currWXReq = new InnerJsonShare();
 
-            var aa = "/portal/Images/icon.png";
+            var iconPath = "/portal/Images/icon.png";
             currWXReq.Url = "https://www.newsportal.example/portal/Sys/First/ZBNewsPages?Id=" + _id + "&UserId=0&cn=" + (int)_d5;
             currWXReq.Title = newsOne.S1;
             currWXReq.Description = newsOne.S7;
-            currWXReq.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example" + aa).ToList();
+            currWXReq.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example" + iconPath).ToList();
             ShareBar.IsVisible = false;
             MessagingCenter.Send<InnerJsonShare>(currWXReq, PubSubMessage.ShareToFriend);
         }
@@ -378,11 +376,11 @@ namespace SelmeLio.Views
         {
             var currWXReq = new InnerJsonShare();
 
-            var aa = "/portal/Images/icon.png";
+            var iconPath = "/portal/Images/icon.png";
             currWXReq.Url = "https://www.newsportal.example/portal/Sys/First/ZBNewsPages?Id=" + _id + "&UserId=0&cn=" + (int)_d5;
             currWXReq.Title = newsOne.S1;
             currWXReq.Description = newsOne.S7;
-            currWXReq.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example" + aa).ToList();
+            currWXReq.ThumbData = RestService.Url_To_Byte("https://www.newsportal.example" + iconPath).ToList();
             ShareBar.IsVisible = false;
             MessagingCenter.Send<InnerJsonShare>(currWXReq, PubSubMessage.ShareToTimeline);
         }
@@ -393,23 +391,23 @@ namespace SelmeLio.Views
         }
         private void qqkj_Clicked(object sender, EventArgs e)
         {
-            var str3 = "/portal/Images/icon.png";
+            var iconPath = "/portal/Images/icon.png";
             var title = newsOne.S1;
             var url = "https://www.newsportal.example/portal/Sys/First/ZBNewsPages?Id=" + _id + "&UserId=0&cn=" + (int)_d5;
-            var strp = "https://www.newsportal.example" + str3;
+            var iconUrl = "https://www.newsportal.example" + iconPath;
 
-            var str = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + Uri.EscapeDataString(title ?? "") + "&url=" + Uri.EscapeDataString(url) + "&pics=" + Uri.EscapeDataString(strp);
-            Navigation.PushAsync(new PageShare(str));
+            var shareUrl = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?summary=" + Uri.EscapeDataString(title ?? "") + "&url=" + Uri.EscapeDataString(url) + "&pics=" + Uri.EscapeDataString(iconUrl);
+            Navigation.PushAsync(new PageShare(shareUrl));
         }
 
         private void wb_Clicked(object sender, EventArgs e)
         {
-            var str3 = "/portal/Images/icon.png";
+            var iconPath = "/portal/Images/icon.png";
             var title = newsOne.S1;
             var url = "https://www.newsportal.example/portal/Sys/First/ZBNewsPages?Id=" + _id + "&UserId=0&cn=" + (int)_d5;
-            var strp = "https://www.newsportal.example" + str3;
-            var str = "https://service.weibo.com/share/share.php?title=" + Uri.EscapeDataString(title ?? "") + "&url=" + Uri.EscapeDataString(url) + "&content=utf-8&sourceUrl=" + Uri.EscapeDataString(url) + "&pic=" + Uri.EscapeDataString(strp);
-            Navigation.PushAsync(new PageShare(str));
+            var iconUrl = "https://www.newsportal.example" + iconPath;
+            var shareUrl = "https://service.weibo.com/share/share.php?title=" + Uri.EscapeDataString(title ?? "") + "&url=" + Uri.EscapeDataString(url) + "&content=utf-8&sourceUrl=" + Uri.EscapeDataString(url) + "&pic=" + Uri.EscapeDataString(iconUrl);
+            Navigation.PushAsync(new PageShare(shareUrl));
 
         }
 

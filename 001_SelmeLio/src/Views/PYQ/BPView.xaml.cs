@@ -19,7 +19,7 @@ namespace SelmeLio.Views
         private int _id;
         private string _titl = "";
         private int Dis = -1;
-        private bool nnn = true;
+        private bool canLoadMore = true;
         const int RefreshDuration = 2;
         private int depnums = 0;
         private bool isRefreshing = false;
@@ -89,10 +89,10 @@ namespace SelmeLio.Views
                     {
                         TopTJNewss.Clear();
                     }
-                    int num = 0;
+                    int added = 0;
                     foreach (var one in oneuse)
                     {
-                        if (TopTJNewss.Count(o => o.Id == one.Id) == 0 && num < SubNums)
+                        if (TopTJNewss.Count(o => o.Id == one.Id) == 0 && added < SubNums)
                         {
                             OutJson otj = new OutJson();
                             Tools.PCopy(one, otj);
@@ -101,7 +101,7 @@ namespace SelmeLio.Views
                             {
                                 otj.S9 = (otj.S9).Substring(0, 3) + "****" + (otj.S9).Substring(7);
                             }
-                            otj.S1 = otj.S1.Length > 32 ? otj.S1.Substring(0, 32) + "..." : otj.S1; ;
+                            otj.S1 = otj.S1.Length > 32 ? otj.S1.Substring(0, 32) + "..." : otj.S1;
                             if (otj.S4 == null || otj.S4 == "") {otj.S4 = "user1.png"; }
                             else if (!otj.S4.StartsWith("http"))
                             {
@@ -109,10 +109,9 @@ namespace SelmeLio.Views
                             }
                             otj.S10 = otj.I6.ToString();
                             TopTJNewss.Add(otj);
-                            num++;
+                            added++;
                         }
                     }  
-                    var idList = TopTJNewss.Select(o => o.Id).ToList();
                 }
 
             }
@@ -120,7 +119,7 @@ namespace SelmeLio.Views
             {
                 await Application.Current.MainPage.DisplayAlert("", "加载失败！", "确定");
             }
-            nnn = true;
+            canLoadMore = true;
             Dis = -1;
             a1.Opacity = 0;
         }
@@ -182,9 +181,9 @@ namespace SelmeLio.Views
             sampRF.PropertyChanged -= samp2_PropertyChanged;
             if (sv1.ContentSize.Height - sv1.Height - sv1.ScrollY < 200)
             {
-                if (nnn)
+                if (canLoadMore)
                 {
-                    nnn = false;
+                    canLoadMore = false;
                     ReNewNewsAsync(false);
                     Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
                 }

@@ -13,12 +13,12 @@ namespace SelmeLio.Views
     public partial class BranchPage : ContentPage
     {
         int _id = 0;
-        string _titkl = "";
+        string _title = "";
         public BranchPage(int Id,string tit)
         {
             InitializeComponent();
             _id = Id;
-            _titkl = tit;
+            _title = tit;
             mz.Text = tit;
         }
         void TapGestureRecognizerBack_Tapped(object sender, System.EventArgs e)
@@ -27,7 +27,7 @@ namespace SelmeLio.Views
         }
         protected override void OnAppearing()
         {
-            MainViewF.Content = new BPView(_id,_titkl);
+            MainViewF.Content = new BPView(_id,_title);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace SelmeLio.Views
         public ObservableCollection<InnerJson> TopNM { get; private set; }
         private RestService restService = new RestService();
         private int _idd;
-        List<string> vs = new List<string>();
+        List<string> imageFiles = new List<string>();
         
         public CommPage(string qz, int Idd)
         {
@@ -53,10 +53,10 @@ namespace SelmeLio.Views
                    InnerJson noe = new InnerJson();
                    noe.Id = 0;
                    string fz = string.Format("{0}", Guid.NewGuid()) + ".jpg";
-                   string newFile = System.IO.Path.Combine(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), fz));
+                   string newFile = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), fz);
                    using (var newStream = System.IO.File.OpenWrite(newFile)) { await stream.CopyToAsync(newStream); }
                    noe.Name = newFile;
-                   vs.Add(newFile);
+                   imageFiles.Add(newFile);
                    TopNM.Add(noe);
                 }
             }
@@ -67,7 +67,7 @@ namespace SelmeLio.Views
             n.Id = 0;
             n.Name = await restService.TakePhotoAsync();
             if (n.Name == null) return;
-            vs.Add(n.Name);
+            imageFiles.Add(n.Name);
             TopNM.Add(n);
         }
         
@@ -79,11 +79,10 @@ namespace SelmeLio.Views
         private async Task <InnerJson> PostToServerAsync(string url, List<string> files, Dictionary<string, string> input)
         {
             string res = "";
-            HttpClient _httpClient = new HttpClient();
+            HttpClient httpClient = new HttpClient();
             var postContent = new MultipartFormDataContent();
-            var str = String.Format("--{0}", DateTime.Now.Ticks.ToString("x"));
-            postContent.Headers.Add("ContentType", "multipart/form-data, boundary=" + str);
-            string requestUri = url;
+            var boundary = String.Format("--{0}", DateTime.Now.Ticks.ToString("x"));
+            postContent.Headers.Add("ContentType", "multipart/form-data, boundary=" + boundary);
             foreach (var item in input)
             {
                 postContent.Add(new StringContent(item.Value), String.Format("\"{0}\"", item.Key));
@@ -92,7 +91,7 @@ namespace SelmeLio.Views
             {
                 postContent.Add(new ByteArrayContent(await File.ReadAllBytesAsync(file)), "excelfile", file);
             }
-            HttpResponseMessage httpResponseMessage = await _httpClient.PostAsync(requestUri, postContent);
+            HttpResponseMessage httpResponseMessage = await httpClient.PostAsync(url, postContent);
             if (httpResponseMessage.IsSuccessStatusCode)
             {
                 res = httpResponseMessage.Content.ReadAsStringAsync().Result;
@@ -114,13 +113,12 @@ namespace SelmeLio.Views
                 return;
             }
 
-            string idd = _idd.ToString();
             string url = "https://www.newsportal.example/news/Sys/First/ClientNewsInfo";
             Dictionary<string, string> dField = new Dictionary<string, string>();
-            dField.Add("Id", idd);
+            dField.Add("Id", _idd.ToString());
             dField.Add("nc", fc);
             dField.Add("oid", App.SysSetting.Id.ToString());
-            InnerJson j = await PostToServerAsync(url, vs, dField);
+            InnerJson j = await PostToServerAsync(url, imageFiles, dField);
             if (j != null && j.Id == 1) {
                 await DisplayAlert("", "更新成功！", "确定");
                 await Navigation.PopAsync();

@@ -123,10 +123,10 @@ namespace SelmeLio.Views
             };
             sampUn.SetBinding(ItemsView.ItemsSourceProperty, "TopNM");
             Grid.SetRow(sampUn, 1);
-            var hotTopicsLoader = new gd { root = this };
-            var hotTopicsTemplate = new DataTemplate(hotTopicsLoader.LoadDataTemplate);
-            hotTopicsLoader.parentValues = new object[] { hotTopicsTemplate, sampUn, hotGrid, Gtop, page, this };
-            sampUn.ItemTemplate = hotTopicsTemplate;
+            var hotCirclesLoader = new HotCirclesTemplateLoader { root = this };
+            var hotCirclesTemplate = new DataTemplate(hotCirclesLoader.LoadDataTemplate);
+            hotCirclesLoader.parentValues = new object[] { hotCirclesTemplate, sampUn, hotGrid, Gtop, page, this };
+            sampUn.ItemTemplate = hotCirclesTemplate;
             hotGrid.Children.Add(sampUn);
 
             sampUn1 = new CollectionView
@@ -137,15 +137,15 @@ namespace SelmeLio.Views
             };
             sampUn1.SetBinding(ItemsView.ItemsSourceProperty, "TopNM1");
             Grid.SetRow(sampUn1, 2);
-            var moreTopicsLoader = new ge { root = this };
-            var moreTopicsTemplate = new DataTemplate(moreTopicsLoader.LoadDataTemplate);
-            moreTopicsLoader.parentValues = new object[] { moreTopicsTemplate, sampUn1, hotGrid, Gtop, page, this };
-            sampUn1.ItemTemplate = moreTopicsTemplate;
+            var moreHotCirclesLoader = new MoreHotCirclesTemplateLoader { root = this };
+            var moreHotCirclesTemplate = new DataTemplate(moreHotCirclesLoader.LoadDataTemplate);
+            moreHotCirclesLoader.parentValues = new object[] { moreHotCirclesTemplate, sampUn1, hotGrid, Gtop, page, this };
+            sampUn1.ItemTemplate = moreHotCirclesTemplate;
             hotGrid.Children.Add(sampUn1);
 
             Gtop.Children.Add(hotGrid);
 
-            // Activity channels
+            // Activity circles
             var activityGrid = new Grid { Margin = new Thickness(0), RowSpacing = 0, ColumnSpacing = 0, BackgroundColor = Color.White };
             Grid.SetRow(activityGrid, 3);
             activityGrid.RowDefinitions.Add(new RowDefinition { Height = 40 });
@@ -187,15 +187,15 @@ namespace SelmeLio.Views
             };
             MenuSc.SetBinding(ItemsView.ItemsSourceProperty, "TopZB");
             Grid.SetRow(MenuSc, 1);
-            var channelLoader = new gf { root = this };
-            var channelTemplate = new DataTemplate(channelLoader.LoadDataTemplate);
-            channelLoader.parentValues = new object[] { channelTemplate, MenuSc, activityGrid, Gtop, page, this };
-            MenuSc.ItemTemplate = channelTemplate;
+            var activityCirclesLoader = new ActivityCirclesTemplateLoader { root = this };
+            var activityCirclesTemplate = new DataTemplate(activityCirclesLoader.LoadDataTemplate);
+            activityCirclesLoader.parentValues = new object[] { activityCirclesTemplate, MenuSc, activityGrid, Gtop, page, this };
+            MenuSc.ItemTemplate = activityCirclesTemplate;
             activityGrid.Children.Add(MenuSc);
 
             Gtop.Children.Add(activityGrid);
 
-            // News list
+            // Post list
             samp2 = new ListView
             {
                 BackgroundColor = Color.White,
@@ -210,10 +210,10 @@ namespace SelmeLio.Views
             samp2.ItemTapped += samp2_ItemTapped;
             samp2.ItemAppearing += samp2_ItemAppearing;
             Grid.SetRow(samp2, 5);
-            var newsLoader = new gg { root = this };
-            var newsTemplate = new DataTemplate(newsLoader.LoadDataTemplate);
-            newsLoader.parentValues = new object[] { newsTemplate, samp2, Gtop, page, this };
-            samp2.ItemTemplate = newsTemplate;
+            var postListLoader = new PostListTemplateLoader { root = this };
+            var postListTemplate = new DataTemplate(postListLoader.LoadDataTemplate);
+            postListLoader.parentValues = new object[] { postListTemplate, samp2, Gtop, page, this };
+            samp2.ItemTemplate = postListTemplate;
 
             var footer = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.CenterAndExpand };
             footer.Children.Add(new Label
@@ -230,7 +230,7 @@ namespace SelmeLio.Views
 
             page.Children.Add(Gtop);
 
-            // Floating back button
+            // Floating button that opens the post composer
             ShareF = new Frame
             {
                 BackgroundColor = Color.FromHex("#4E80CF"),
@@ -245,7 +245,7 @@ namespace SelmeLio.Views
             AbsoluteLayout.SetLayoutFlags(ShareF, AbsoluteLayoutFlags.All);
             AbsoluteLayout.SetLayoutBounds(ShareF, new Rectangle(1, 1, 1, 1));
 
-            var backIcon = new Label
+            var composeIcon = new Label
             {
                 Text = "\uf040",
                 FontFamily = "FA",
@@ -255,11 +255,11 @@ namespace SelmeLio.Views
                 Margin = new Thickness(15, 0, 0, 0),
                 HorizontalOptions = LayoutOptions.Start
             };
-            Grid.SetRow(backIcon, 0);
-            var backTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            backTap.Tapped += TapGestureRecogniP_Tapped;
-            backIcon.GestureRecognizers.Add(backTap);
-            ShareF.Content = backIcon;
+            Grid.SetRow(composeIcon, 0);
+            var composeTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
+            composeTap.Tapped += TapGestureRecogniP_Tapped;
+            composeIcon.GestureRecognizers.Add(composeTap);
+            ShareF.Content = composeIcon;
             page.Children.Add(ShareF);
 
             a1 = new ActivityIndicator { IsRunning = true, VerticalOptions = LayoutOptions.CenterAndExpand };

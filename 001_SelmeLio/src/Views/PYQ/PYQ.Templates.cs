@@ -15,7 +15,7 @@ namespace SelmeLio.Views
     public partial class PYQ : ContentPage
     {
         //热门圈子（sampUn）的模板
-        private sealed partial class gd
+        private sealed class HotCirclesTemplateLoader
         {
             internal object[] parentValues;
             internal PYQ root;
@@ -27,7 +27,7 @@ namespace SelmeLio.Views
         }
 
         //热门圈子第二组（sampUn1）的模板
-        private sealed partial class ge
+        private sealed class MoreHotCirclesTemplateLoader
         {
             internal object[] parentValues;
             internal PYQ root;
@@ -39,7 +39,7 @@ namespace SelmeLio.Views
         }
 
         //活动圈（MenuSc）的模板
-        private sealed partial class gf
+        private sealed class ActivityCirclesTemplateLoader
         {
             internal object[] parentValues;
             internal PYQ root;
@@ -97,13 +97,10 @@ namespace SelmeLio.Views
         }
 
         //帖子列表（samp2）的模板
-        private sealed partial class gg
+        private sealed class PostListTemplateLoader
         {
             internal object[] parentValues;
             internal PYQ root;
-            public gg()
-            {
-            }
 
             internal object LoadDataTemplate()
             {

@@ -43,12 +43,12 @@ namespace SelmeLio.Views
             RunMNAsync(true);
         }
 
-        private async Task RunMNAsync(bool chk)
+        private async Task RunMNAsync(bool reload)
         {
             if (Dis != -1) return;
             Dis = depnums;
 
-            if (chk)
+            if (reload)
             {
                 TopNM.Clear();
                 TopNM1.Clear();
@@ -67,7 +67,7 @@ namespace SelmeLio.Views
                 {
                     var content = await httpResponseMessage.Content.ReadAsStringAsync();
                     App.PYQ = JsonConvert.DeserializeObject<List<OutJson>>(content).OrderByDescending(o => o.S2).ToList();
-                    if (chk)
+                    if (reload)
                     {
                         foreach (var one in App.PYQ.Where(o => o.D6 == 2).ToList())
                         {
@@ -102,9 +102,9 @@ namespace SelmeLio.Views
                         {
                             var o1 = new OutJson();
                             Tools.PCopy(one, o1);
-                            long num = 0;
+                            long phone = 0;
 
-                            if (long.TryParse(o1.S9, out num))
+                            if (long.TryParse(o1.S9, out phone))
                             {
                                 if (o1.S9.Length == 11)
                                     o1.S9 = o1.S9.Substring(0, 3) + "****" + o1.S9.Substring(7, 4);
@@ -212,7 +212,7 @@ namespace SelmeLio.Views
 
         public void OnMore(object sender, EventArgs e)
         {
-            var mi = (MenuItem)sender; var v = (int)((MenuItem)sender).CommandParameter; getLHAsync(v);
+            var mi = (MenuItem)sender; var v = (int)mi.CommandParameter; getLHAsync(v);
         }
 
         private async Task getLHAsync(int Id)
@@ -229,10 +229,10 @@ namespace SelmeLio.Views
 
         public void OnDelete(object sender, EventArgs e)
         {
-            var mi = (MenuItem)sender; var v = (int)((MenuItem)sender).CommandParameter; RunningAsync(v);
+            var mi = (MenuItem)sender; var v = (int)mi.CommandParameter; ReportAsync(v);
         }
 
-        private async Task RunningAsync(int Id)
+        private async Task ReportAsync(int Id)
         {
             var url = "https://news.example/app/Sys/First/OuterRequest?Nums=27&Dep=0&AppId=" + App.Func.ToString() + "&Act=" + Id.ToString() + "&Func=58&StartDate=2000-1-1&EndDate=2000-1-1";
 
@@ -243,8 +243,7 @@ namespace SelmeLio.Views
                 if (httpResponseMessage.IsSuccessStatusCode)
                 {
                     var content = await httpResponseMessage.Content.ReadAsStringAsync();
-                    List<OutJson> qss = new List<OutJson>();
-                    qss = JsonConvert.DeserializeObject<List<OutJson>>(content);
+                    List<OutJson> qss = JsonConvert.DeserializeObject<List<OutJson>>(content);
                     if (qss != null && qss.Count() > 0 && qss[0].Id == 1)
                     {
                         await DisplayAlert("", "您的举报提交成功，请等待处理结果！", "OK");
