@@ -58,13 +58,13 @@ namespace SelmeLio.Views
                     DisplayAlert("提示", "同意平台的协议和政策才能登录/注册！", "确定");
                     return;
                 }
-                USDDDAsync(ph, tgName);
+                RequestYZMAsync(ph, tgName);
             }
         }
 
 
 
-        private async Task USDDDAsync(string pht, string tg)
+        private async Task RequestYZMAsync(string pht, string tg)
         {
             string url = "https://www.portal.example/app/Sys/First/YZMRequest?Phone=" + Uri.EscapeDataString(phoneEntry.Text.Trim()) + "&tg=" + Uri.EscapeDataString(tg)+"&Classic=1";
             var item = await restService.GetYZMAsync(url);

@@ -55,24 +55,24 @@ namespace SelmeLio.Views
             string pht = phoneEntry.Text == null ? "" : phoneEntry.Text;
             if (chk(pht))
             {
-                USDDDAsync(pht);
+                RequestYZMAsync(pht);
             }
         }
-        private async Task USDDDAsync(string pht)
+        private async Task RequestYZMAsync(string pht)
         {
 
             int isac = chkright.IsChecked == true ? 1 : 0;
             String surl = "https://news.example/news/Sys/First/YZMRequest?Phone=" + phoneEntry.Text.Trim() + "&tg=" + isac + "&Classic=0";
 
-            InnerJson _inner = await restService.GetYZMAsync(surl);
-            if (_inner.Id == 0)
+            InnerJson innerJson = await restService.GetYZMAsync(surl);
+            if (innerJson.Id == 0)
             {
-                await DisplayAlert("", _inner.Appendix, "确定");
+                await DisplayAlert("", innerJson.Appendix, "确定");
             }
             else
             {
 
-                await Navigation.PushAsync(new YZMPage(pht,_inner.Id,_inner.Name,_ways));
+                await Navigation.PushAsync(new YZMPage(pht,innerJson.Id,innerJson.Name,_ways));
             }
 
         }

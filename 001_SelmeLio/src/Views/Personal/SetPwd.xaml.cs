@@ -111,14 +111,14 @@ namespace SelmeLio.Views
         private async Task popBackAsync(string ph)
         {
             string url = "https://news.example/app/Sys/First/RenewClientPwd?Id=" + _id.ToString() + "&Pwd=" + Uri.EscapeDataString(ph);
-            InnerJson RequestOK = await restService.GetYZMAsync(url);
-            if (RequestOK.Id == 1)
+            InnerJson result = await restService.GetYZMAsync(url);
+            if (result.Id == 1)
             {
                 await Navigation.PopToRootAsync();
             }
             else
             {
-                await DisplayAlert("", RequestOK.Appendix, "确定");
+                await DisplayAlert("", result.Appendix, "确定");
             }
         }
     }

@@ -24,13 +24,13 @@ public YZMPage(string phoneNums,int Id,string yzm,int ways)
         }
         private void phoneEntry_Completed(object sender, EventArgs e)
         {
-            string phoneNums = phoneEntry.Text == null ? "" : phoneEntry.Text;
-            if (!chk(phoneNums))
+            string yzm = phoneEntry.Text == null ? "" : phoneEntry.Text;
+            if (!chk(yzm))
             {
                 DisplayAlert("", "请填写6位手机验证码！", "确定");
                 return;
             }
-            if (phoneNums != _yzm)
+            if (yzm != _yzm)
             {
                 DisplayAlert("", "手机验证码不正确！", "确定");
                 return;
@@ -59,13 +59,13 @@ public YZMPage(string phoneNums,int Id,string yzm,int ways)
     }
     private void qr_Clicked(object sender, EventArgs e)
         {
-            string phoneNums = phoneEntry.Text == null ? "" : phoneEntry.Text;
-            if (!chk(phoneNums))
+            string yzm = phoneEntry.Text == null ? "" : phoneEntry.Text;
+            if (!chk(yzm))
             {
                 DisplayAlert("", "请填写6位手机验证码！", "确定");
                 return;
             }
-            if (phoneNums != _yzm)
+            if (yzm != _yzm)
             {
                 DisplayAlert("", "手机验证码不正确！", "确定");
                 return;

@@ -146,7 +146,7 @@ namespace SelmeLio.Views
             if (stream != null)
             {
                 string fileName = string.Format("{0}", Guid.NewGuid())+".jpg";
-                string newFile = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), fileName));
+                string newFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), fileName);
                 using (var newStream = File.OpenWrite(newFile))
                 {
                     await stream.CopyToAsync(newStream);
@@ -162,46 +162,44 @@ namespace SelmeLio.Views
 
         async Task<InnerJson> PostToServerAsync(string url, List<byte> file, Dictionary<string, string> input)
         {
-            string pjres = "";
+            string json = "";
 
-            HttpClient post = new HttpClient();
-            MultipartFormDataContent List = new MultipartFormDataContent();
+            HttpClient httpClient = new HttpClient();
+            MultipartFormDataContent content = new MultipartFormDataContent();
             var boundary = string.Format("--{0}", DateTime.Now.Ticks.ToString("x"));
-            List.Headers.Add("ContentType", "multipart/form-data, boundary=" + boundary);
-
-            string posturl = url + "";
+            content.Headers.Add("ContentType", "multipart/form-data, boundary=" + boundary);
 
             foreach (var item in input)
             {
-                List.Add(new StringContent(item.Value), String.Format("\"{0}\"", item.Key));
+                content.Add(new StringContent(item.Value), String.Format("\"{0}\"", item.Key));
             }
             if (file.Count != 0)
-            { List.Add(new ByteArrayContent(file.ToArray()), "excelfile", "123.png"); }
+            { content.Add(new ByteArrayContent(file.ToArray()), "excelfile", "123.png"); }
             else
-            { List.Add(new ByteArrayContent(file.ToArray()), "excelfile", "124.png"); }
+            { content.Add(new ByteArrayContent(file.ToArray()), "excelfile", "124.png"); }
 
-            HttpResponseMessage res= await post.PostAsync(posturl, List);
+            HttpResponseMessage res= await httpClient.PostAsync(url, content);
 
             if (res.IsSuccessStatusCode)
             {
-                pjres = res.Content.ReadAsStringAsync().Result;
+                json = res.Content.ReadAsStringAsync().Result;
             }
 
-            return JsonConvert.DeserializeObject<InnerJson>(pjres) ?? new InnerJson();
+            return JsonConvert.DeserializeObject<InnerJson>(json) ?? new InnerJson();
         }
 
 
         public static string PostResponse(string url, List<byte> file, Dictionary<string, string>
-        input, Encoding endoding)
+        input, Encoding encoding)
         {
             string boundary = "----------------------------" + DateTime.Now.Ticks.ToString("x");
-            HttpWebRequest pjrw = (HttpWebRequest)WebRequest.Create(url);
-            pjrw.ContentType = "multipart/form-data; boundary=" + boundary;
-            pjrw.Method = "POST";
-            pjrw.KeepAlive = true;
-            pjrw.Expect = "";
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
+            request.ContentType = "multipart/form-data; boundary=" + boundary;
+            request.Method = "POST";
+            request.KeepAlive = true;
+            request.Expect = "";
 
-            Stream pjrq = new MemoryStream();
+            Stream postStream = new MemoryStream();
 
             byte[] boundaryBytes = Encoding.ASCII.GetBytes("--" + boundary + "\r\n");
             byte[] endBytes = Encoding.ASCII.GetBytes("\r\n");
@@ -210,14 +208,14 @@ namespace SelmeLio.Views
             if (file.Count!=0)
             {
                 string st = "Content-Disposition:form-data; name=\"{0}\";filename=\"{1}\"\r\nContent-Type:{2}\r\n\r\n";
-                pjrq.Write(boundaryBytes, 0, boundaryBytes.Length);
+                postStream.Write(boundaryBytes, 0, boundaryBytes.Length);
                 // 发送文件同时发送文件名称
                 string header = string.Format(st, txfile, txfile, "image/jpeg");
                 byte[] headerBytes = Encoding.UTF8.GetBytes(header);
-                pjrq.Write(headerBytes, 0, headerBytes.Length);
+                postStream.Write(headerBytes, 0, headerBytes.Length);
 
-                pjrq.Write(file.ToArray(), 0, file.Count);
-                pjrq.Write(endBytes, 0, endBytes.Length);
+                postStream.Write(file.ToArray(), 0, file.Count);
+                postStream.Write(endBytes, 0, endBytes.Length);
             }
 
             if (input != null)
@@ -225,29 +223,29 @@ namespace SelmeLio.Views
                 string st = "--" + boundary + "\r\nContent-Disposition:form-data;name=\"{0}\"\r\n\r\n{1}\r\n";
                 foreach (string key in input.Keys)
                 {
-                    string pjri = string.Format(st, key, input[key]);
-                    byte[] formItemBytes = Encoding.UTF8.GetBytes(pjri);
-                    pjrq.Write(formItemBytes, 0, formItemBytes.Length);
+                    string formItem = string.Format(st, key, input[key]);
+                    byte[] formItemBytes = Encoding.UTF8.GetBytes(formItem);
+                    postStream.Write(formItemBytes, 0, formItemBytes.Length);
                 }
             }
             byte[] endBoundaryBytes = Encoding.UTF8.GetBytes("--" + boundary + "--\r\n");
-            pjrq.Write(endBoundaryBytes, 0, endBoundaryBytes.Length);
-            pjrw.ContentLength = pjrq.Length;
+            postStream.Write(endBoundaryBytes, 0, endBoundaryBytes.Length);
+            request.ContentLength = postStream.Length;
 
-            Stream requestStream = pjrw.GetRequestStream();
-            pjrq.Position = 0;
-            pjrq.CopyTo(requestStream);
-            pjrq.Close();
+            Stream requestStream = request.GetRequestStream();
+            postStream.Position = 0;
+            postStream.CopyTo(requestStream);
+            postStream.Close();
             requestStream.Close();
             try
             {
-                HttpWebResponse pjre = (HttpWebResponse)pjrw.GetResponse();
-                using (Stream stream = pjre.GetResponseStream())     //从响应中取出内容
+                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                using (Stream stream = response.GetResponseStream())     //从响应中取出内容
                 {
-                    using (var pjrg = new MemoryStream())
+                    using (var memoryStream = new MemoryStream())
                     {
-                        stream.CopyTo(pjrg);
-                        return endoding.GetString(pjrg.ToArray());
+                        stream.CopyTo(memoryStream);
+                        return encoding.GetString(memoryStream.ToArray());
                     }
                 }
             }

@@ -22,17 +22,17 @@ namespace SelmeLio.Views {
 		}
 
 		void Button_Clicked(object sender, EventArgs e) {
-			Porfirm();
+			ApplySetting();
 		}
 
-		void Porfirm() {
-			var ll = ztp.SelectedIndex;
-			var cc = zhp.SelectedIndex;
+		void ApplySetting() {
+			var zt = ztp.SelectedIndex;
+			var zh = zhp.SelectedIndex;
 			Application.Current.Resources.MergedDictionaries.Clear();
 			try {
-				switch(ll) {
+				switch(zt) {
 				case 0://系统字体
-					switch(cc) {
+					switch(zh) {
 					case 0: //小
 						App.Current.Resources.MergedDictionaries.Add(new TinyDTheme());
 						break;
@@ -51,7 +51,7 @@ namespace SelmeLio.Views {
 					}
 					break;
 				case 1://思源黑体
-					switch(cc) {
+					switch(zh) {
 					case 0: //小
 						App.Current.Resources.MergedDictionaries.Add(new TinyFTheme());
 						break;
@@ -85,7 +85,7 @@ namespace SelmeLio.Views {
 			App.Current.Resources["TabBarUnselectedColor"] = Color.FromHex(App.SysSColors.S8);
 			App.Current.Resources["TabBarTitleColor"] = Color.FromHex(App.SysSColors.S7);
 
-			SubmitDataAsync(ll, cc);
+			SubmitDataAsync(zt, zh);
 
 		}
 
@@ -113,7 +113,7 @@ namespace SelmeLio.Views {
 		}
 
 		void OnItemClicked(object sender, EventArgs e) {
-			Porfirm();
+			ApplySetting();
 		}
 
 	}

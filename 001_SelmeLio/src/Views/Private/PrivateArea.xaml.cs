@@ -55,8 +55,8 @@ namespace SelmeLio.Views
 
         private async Task ChkVerAsync()
         {
-            string getsysinfourl = "https://www.newsportal.example/app/Sys/First/ChkVer?AppId=" + "1";
-            InnerJson innerJson = await restService.GetYZMAsync(getsysinfourl);
+            string chkverurl = "https://www.newsportal.example/app/Sys/First/ChkVer?AppId=" + "1";
+            InnerJson innerJson = await restService.GetYZMAsync(chkverurl);
             if (innerJson.Id == 1)
             {
                 if (_version.Trim() == innerJson.Name.Trim())

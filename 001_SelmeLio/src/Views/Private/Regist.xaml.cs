@@ -67,7 +67,7 @@ namespace SelmeLio.Views
                 DisplayAlert("提示", "手机号码为11位！", "确定");
                 return;
             }
-            USDDDAsync();
+            RequestYZMAsync();
         }
 
         void OnButtonClicked(object sender, EventArgs e)
@@ -106,8 +106,8 @@ namespace SelmeLio.Views
         }
         private async Task RunLoginAsync()
         {
-            string sql = "https://www.newsportal.example/app/Sys/First/RunLogin?usn=" + Uri.EscapeDataString(usn.Text) + "&pwd=" + Uri.EscapeDataString(pwd.Text);
-            List<OutJson> o1s = await restService.GetOutJsonAsync(sql);
+            string url = "https://www.newsportal.example/app/Sys/First/RunLogin?usn=" + Uri.EscapeDataString(usn.Text) + "&pwd=" + Uri.EscapeDataString(pwd.Text);
+            List<OutJson> o1s = await restService.GetOutJsonAsync(url);
             if (o1s[0].Id != 0)
             {
                 App.SysSetting.Id = o1s[0].Id;
@@ -121,10 +121,10 @@ namespace SelmeLio.Views
             }
         }
 
-        private async Task USDDDAsync()
+        private async Task RequestYZMAsync()
         {
-            string sql = "https://www.newsportal.example/app/Sys/First/YZMRequest?Phone=" + Uri.EscapeDataString(usn.Text.Trim());
-            InnerJson iJson = await restService.GetYZMAsync(sql);
+            string url = "https://www.newsportal.example/app/Sys/First/YZMRequest?Phone=" + Uri.EscapeDataString(usn.Text.Trim());
+            InnerJson iJson = await restService.GetYZMAsync(url);
             if(iJson.Id==0)
             {
                 await DisplayAlert("提示", iJson.Appendix, "确定");
@@ -141,9 +141,9 @@ namespace SelmeLio.Views
         {
             if (tg.Text == null)
                 tg.Text = "0";
-            string sql = "https://www.newsportal.example/app/Sys/First/OuterRequest?Nums=12&Dep=" + (loginb?"1":"0") + "&AppId=" + App.Func.ToString()+"&Act=" + _id.ToString()
+            string url = "https://www.newsportal.example/app/Sys/First/OuterRequest?Nums=12&Dep=" + (loginb?"1":"0") + "&AppId=" + App.Func.ToString()+"&Act=" + _id.ToString()
                 + "&Func=" + Uri.EscapeDataString(tg.Text)+"&StartDate=2000-1-1&EndDate=2000-1-1";
-            List<OutJson> o1s = await restService.GetOutJsonAsync(sql);
+            List<OutJson> o1s = await restService.GetOutJsonAsync(url);
             if (o1s[0].Id != 0)
             {
                 App.SysSetting.S1 = o1s[0].S1;
