@@ -29,8 +29,8 @@ namespace SelmeLio.Views
         public bool IsLVRefreshing { get { return isLVRefreshing; } set { isLVRefreshing = value; } }
         RestService restService = new RestService();
         int SubNums = 20, DisplayTopImgNums=5;
-        int Dis = -1;
-        bool nnn = true;
+        int loadingDep = -1;
+        bool canLoadMore = true;
 
         public BranchViews(int Id)
         {
@@ -45,9 +45,9 @@ namespace SelmeLio.Views
         private async Task ReNewNewsAsync(bool state)
         {
             a1.Opacity = 1;
-            if (this.Dis != -1)
+            if (this.loadingDep != -1)
                 return;
-            this.Dis = this.depnums;
+            this.loadingDep = this.depnums;
 
             if (state)
             {
@@ -96,8 +96,8 @@ namespace SelmeLio.Views
                     i += 1;
                 }
             }
-            this.nnn = true;
-            this.Dis = -1;
+            this.canLoadMore = true;
+            this.loadingDep = -1;
             a1.Opacity = 0;
         }
 
@@ -148,9 +148,9 @@ namespace SelmeLio.Views
         {
             sv1.Scrolled -= ScrollView_Scrolled;
             sampRF.PropertyChanged -= samp2_PropertyChanged;
-            if (sv1.ContentSize.Height - sv1.Height - sv1.ScrollY < 200 && nnn)
+            if (sv1.ContentSize.Height - sv1.Height - sv1.ScrollY < 200 && canLoadMore)
             {
-                nnn = false;
+                canLoadMore = false;
                  ReNewNewsAsync(false);
                 Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
             }

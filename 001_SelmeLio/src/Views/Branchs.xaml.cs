@@ -31,7 +31,7 @@ namespace SelmeLio.Views
 
         int SubNums = 20;                     //列表显示一次载入数量    
         int DisplayTopImgNums = 5;            //显示Top5或更少
-        int Dis = -1;
+        int loadingDep = -1;
         int depnums = 0;
         public bool IsRefreshing
         {
@@ -44,7 +44,7 @@ namespace SelmeLio.Views
             get { return isLVRefreshing; }
             set { isLVRefreshing = value; }
         }
-        bool nnn = true;
+        bool canLoadMore = true;
         public Branchs(int Id, string name)
         {
             TopImgNews = new ObservableCollection<OutJson>();
@@ -61,8 +61,8 @@ namespace SelmeLio.Views
         async Task ReNewNewsAsync(bool state)
         {
             a1.Opacity = 1;
-            if (Dis == depnums) return;
-            Dis = depnums;
+            if (loadingDep == depnums) return;
+            loadingDep = depnums;
 
             if (state)
             {
@@ -73,22 +73,22 @@ namespace SelmeLio.Views
             {
                 depnums++;
             }
-            var l = await restService.GetOutJsonAsync(@"https://news.example/melretro/Sys/First/OuterRequest?Nums=3&Dep=" + depnums + "&AppId=" + App.Func + "&Act=0&Func=" + _id.ToString() + "&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1");
-            var l3 = l.OrderBy(o => o.I4).ThenByDescending(p => p.S2).Take(DisplayTopImgNums).ToList();
-            var Idss = l3.Select(o => o.Id).ToList();
-            var l1 = l.OrderBy(o => o.I4).ThenByDescending(p => p.S2).ToList();
+            var list = await restService.GetOutJsonAsync(@"https://news.example/melretro/Sys/First/OuterRequest?Nums=3&Dep=" + depnums + "&AppId=" + App.Func + "&Act=0&Func=" + _id.ToString() + "&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1");
+            var alltop = list.OrderBy(o => o.I4).ThenByDescending(p => p.S2).Take(DisplayTopImgNums).ToList();
+            var Idss = alltop.Select(o => o.Id).ToList();
+            var items = list.OrderBy(o => o.I4).ThenByDescending(p => p.S2).ToList();
 
             if (state)
             {
                 TopImgNews.Clear();
-                if (l3.Count == 0)
+                if (alltop.Count == 0)
                 {
                     samp.HeightRequest = 0;
                     sl1.Margin = 0;
                 }
                 else
                 {
-                    foreach (var one in l3)
+                    foreach (var one in alltop)
                     {
                         OutJson one3 = new OutJson();
                         Tools.PCopy(one, one3);
@@ -111,7 +111,7 @@ namespace SelmeLio.Views
                 }
             }
             int loaded = 0;
-            foreach (var one in l1)
+            foreach (var one in items)
             {
                 if (TopTJNewss.Count(o => o.Id == one.Id) == 0 && loaded < SubNums)
                 {
@@ -139,9 +139,9 @@ namespace SelmeLio.Views
             }
 
             var Idw2 = TopTJNewss.Select(o => o.Id).ToList();
-            nnn = true;
+            canLoadMore = true;
             a1.Opacity = 0;
-            Dis = -1;
+            loadingDep = -1;
         }
 
         //更多处理    
@@ -217,11 +217,11 @@ namespace SelmeLio.Views
         {
             sv1.Scrolled -= ScrollView_Scrolled;
             sampRF.PropertyChanged -= samp2_PropertyChanged;
-            if (sv1.ContentSize.Height - sv1.Height - sv1.ScrollY < 200 && nnn)
+            if (sv1.ContentSize.Height - sv1.Height - sv1.ScrollY < 200 && canLoadMore)
             {
-                nnn = false;
+                canLoadMore = false;
                 ReNewNewsAsync(false);
-                Task.Delay(TimeSpan.FromSeconds(2));
+                Task.Delay(TimeSpan.FromSeconds(RefreshDuration));
             }
             sampRF.PropertyChanged += samp2_PropertyChanged;
             sv1.Scrolled += ScrollView_Scrolled;

@@ -13,7 +13,7 @@ namespace SelmeLio.Views
 
             webView.Source = App.NewspaperURL.S1;
             #region webview缩放
-            //aandroid支持缩放，显示缩放按钮
+            //android支持缩放，显示缩放按钮
             Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WebView.SetEnableZoomControls(webView, true);// support zoom 
             Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WebView.SetDisplayZoomControls(webView, true);// show zoom control
             #endregion

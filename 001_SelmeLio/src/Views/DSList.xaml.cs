@@ -32,10 +32,9 @@ namespace SelmeLio.Views
 
             #region 从服务器数据库获取数据
             outJsons = new ObservableCollection<OutJson>();
-            var outJsons1 = new ObservableCollection<OutJson>();
             String url = "https://www.newsmedia.example/melretro/Sys/First/OuterRequest?Nums=17&Dep=0&AppId="
                 + App.Func.ToString() + "&Act=0&Func=0&StartDate=2000-1-1&EndDate=2000-1-1";
-            outJsons1 = new ObservableCollection<OutJson>(await restService.GetOutJsonAsync(url));
+            var outJsons1 = new ObservableCollection<OutJson>(await restService.GetOutJsonAsync(url));
             outJsons1 = new ObservableCollection<OutJson>(outJsons1.Where(o => o.I1 < 2).ToList());
             outJsons = outJsons1;
 

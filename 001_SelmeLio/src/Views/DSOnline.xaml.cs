@@ -13,7 +13,7 @@ using SelmeLio.Services;
 
 namespace SelmeLio.Views
 {
-    [XamlCompilationAttribute(XamlCompilationOptions.Compile)]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class DSOnline : ContentPage
     {
         int _id;
@@ -42,7 +42,7 @@ namespace SelmeLio.Views
                 this.lyBar.IsVisible = false;
             }
             Top3 = new ObservableCollection<OutJson>();
-            getdateAsync();
+            GetCommentsAsync();
         }
         void TapGestureRecognizerBack_Tapped(object sender, EventArgs e)
         {
@@ -50,15 +50,15 @@ namespace SelmeLio.Views
             Navigation.PopAsync();
         }
 
-        async Task getdateAsync()
+        async Task GetCommentsAsync()
         {
             string url = "https://www.newsportal.example/news/Sys/First/GetVideoResult?Oid=" + App.SysSetting.Id.ToString()  + "&NewsId=" + _id.ToString() + "&Func=0" + "&StartDate=2000-1-1&EndDate=2000-1-1";
             var records = await restService.GetOutJsonAsync(url);
-            List<OutJson> t = records.Where(o => o.I10 == 2).ToList();            
-            if (t.Count != 0)
+            List<OutJson> comments = records.Where(o => o.I10 == 2).ToList();            
+            if (comments.Count != 0)
             {
-                qbpl.Text = "全部评论 " + t.Count.ToString();
-                foreach (var outJson in t)
+                qbpl.Text = "全部评论 " + comments.Count.ToString();
+                foreach (var outJson in comments)
                 {
                     long result = 0;
                     var isNumeric = long.TryParse(outJson.S1, out result);                    

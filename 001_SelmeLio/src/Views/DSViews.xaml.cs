@@ -35,25 +35,24 @@ namespace SelmeLio.Views
         public async Task GetDataAsync()
         {
             outJsons = new ObservableCollection<OutJson>();
-            var a = new ObservableCollection<OutJson>();
             var url = "https://www.newsportal.example/newsapp/Sys/First/OuterRequest?Nums=17&Dep=0&AppId="   + App.Func.ToString() + "&Act=0&Func=0&StartDate=2000-1-1&EndDate=2000-1-1";
 
-            a = new ObservableCollection<OutJson>(await restService.GetOutJsonAsync(url));
-            a = new ObservableCollection<OutJson>(a.Where(o=>o.I1<2).ToList());
-            outJsons = a;
+            var items = new ObservableCollection<OutJson>(await restService.GetOutJsonAsync(url));
+            items = new ObservableCollection<OutJson>(items.Where(o=>o.I1<2).ToList());
+            outJsons = items;
 
-            List<String> twoS = new List<string>();
-            foreach (OutJson o1 in a) {
-                if (!twoS.Contains(o1.S7))
+            List<String> groupNames = new List<string>();
+            foreach (OutJson o1 in items) {
+                if (!groupNames.Contains(o1.S7))
                 {
-                    twoS.Add(o1.S7);
+                    groupNames.Add(o1.S7);
                 }
             }
 
-            foreach (var oneS in twoS)
+            foreach (var oneS in groupNames)
             {
                 var outJsonsInnner = new List<OutJson>();
-                foreach (OutJson o2 in a.Where(o => o.S7 == oneS).ToList())
+                foreach (OutJson o2 in items.Where(o => o.S7 == oneS).ToList())
                 {
                     OutJson o3 = new OutJson();
                     Tools.PCopy(o2, o3);
@@ -70,20 +69,20 @@ namespace SelmeLio.Views
 
                     outJsonsInnner.Add(o3);
                 }
-                FuncGroup tt = new FuncGroup(oneS, outJsonsInnner);
-                OutJsongs.Add(tt);
+                FuncGroup funcGroup = new FuncGroup(oneS, outJsonsInnner);
+                OutJsongs.Add(funcGroup);
             }
 
         }
 
         private void samp_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var outJson0 = samp.SelectedItem as OutJson;
+            var selected = samp.SelectedItem as OutJson;
             if (samp.SelectedItem != null)
             {
-                OutJson outJsonX = new OutJson();
-                Tools.PCopy(outJson0, outJsonX);
-                Navigation.PushAsync(new DSOnline(outJsonX));
+                OutJson copy = new OutJson();
+                Tools.PCopy(selected, copy);
+                Navigation.PushAsync(new DSOnline(copy));
                 samp.SelectedItem = null;
             }
         }

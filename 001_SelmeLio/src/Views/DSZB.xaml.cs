@@ -27,22 +27,21 @@ namespace SelmeLio.Views
         /// </summary>
         public async Task GetDataAsync()
         {
-            ObservableCollection<OutJson> outJsons = new ObservableCollection<OutJson>();
             string url = @"https://news.example/app/Sys/First/OuterRequest?Nums=17&Dep=0&AppId=" + App.Func + @"&Act=0&Func=0&StartDate=2000-1-1&EndDate=2000-1-1";
-            outJsons = new ObservableCollection<OutJson>(await restService.GetOutJsonAsync(url));
+            var outJsons = new ObservableCollection<OutJson>(await restService.GetOutJsonAsync(url));
             outJsons = new ObservableCollection<OutJson>(outJsons.Where(o => o.I1 == 2).ToList());
             this.outJsons = outJsons;
 
 
-            List<string> S7massage = new List<string>();
+            List<string> groupNames = new List<string>();
             foreach (OutJson outJson in outJsons)
             {
-                if (!S7massage.Contains(outJson.S7))
+                if (!groupNames.Contains(outJson.S7))
                 {
-                    S7massage.Add(outJson.S7);
+                    groupNames.Add(outJson.S7);
                 }
             }
-            foreach (string oneS in S7massage)
+            foreach (string oneS in groupNames)
             {
                 List<OutJson> listRes = new List<OutJson>();
                 foreach (OutJson item in outJsons.Where(o => o.S7 == oneS).ToList())
@@ -84,7 +83,7 @@ namespace SelmeLio.Views
 
         private void ImageButton_Clicked(object sender, EventArgs e)
         {
-            int Id = int.Parse(((sender as ImageButton)).ClassId);
+            int Id = int.Parse((sender as ImageButton).ClassId);
             OutJson outJson = outJsons.Single(o => o.Id == Id);
             Navigation.PushAsync(new DSOnline(outJson));
         }

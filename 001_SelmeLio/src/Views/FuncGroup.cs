@@ -6,7 +6,7 @@ namespace SelmeLio.Views
     public class FuncGroup : List<OutJson>
     {
         public string Name { get; private set; }
-        public FuncGroup(string name,List<OutJson> OutJsongs) : base(OutJsongs)
+        public FuncGroup(string name,List<OutJson> items) : base(items)
         {
             Name = name;
         }

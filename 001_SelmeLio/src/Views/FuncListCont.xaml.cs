@@ -23,10 +23,10 @@ namespace SelmeLio.Views {
             Funcl = new ObservableCollection<InnerJson2>();
             Funcl1 = new ObservableCollection<InnerJson2>();
             Funcl2 = new ObservableCollection<InnerJson2>();
-            List<InnerJson2> tmp = App.FuncChk.Where(o => o.LabNew3 == "0").ToList();
-            List<int> ids = tmp.Select(o => o.Id).ToList();
-            List<InnerJson2> tmp2 = App.FuncList.Where(o => o.LabNew3 == "0" && !ids.Contains(o.Id)).ToList();
-            foreach (InnerJson2 o in tmp) {
+            List<InnerJson2> chosen = App.FuncChk.Where(o => o.LabNew3 == "0").ToList();
+            List<int> ids = chosen.Select(o => o.Id).ToList();
+            List<InnerJson2> optional = App.FuncList.Where(o => o.LabNew3 == "0" && !ids.Contains(o.Id)).ToList();
+            foreach (InnerJson2 o in chosen) {
                 if ((o.Id > 2 && o.Id < 8) || o.Id == 15 || (o.Id > 41 && o.Id < 45)) continue;
                 InnerJson2 item = new InnerJson2();
                 Tools.PCopy(o, item);
@@ -37,7 +37,7 @@ namespace SelmeLio.Views {
                 Funcl1.Add(item);
             }
             TopG1.RowDefinitions[2].Height = new GridLength(((Funcl1.Count + 3) / 4) * 50 + 10);
-            foreach (InnerJson2 o in tmp2) {
+            foreach (InnerJson2 o in optional) {
                 if ((o.Id > 2 && o.Id < 8) || o.Id == 15 || (o.Id > 41 && o.Id < 45)) continue;
                 InnerJson2 item = new InnerJson2();
                 Tools.PCopy(o, item);
@@ -80,17 +80,17 @@ namespace SelmeLio.Views {
             a1.IsVisible = false;
         }
         private void Button_Clicked_1(System.Object sender, System.EventArgs e) {
-            Button a = sender as Button;
-            Funcl.SingleOrDefault(o => o.Id.ToString() == a.ClassId).LabNew1 = a.TextColor == Color.Black ? "#BDBDBD" : "#000000";
-            a.TextColor = a.TextColor == Color.Black ? Color.FromHex("#BDBDBD") : Color.Black;
+            Button button = sender as Button;
+            Funcl.SingleOrDefault(o => o.Id.ToString() == button.ClassId).LabNew1 = button.TextColor == Color.Black ? "#BDBDBD" : "#000000";
+            button.TextColor = button.TextColor == Color.Black ? Color.FromHex("#BDBDBD") : Color.Black;
         }
         void TapGestureRecognizer_Tapped_1(System.Object sender, System.EventArgs e) {
             string Id = (sender as Label).ClassId;
-            InnerJson2 dd = Funcl2.Single(o => o.Id.ToString() == Id);
+            InnerJson2 tapped = Funcl2.Single(o => o.Id.ToString() == Id);
             InnerJson2 item = new InnerJson2();
-            Tools.PCopy(dd, item);
+            Tools.PCopy(tapped, item);
             Funcl1.Add(item);
-            Funcl2.Remove(dd);
+            Funcl2.Remove(tapped);
             TopG1.RowDefinitions[2].Height = new GridLength(((Funcl1.Count + 3) / 4) * 50 + 10);
 
             App.FuncChk.Clear();
@@ -102,12 +102,12 @@ namespace SelmeLio.Views {
         }
         void TapGestureRecognizer_Tapped_2(System.Object sender, System.EventArgs e) {
             string Id = (sender as Label).ClassId;
-            InnerJson2 dd = Funcl1.Single(o => o.Id.ToString() == Id);
-            if (dd.Chk) {
+            InnerJson2 tapped = Funcl1.Single(o => o.Id.ToString() == Id);
+            if (tapped.Chk) {
                 InnerJson2 item = new InnerJson2();
-                Tools.PCopy(dd, item);
+                Tools.PCopy(tapped, item);
                 Funcl2.Add(item);
-                Funcl1.Remove(dd);
+                Funcl1.Remove(tapped);
                 TopG1.RowDefinitions[2].Height = new GridLength(((Funcl1.Count + 3) / 4) * 50 + 10);
 
                 App.FuncChk.Clear();

@@ -72,10 +72,10 @@ namespace SelmeLio.Views
                                     {
                                         int i1 = s1.IndexOf("src") + 5;
                                         int i2 = s1.Substring(i1, s1.Length - i1).IndexOf("\"");
-                                        string S2 = s1.Substring(i1, i2);
-                                        if (S2.Substring(0, 4) != "http")
+                                        string imgUrl = s1.Substring(i1, i2);
+                                        if (imgUrl.Substring(0, 4) != "http")
                                         {
-                                            S2 = "https://www.newsportal.example/portal" + S2;
+                                            imgUrl = "https://www.newsportal.example/portal" + imgUrl;
                                         }
                                         Grid lyo = new Grid
                                         {
@@ -89,19 +89,19 @@ namespace SelmeLio.Views
                                               },
                                             Margin = new Thickness(0, 0, 0, 0),
                                         };
-                                        CachedImage case1 = new CachedImage() { CacheType = FFImageLoading.Cache.CacheType.Memory, Margin = new Thickness(0, 0, 0, 0) };
-                                        case1.Source = S2;
-                                        case1.Success += (sender, e) =>
+                                        CachedImage image = new CachedImage() { CacheType = FFImageLoading.Cache.CacheType.Memory, Margin = new Thickness(0, 0, 0, 0) };
+                                        image.Source = imgUrl;
+                                        image.Success += (sender, e) =>
                                         {
                                             int height = e.ImageInformation.OriginalHeight;
                                             int width = e.ImageInformation.OriginalWidth;
                                             Device.BeginInvokeOnMainThread(() =>
                                             {
-                                                lyo.RowDefinitions[0].Height = (height * lyo.Width) / width; ;
+                                                lyo.RowDefinitions[0].Height = (height * lyo.Width) / width;
                                             });
 
                                         };
-                                        lyo.Children.Add(case1, 0, 0);
+                                        lyo.Children.Add(image, 0, 0);
                                         SL.Children.Add(lyo);
                                     }
 
@@ -115,8 +115,8 @@ namespace SelmeLio.Views
                                     {
                                         int i1 = s1.IndexOf("src") + 5;
                                         int i2 = s1.Substring(i1, s1.Length - i1).IndexOf("\"");
-                                        string S1 = "https://www.newsportal.example" + s1.Substring(i1, i2);
-                                        MediaElement me = new MediaElement() { Margin = new Thickness(0, 0, 0, 0), Source = S1, ShowsPlaybackControls = true, AutoPlay = true, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.StartAndExpand, HeightRequest = 300 };
+                                        string videoUrl = "https://www.newsportal.example" + s1.Substring(i1, i2);
+                                        MediaElement me = new MediaElement() { Margin = new Thickness(0, 0, 0, 0), Source = videoUrl, ShowsPlaybackControls = true, AutoPlay = true, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.StartAndExpand, HeightRequest = 300 };
                                         SL.Children.Add(me);
                                     }
 
@@ -124,11 +124,11 @@ namespace SelmeLio.Views
                             }
                             else
                             {
-                                Label l1 = new Label();
-                                l1.Text = "  " + RestService.NoHTML("<p" + s0);
-                                l1.Margin = new Thickness(0, -10, 0, 0);
-                                l1.SetDynamicResource(Label.StyleProperty, "SmallTLabelStyle");
-                                SL.Children.Add(l1);
+                                Label paragraph = new Label();
+                                paragraph.Text = "  " + RestService.NoHTML("<p" + s0);
+                                paragraph.Margin = new Thickness(0, -10, 0, 0);
+                                paragraph.SetDynamicResource(Label.StyleProperty, "SmallTLabelStyle");
+                                SL.Children.Add(paragraph);
                             }
                         }
 
@@ -145,14 +145,14 @@ namespace SelmeLio.Views
         }
         private async Task ordergoodsAsync()
         {
-            string u = "https://www.newsportal.example/portal/sys/first/OrderGoodsApp?Id=" + outJson.Id.ToString() + "&UserId=" + App.SysSetting.Id.ToString();
+            string url = "https://www.newsportal.example/portal/sys/first/OrderGoodsApp?Id=" + outJson.Id.ToString() + "&UserId=" + App.SysSetting.Id.ToString();
 
             InnerJson innerJson = new InnerJson();
 
             try
             {
                 HttpClient client = new HttpClient();
-                var response = await client.GetAsync(u);
+                var response = await client.GetAsync(url);
                 if (response.IsSuccessStatusCode)
                 {
                     innerJson = JsonConvert.DeserializeObject<InnerJson>(await response.Content.ReadAsStringAsync());

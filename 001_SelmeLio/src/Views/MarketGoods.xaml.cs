@@ -61,12 +61,12 @@ namespace SelmeLio.Views
             sv1.Scrolled += ScrollView_Scrolled;
         }
 
-        private async Task GetDataAsync(bool sta)
+        private async Task GetDataAsync(bool clear)
         {
-            var outJsonsa = await restService.GetOutJsonAsync("https://www.newsportal.example/app/Sys/First/OuterRequest?Nums=15&Dep=0&AppId="+App.Func.ToString()+"" +
+            var items = await restService.GetOutJsonAsync("https://www.newsportal.example/app/Sys/First/OuterRequest?Nums=15&Dep=0&AppId="+App.Func.ToString()+"" +
                 "&Act=0&Func=0&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1");
-            if (sta) outJsons.Clear();
-            foreach (OutJson ss in outJsonsa)
+            if (clear) outJsons.Clear();
+            foreach (OutJson ss in items)
             {
                 OutJson o = new OutJson();
                 Tools.PCopy(ss, o);
@@ -104,15 +104,15 @@ namespace SelmeLio.Views
         private void ImageButton_Clicked(object sender, EventArgs e)
         {
             int Id = int.Parse((sender as ImageButton).ClassId);
-            var o = outJsons.Single(o => o.Id == Id);
-            Navigation.PushAsync(new Goods(o));
+            var goods = outJsons.Single(o => o.Id == Id);
+            Navigation.PushAsync(new Goods(goods));
         }
 
         private void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
             int Id = int.Parse((sender as Grid).ClassId);
-            var o = outJsons.Single(o => o.Id == Id);
-            Navigation.PushAsync(new MarketJB(o.Id,o.S1));
+            var goods = outJsons.Single(o => o.Id == Id);
+            Navigation.PushAsync(new MarketJB(goods.Id,goods.S1));
         }
 
         private void dhjl_Tapped(object sender, EventArgs e)

@@ -57,28 +57,27 @@ namespace SelmeLio.Views
 
         private void qqkj_Clicked(object sender, EventArgs e)
         {
-            string njume = App.AppDisName + "直播";//标题
-            string URL = App.VideoUrl;//文章链接
-            string PICURL = "https://www.newsportal.example/news" + App.CoverUrl;//图片路径
-            string A = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?" + "summary=" + njume + "&url=" + URL + "&pics=" + PICURL;
-            Navigation.PushAsync(new PageShare(A));
+            string title = App.AppDisName + "直播";//标题
+            string url = App.VideoUrl;//文章链接
+            string picUrl = "https://www.newsportal.example/news" + App.CoverUrl;//图片路径
+            string shareUrl = "https://sns.qzone.qq.com/cgi-bin/qzshare/cgi_qzshare_onekey?" + "summary=" + title + "&url=" + url + "&pics=" + picUrl;
+            Navigation.PushAsync(new PageShare(shareUrl));
         }
         private void wb_Clicked(object sender, EventArgs e)
         {
-            string njume = App.AppDisName + "直播";//标题
-            string URL = App.VideoUrl;//文章链接
+            string title = App.AppDisName + "直播";//标题
+            string url = App.VideoUrl;//文章链接
 
-            string PICURL = "https://www.newsportal.example/news" + App.CoverUrl;//图片路径
+            string picUrl = "https://www.newsportal.example/news" + App.CoverUrl;//图片路径
 
-            string A = "https://service.weibo.com/share/share.php?title=" + njume + "&url=" + URL + "&content=utf-8" + "&sourceUrl=" + URL + "&pic=" + PICURL;
-            Navigation.PushAsync(new PageShare(A));
+            string shareUrl = "https://service.weibo.com/share/share.php?title=" + title + "&url=" + url + "&content=utf-8" + "&sourceUrl=" + url + "&pic=" + picUrl;
+            Navigation.PushAsync(new PageShare(shareUrl));
         }
 
         private void sharenews()
         {
             RestService rst = new RestService();
-            string newsID = App.VideoUrl;
-            rst.ShareUri(newsID);
+            rst.ShareUri(App.VideoUrl);
         }
 
         private void TapGestureRecognizerShare_Tapped(object sender, EventArgs e)

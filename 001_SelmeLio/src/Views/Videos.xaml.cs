@@ -34,17 +34,17 @@ namespace SelmeLio.Views
             var outJsons1 = await restService.GetOutJsonAsync(url);
             foreach (var item in outJsons1)
             {
-                var e = new OutJson();
-                Tools.PCopy(item, e);
-                if (e.S4 == null)
+                var outJson = new OutJson();
+                Tools.PCopy(item, outJson);
+                if (outJson.S4 == null)
                 {
-                    e.S4 = "YKXWCM.png";
+                    outJson.S4 = "YKXWCM.png";
                 }
-                else if (!e.S4.StartsWith("http", StringComparison.Ordinal))
+                else if (!outJson.S4.StartsWith("http", StringComparison.Ordinal))
                 {
-                    e.S4 = "https://news.example/app/" + e.S4;
+                    outJson.S4 = "https://news.example/app/" + outJson.S4;
                 }
-                outJsons.Add(e);
+                outJsons.Add(outJson);
             }
 
         }

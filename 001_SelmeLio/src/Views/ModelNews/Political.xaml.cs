@@ -13,18 +13,18 @@ namespace SelmeLio.Views
     {
         public ObservableCollection<InnerJson2> Titles { get; private set; }
         private int _id = 0;
-        List<InnerJson2> temm = new List<InnerJson2>();
+        List<InnerJson2> subFuncs = new List<InnerJson2>();
         public Political(int Id)
         {
             _id = Id;
             InitializeComponent();
             Titles = new ObservableCollection<InnerJson2>();
             MenuSc.ItemsSource = Titles;
-            temm = App.FuncList.Where(o => o.LabNew3 == Id.ToString()).ToList();
-            var v1 = temm.FirstOrDefault();
-            if (v1 != null)
+            subFuncs = App.FuncList.Where(o => o.LabNew3 == Id.ToString()).ToList();
+            var first = subFuncs.FirstOrDefault();
+            if (first != null)
             {
-                runfuncAsync(v1.Id);
+                runfuncAsync(first.Id);
             }
         }
 
@@ -36,18 +36,18 @@ namespace SelmeLio.Views
                 Titles.Clear();
                 int ii = 0;
                
-                foreach (var item in temm)
+                foreach (var item in subFuncs)
                 {
-                    var v = new InnerJson2();
-                    Tools.PCopy(item, v);
+                    var title = new InnerJson2();
+                    Tools.PCopy(item, title);
                     if (Id == item.Id)
                     {
                        
-                        v.Id = item.Id;
-                        v.LabNew3 = "#000000";
-                        v.LabNew2 = "Bold";
-                        v.LabNew1 = "3";
-                        v.Chk = false;
+                        title.Id = item.Id;
+                        title.LabNew3 = "#000000";
+                        title.LabNew2 = "Bold";
+                        title.LabNew1 = "3";
+                        title.Chk = false;
 
                         if (Id == 75)
                         {
@@ -63,15 +63,15 @@ namespace SelmeLio.Views
                     }
                     else
                     {
-                        v.Id = item.Id;
-                        v.LabNew3 = "#BF000000";
-                        v.LabNew2 = "none";
-                        v.LabNew1 = "0";
-                        v.Chk = true;
+                        title.Id = item.Id;
+                        title.LabNew3 = "#BF000000";
+                        title.LabNew2 = "none";
+                        title.LabNew1 = "0";
+                        title.Chk = true;
 
                     }
                     ii++;
-                    Titles.Add(v);
+                    Titles.Add(title);
                 }
               
 

@@ -15,7 +15,7 @@ namespace SelmeLio.Views
         private int _id;
         private MainPage _mainPage;
         public ObservableCollection<InnerJson2> Titles { private set; get; }
-        private List<InnerJson2> temm = new List<InnerJson2>();
+        private List<InnerJson2> subFuncs = new List<InnerJson2>();
 
         public SunBranch(int Id, MainPage mainPage)
         {
@@ -26,8 +26,8 @@ namespace SelmeLio.Views
           
             samp2.ItemsSource = Titles;
 
-            temm = App.FuncList.Where(o => o.LabNew3 == Id.ToString()).ToList();
-            if (temm.FirstOrDefault() != null)
+            subFuncs = App.FuncList.Where(o => o.LabNew3 == Id.ToString()).ToList();
+            if (subFuncs.FirstOrDefault() != null)
             {
                 Renews(true);
             }
@@ -41,32 +41,32 @@ namespace SelmeLio.Views
         private void ImageButton_Clicked(object sender, EventArgs e)
         {
             string Id = (sender as ImageButton).ClassId;
-            InnerJson2 UserObj = Titles.SingleOrDefault(o => o.Id.ToString()== Id);
-            _mainPage.Running(UserObj.Id);
+            InnerJson2 tapped = Titles.SingleOrDefault(o => o.Id.ToString()== Id);
+            _mainPage.Running(tapped.Id);
         }
-        private void Renews(bool ren)
+        private void Renews(bool clear)
         {
             try
             {
-                if (ren)
+                if (clear)
                 {
                     Titles.Clear();
                 }
-                List<InnerJson2> TopAd = App.FuncList.Where(o => o.LabNew3 == _id.ToString()).ToList();
-                foreach (var o in TopAd)
+                List<InnerJson2> funcs = App.FuncList.Where(o => o.LabNew3 == _id.ToString()).ToList();
+                foreach (var o in funcs)
                 {
-                    var y = new InnerJson2();
-                    Tools.PCopy(o, y);
-                    y.LabNew1 = y.LabNew1?.Length > 32 ? y.LabNew1.Substring(0, 32) + "..." : y.LabNew1;
-                    if (y.LabNew4 == null || y.LabNew4 == "")
+                    var title = new InnerJson2();
+                    Tools.PCopy(o, title);
+                    title.LabNew1 = title.LabNew1?.Length > 32 ? title.LabNew1.Substring(0, 32) + "..." : title.LabNew1;
+                    if (title.LabNew4 == null || title.LabNew4 == "")
                     {
-                        y.LabNew4 = "Logo0.png";
+                        title.LabNew4 = "Logo0.png";
                     }
-                    else if (!y.LabNew4.StartsWith("http"))
+                    else if (!title.LabNew4.StartsWith("http"))
                     {
-                        y.LabNew4 = "https://www.news.example/media/" + y.LabNew4;
+                        title.LabNew4 = "https://www.news.example/media/" + title.LabNew4;
                     }
-                    Titles.Add(y);
+                    Titles.Add(title);
                 }
                 a1.IsVisible = false;
             }

@@ -26,8 +26,8 @@ namespace SelmeLio.Views
         {
             outJsons = new ObservableCollection<OutJson>();
             RestService restService = new RestService();
-            string Url = "https://www.newsportal.example/portal/Sys/First/OuterRequest?Nums=7&Dep=0&AppId="+App.Func.ToString()+"&Act=0&Func=0&StartDate="+DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")+"&EndDate=2000-1-1";
-            ONM = await restService.GetOutJsonAsync(Url);
+            string url = "https://www.newsportal.example/portal/Sys/First/OuterRequest?Nums=7&Dep=0&AppId="+App.Func.ToString()+"&Act=0&Func=0&StartDate="+DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")+"&EndDate=2000-1-1";
+            ONM = await restService.GetOutJsonAsync(url);
 
             foreach (var onm in ONM.Where(o => o.I1 == 0).ToList())
             {

@@ -29,17 +29,17 @@ namespace SelmeLio.Views
                         .Where(o => o.I1 == Id)
                         .ToList())
             {
-                OutJson Ai = new OutJson();
-                Tools.PCopy(o, Ai);
-                if (Ai.S4 == null)
+                OutJson item = new OutJson();
+                Tools.PCopy(o, item);
+                if (item.S4 == null)
                 {
-                    Ai.S4 = "BRATEVEX.png";
+                    item.S4 = "BRATEVEX.png";
                 }
-                else if (!Ai.S4.StartsWith("http", StringComparison.Ordinal))
+                else if (!item.S4.StartsWith("http", StringComparison.Ordinal))
                 {
-                    Ai.S4 = "https://news.example/news/" + Ai.S4;
+                    item.S4 = "https://news.example/news/" + item.S4;
                 }
-                outJsons.Add(Ai);
+                outJsons.Add(item);
             }
         }
 
@@ -53,18 +53,18 @@ namespace SelmeLio.Views
         }
         private void samp_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            OutJson Ai = samp.SelectedItem as OutJson;
-            OutJson i1 = new OutJson();
-            Tools.PCopy(Ai, i1);
-            Navigation.PushAsync(new ZHLevel3(i1.Id, i1.S1));
+            OutJson selected = samp.SelectedItem as OutJson;
+            OutJson copy = new OutJson();
+            Tools.PCopy(selected, copy);
+            Navigation.PushAsync(new ZHLevel3(copy.Id, copy.S1));
         }
 
         private void ImageButton_Clicked(object sender, EventArgs e)
         {
-            var t1 = sender as ImageButton;
-            int Id = int.Parse(t1.ClassId);
-            var t2 = outJsons.Single(o => o.Id == Id);
-            Navigation.PushAsync(new ZHLevel3(t2.Id, t2.S1));
+            var button = sender as ImageButton;
+            int Id = int.Parse(button.ClassId);
+            var item = outJsons.Single(o => o.Id == Id);
+            Navigation.PushAsync(new ZHLevel3(item.Id, item.S1));
         }
     }
 }

@@ -26,26 +26,26 @@ namespace SelmeLio.Views
         {
             outJsons = new ObservableCollection<OutJson>();
             RestService restService = new RestService();
-            string QRV = "https://www.newsportal.example/news/Sys/First/OuterRequest?Nums=8&Dep=0" +
+            string url = "https://www.newsportal.example/news/Sys/First/OuterRequest?Nums=8&Dep=0" +
                     "&AppId=" + App.Func + "&Act=0&Func=" + Id + "" +
                     "&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "" +
                     "&EndDate=2000-1-1";
-            List<OutJson> events = await restService.GetOutJsonAsync(QRV);
-            foreach (OutJson drshow in events)
+            List<OutJson> events = await restService.GetOutJsonAsync(url);
+            foreach (OutJson item in events)
             {
-                OutJson dshow = new OutJson();
-                Tools.PCopy(drshow, dshow);
-                dshow.S1 = dshow.S1.Length > 32 ? dshow.S1.Substring(0, 32) + "..." : dshow.S1;
-                if (dshow.S4 == null || dshow.S4 == "")
+                OutJson outJson = new OutJson();
+                Tools.PCopy(item, outJson);
+                outJson.S1 = outJson.S1.Length > 32 ? outJson.S1.Substring(0, 32) + "..." : outJson.S1;
+                if (outJson.S4 == null || outJson.S4 == "")
                 {
-                    dshow.S4 = "BRATEVEX.png";
+                    outJson.S4 = "BRATEVEX.png";
                 }
-                else if (!dshow.S4.StartsWith("http"))
+                else if (!outJson.S4.StartsWith("http"))
                 {
-                    dshow.S4 = "https://www.newsportal.example/news/" + dshow.S4;
+                    outJson.S4 = "https://www.newsportal.example/news/" + outJson.S4;
                 }
-                dshow.S10 = dshow.I6.ToString();
-                outJsons.Add(dshow);
+                outJson.S10 = outJson.I6.ToString();
+                outJsons.Add(outJson);
             }
         }
 
