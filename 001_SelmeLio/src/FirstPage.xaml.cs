@@ -81,7 +81,7 @@ namespace SelmeLio
 
             samp.ItemsSource = firstPageDataCs;
         }
-        public async static Task CopyVideoIfNotExists(string filename)
+        public async static Task CopyImageIfNotExists(string filename)
         {
             string folderPath = FileSystem.AppDataDirectory;
             string targetFile = Path.Combine(folderPath, "First.jpg");

@@ -93,7 +93,7 @@ namespace SelmeLio
             samp.ItemsSource = firstPageDataCs;
         }
 
-        public static async Task CopyVideoIfNotExists(string filename)
+        public static async Task CopyImageIfNotExists(string filename)
         {
 
             string folderPath = FileSystem.AppDataDirectory;

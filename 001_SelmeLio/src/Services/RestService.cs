@@ -97,7 +97,7 @@ namespace SelmeLio.Services
         }
 
         //定位处的天气；同步调用
-        public Weather GetWeatherAsync()
+        public Weather GetWeather()
         {
             string url = "https://www.newsportal.example/newsapi/Sys/First/Weather";
             if (location != null)
@@ -207,7 +207,7 @@ namespace SelmeLio.Services
         }
 
         //朗读一段文字；没有文字时为 false
-        public bool readNewsAsync(string words)
+        public bool ReadNews(string words)
         {
             if (string.IsNullOrWhiteSpace(words))
             {

@@ -50,7 +50,7 @@ namespace SelmeLio.Views
             TopImgNews = new ObservableCollection<OutJson>();
             TopTJNewss = new ObservableCollection<OutJson>();
             InitializeComponent();
-            Weather weather = restService.GetWeatherAsync();
+            Weather weather = restService.GetWeather();
             LabTop.Text = weather.area + "\n" + weather.temperature + "℃";
             ImgTop.Source = "W"+weather.weather_code;
             _id = Id;

@@ -75,7 +75,7 @@ namespace SelmeLio.Views {
             }
 
             restService.SetSysTxt();
-            _mainPage.runfuncAsync(0);
+            _mainPage.RunFunc(0);
             Navigation.PopAsync();
             a1.IsVisible = false;
         }

@@ -18,13 +18,13 @@ namespace SelmeLio.Views
         public MainPage()
         {
             InitializeComponent();
-            var weather = restService.GetWeatherAsync();
+            var weather = restService.GetWeather();
             this.LabTop1.Text = weather.weather;
             this.LabTop2.Text = weather.temperature + "℃";
             Titles = new ObservableCollection<InnerJson2>();
-            runfuncAsync(0);
+            RunFunc(0);
         }
-        public void runfuncAsync(int Id)
+        public void RunFunc(int Id)
         {
             this.raId = Id;
             try
@@ -151,7 +151,7 @@ namespace SelmeLio.Views
                     }
                     if (NewId != preId)
                     {
-                        runfuncAsync(NewId);
+                        RunFunc(NewId);
                     }
 
 
@@ -170,7 +170,7 @@ namespace SelmeLio.Views
                     if (NewId != preId)
                     {
 
-                        runfuncAsync(NewId);
+                        RunFunc(NewId);
                     }
 
                     break;
@@ -195,7 +195,7 @@ namespace SelmeLio.Views
         {
             var sl = sender as StackLayout;
             var Id = int.Parse(sl.ClassId);
-            Device.BeginInvokeOnMainThread(() => runfuncAsync(Id));
+            Device.BeginInvokeOnMainThread(() => RunFunc(Id));
 
         }
         public void DA(string word)

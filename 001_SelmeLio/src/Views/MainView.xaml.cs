@@ -52,7 +52,7 @@ namespace SelmeLio.Views
         int NoticeSecond = 60;
         int SubNums = 10;
         int sp = 10000;
-        int Dis = -1;
+        int loadingDep = -1;
         List<int> vss = new List<int>();
         public MainView(MainPage mainPage)
         {
@@ -121,7 +121,7 @@ namespace SelmeLio.Views
             }
             else if (outJson.I2 == 2)
             {
-                _mainPage.runfuncAsync(outJson.I3);
+                _mainPage.RunFunc(outJson.I3);
                 if (App.FuncList.Count(o => o.LabNew3 == outJson.I3.ToString()) == 0)
                 {
                     _mainPage.Running(outJson.I3);
@@ -212,11 +212,11 @@ namespace SelmeLio.Views
         {
 
             a1.Opacity = 1;
-            if (Dis != -1)
+            if (loadingDep != -1)
             {
                 return;
             }
-            Dis = depnums;
+            loadingDep = depnums;
             depnums++;
             RestService restService = new RestService();
             string url1 = "https://www.newsportal.example/melretro/Sys/First/OuterRequest?Nums=3&Dep=" + depnums.ToString() + "&AppId=" + App.Func + "&Act=0&Func=0&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1";
@@ -270,7 +270,7 @@ namespace SelmeLio.Views
             }
             Gtop.RowDefinitions[3].Height=TopTJNewss.Count * samp2.RowHeight;
             a1.Opacity = 0;
-            Dis = -1;
+            loadingDep = -1;
         }
         private async Task ReNewNewsAsync(bool v, int first)
         {
@@ -292,11 +292,11 @@ namespace SelmeLio.Views
                 depnums++;
             }
 
-            if (Dis == depnums)
+            if (loadingDep == depnums)
             {
                 return;
             }
-            Dis = depnums;
+            loadingDep = depnums;
             if (first == 1)
             {
                 string url1 = "https://www.newsportal.example/melretro/Sys/First/OuterRequest?Nums=3&Dep=" + depnums.ToString() + "&AppId=" + App.Func + "&Act=0&Func=0&StartDate=" + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") + "&EndDate=2000-1-1";
@@ -410,7 +410,7 @@ namespace SelmeLio.Views
             
             Gtop.RowDefinitions[3].Height = TopTJNewss.Count * samp2.RowHeight;
             a1.Opacity = 0;
-            Dis = -1;
+            loadingDep = -1;
         }
 
         private void OnListViewItemSelected(object sender, SelectedItemChangedEventArgs e)
@@ -445,7 +445,7 @@ namespace SelmeLio.Views
                 }
                 else if (tappedItem.I2 == 2)
                 {
-                    _mainPage.runfuncAsync(tappedItem.I3);
+                    _mainPage.RunFunc(tappedItem.I3);
                     if (App.FuncList.Count(o => o.LabNew3 == tappedItem.I3.ToString()) == 0)
                     {
                         _mainPage.Running(tappedItem.I3);
@@ -500,7 +500,7 @@ namespace SelmeLio.Views
             var next = ((curr != this.TopImgNews.Count - 1)? (curr + 1): 0);
             Device.BeginInvokeOnMainThread(() => this.samp1.ScrollTo(next, position: ScrollToPosition.MakeVisible, animate: true));
             }
-            else if (Dis == -1)
+            else if (loadingDep == -1)
             {
                 timer.Dispose();
             }

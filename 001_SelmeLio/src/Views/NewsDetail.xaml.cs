@@ -353,7 +353,7 @@ namespace SelmeLio.Views
         }
 		async void runningAsync()
 		{
-            if (restService.readNewsAsync(nuwwords) == true)
+            if (restService.ReadNews(nuwwords) == true)
             {
                 topLab2.Source = tt == true ? "Pause.svg" : "PlaySound.svg";
                 if (tt == true)

@@ -173,7 +173,7 @@ namespace SelmeLio.Views
         private void runningAsync()
         {
 
-            if (restService.readNewsAsync(nuwwords))
+            if (restService.ReadNews(nuwwords))
             {
 
                 topLab2.Source = tt ? "Pause.svg" : "PlaySound.svg";

@@ -15,7 +15,7 @@ namespace SelmeLio.Views
 
             SelmeLio.Services.RestService rst = new SelmeLio.Services.RestService();
 
-            SelmeLio.Models.Weather model = rst.GetWeatherAsync();
+            SelmeLio.Models.Weather model = rst.GetWeather();
             LabTop1.Text = model.weather;
             LabTop2.Text = model.temperature + "℃";
         }

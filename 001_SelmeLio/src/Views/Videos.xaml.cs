@@ -26,7 +26,7 @@ namespace SelmeLio.Views
         public async Task GetDataAsync()
         {
             RestService restService = new RestService();
-           var tq = restService.GetWeatherAsync();
+           var tq = restService.GetWeather();
             LabTop.Text = tq.area + "\n" + tq.temperature + "℃";
             ImgTop.Source = "W"+tq.weather_code;
             outJsons = new ObservableCollection<OutJson>();

@@ -24,11 +24,11 @@ namespace SelmeLio.Views
             var first = subFuncs.FirstOrDefault();
             if (first != null)
             {
-                runfuncAsync(first.Id);
+                RunFunc(first.Id);
             }
         }
 
-        public void runfuncAsync(int Id)
+        public void RunFunc(int Id)
         {
             
             try
@@ -90,7 +90,7 @@ namespace SelmeLio.Views
             _id = Id;
             Device.BeginInvokeOnMainThread(async () =>
             {
-                runfuncAsync(Id);
+                RunFunc(Id);
             });
         }
     }

@@ -332,7 +332,7 @@ namespace SelmeLio.Views
 
         private void runningAsync()
         {
-            var bo = restService.readNewsAsync(nuwwords);
+            var bo = restService.ReadNews(nuwwords);
             if (bo == true)
             {
                 topLab2.Source = tt ? "Pause.svg" : "PlaySound.svg";

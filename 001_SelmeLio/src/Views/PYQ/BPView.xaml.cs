@@ -18,7 +18,7 @@ namespace SelmeLio.Views
         private int SubNums = 20;
         private int _id;
         private string _titl = "";
-        private int Dis = -1;
+        private int loadingDep = -1;
         private bool canLoadMore = true;
         const int RefreshDuration = 2;
         private int depnums = 0;
@@ -62,11 +62,11 @@ namespace SelmeLio.Views
         async Task ReNewNewsAsync(bool state)
         {
             a1.Opacity = 1;
-            if (Dis == depnums)
+            if (loadingDep == depnums)
             {
                                 return;
             }
-            Dis = depnums;
+            loadingDep = depnums;
             if(state)
             {
                 TopTJNewss.Clear();
@@ -120,7 +120,7 @@ namespace SelmeLio.Views
                 await Application.Current.MainPage.DisplayAlert("", "加载失败！", "确定");
             }
             canLoadMore = true;
-            Dis = -1;
+            loadingDep = -1;
             a1.Opacity = 0;
         }
         public void OnDelete(object sender, EventArgs e)
@@ -214,7 +214,7 @@ namespace SelmeLio.Views
         private void TapGestureRecognizerDZ_Tapped(object sender, EventArgs e)
         {
         }
-        private void TapGestureRecogniP_Tapped(object sender, EventArgs e)
+        private void TapGestureRecognizerP_Tapped(object sender, EventArgs e)
         {
             Navigation.PushAsync(new CommPage(_titl,_id));
         }

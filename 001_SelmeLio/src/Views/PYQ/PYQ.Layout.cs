@@ -257,7 +257,7 @@ namespace SelmeLio.Views
             };
             Grid.SetRow(composeIcon, 0);
             var composeTap = new TapGestureRecognizer { NumberOfTapsRequired = 1 };
-            composeTap.Tapped += TapGestureRecogniP_Tapped;
+            composeTap.Tapped += TapGestureRecognizerP_Tapped;
             composeIcon.GestureRecognizers.Add(composeTap);
             ShareF.Content = composeIcon;
             page.Children.Add(ShareF);

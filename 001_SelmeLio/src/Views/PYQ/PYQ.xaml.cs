@@ -30,7 +30,7 @@ namespace SelmeLio.Views
         bool isLVRefreshing = false;
         public bool IsLVRefreshing { get { return isLVRefreshing; } set { isLVRefreshing = value; } }
 
-        private int Dis = -1;
+        private int loadingDep = -1;
 
         public PYQ()
         {
@@ -45,8 +45,8 @@ namespace SelmeLio.Views
 
         private async Task RunMNAsync(bool reload)
         {
-            if (Dis != -1) return;
-            Dis = depnums;
+            if (loadingDep != -1) return;
+            loadingDep = depnums;
 
             if (reload)
             {
@@ -124,7 +124,7 @@ namespace SelmeLio.Views
             catch (Exception e)
             {
             }
-            Dis = -1;
+            loadingDep = -1;
         }
         private void TapGestureRecognizerComm_Tapped(object sender, EventArgs e)
         {
@@ -190,7 +190,7 @@ namespace SelmeLio.Views
             }
         }
 
-        private void TapGestureRecogniP_Tapped(object sender, EventArgs e)
+        private void TapGestureRecognizerP_Tapped(object sender, EventArgs e)
         {
             Navigation.PushAsync(new CommPage("活动秀", 58));
         }
