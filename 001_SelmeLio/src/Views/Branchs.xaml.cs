@@ -155,9 +155,9 @@ namespace SelmeLio.Views
         public void OnDelete(object sender, EventArgs e)
         {
             MenuItem mi = (MenuItem)sender;
-            OutJson todoItem = TopTJNewss.SingleOrDefault(o => o.Id.ToString() == mi.CommandParameter.ToString());
-            if (todoItem != null)
-                TopTJNewss.Remove(todoItem);
+            OutJson one = TopTJNewss.SingleOrDefault(o => o.Id.ToString() == mi.CommandParameter.ToString());
+            if (one != null)
+                TopTJNewss.Remove(one);
         }
 
         //单行选中处理    
